@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+#if UNITY_EDITOR
+using UnityEditor;
+#endif
+using UnityEngine;
+
+namespace ObvoLin.Animation
+{
+    [System.AttributeUsage(System.AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+    public class TreeLayerProperty : PropertyAttribute
+    {
+        public string dataField = "";
+
+        public TreeLayerProperty(string dataField = "")
+        {
+            this.dataField = dataField;
+        }
+    }
+#if UNITY_EDITOR
+    [CustomPropertyDrawer(typeof(TreeLayerProperty), true)]
+    public class TreeLayerPropertyDrawer : PropertyDrawer
+    {
+        public override void OnGUI(Rect position, SerializedProperty property, GUIContent label)
+        {
+            var a = attribute as TreeLayerProperty;
+            position = EditorGUI.PrefixLabel(position, label);
+            EditorGUI.BeginChangeCheck();
+            if (a.dataField != null && a.dataField != "" && property.serializedObject.targetObject.GetType().GetField(a.dataField) != null)
+            {
+                var asset = property.serializedObject.targetObject.GetType().GetField(a.dataField).GetValue(property.serializedObject.targetObject) as AnimationTree;
+                if (asset)
+                {
+                    var trees = asset.animationLayers;
+                    var list = new List<string>();
+                    var ids = new List<int>();
+
+                    for (int i = 0; i < trees.Length; i++)
+                    {
+                        list.Add(trees[i].Name);
+                        ids.Add(trees[i].ID);
+                    }
+
+                    int curSel = ids.IndexOf(property.intValue);
+                    if (curSel < 0)
+                    {
+                        curSel = 0;
+                        property.intValue = -1;
+                    }
+                    int index = EditorGUI.Popup(position, label.text, curSel, list.ToArray());
+                    if (EditorGUI.EndChangeCheck())
+                    {
+                        property.intValue = ids[index];
+                        EditorUtility.SetDirty(property.serializedObject.targetObject);
+                    }
+                }
+            }
+        }
+
+    }
+#endif
+}

@@ -1,0 +1,62 @@
+using UnityEngine;
+
+namespace ObvoLin.DialogSystem
+{
+    [DialogMenuItem("Inventory/CheckForItemItemMetaData")]
+    [DialogNameItem("Check For Item MetaData")]
+    public class CheckForItemItemMetaData : Condition
+    {
+        public DialogActor Actor = null;
+        public InventoryItem[] Items;
+        public bool CheckAll = true;
+        public ConditionUtils.TextComparison Comparison = ConditionUtils.TextComparison.Equals;
+        public string Key;
+        public string Data;
+
+        /// <summary>
+        /// Only items the actor holds are checked; items not held are skipped entirely.
+        /// </summary>
+        public override bool Evaluate(int nodeID, in ConditionEvaluationData data)
+        {
+            if (!Actor) return false;
+            bool CheckResult = false;
+            bool CheckExist = false;
+
+            for (int i = 0; i < Items.Length; i++)
+            {
+                if (Actor.inventory.HasItem(Items[i].ItemID))
+                {
+                    var result = Actor.inventory.HasAnyItemWithMetaData(Items[i], Key, Data);
+                    CheckExist = true;
+                    CheckResult |= result;
+                    // With CheckAll off, the first held item with matching metadata passes
+                    // straight away, even under a Not_Equal comparison.
+                    if (!CheckAll & CheckResult) { return true; }
+                }
+            }
+
+            // Equals passes if any held item matched; other comparisons invert it. Holding none of
+            // the items always passes.
+            return CheckExist ? ((Comparison == ConditionUtils.TextComparison.Equals) ? CheckResult : !CheckResult) : true;
+        }
+        public override string GetConditionDescription()
+        {
+            return string.Format("Check For Item MetaData {0} is {1} to {2} ", Key, Comparison, Data);
+        }
+
+        protected override void OnCopyValues(Condition copyFrom)
+        {
+            if (copyFrom is CheckForItemItemMetaData)
+            {
+                var active = copyFrom as CheckForItemItemMetaData;
+                this.Actor = active.Actor;
+                this.Comparison = active.Comparison;
+                this.Key = active.Key;
+                this.Data = active.Data;
+                // Shares the same array reference with the source rather than copying it.
+                this.Items = active.Items;
+                this.CheckAll = active.CheckAll;
+            }
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+
+namespace ObvoLin.DialogSystem
+{
+    [DialogMenuItem("Inventory/Is Wearing Clothing")]
+    [DialogNameItem("Is Wearing Clothing")]
+    public class IsWearingClothing : Condition
+    {
+        public DialogActor Actor = null;
+        public bool IsWearing = true;
+        public Clothing Item = null;
+
+        override public bool Evaluate(int nodeID, in ConditionEvaluationData data)
+        {
+            // Missing actor, clothing or animation tree makes the condition fail, even when
+            // IsWearing is false.
+            if (!Actor || !Item) return false;
+            if (!Actor.animationTree) return false;
+
+            // IsWearing false inverts the check, passing when the item is not worn.
+            return Actor.animationTree.IsWearingClothing(Item) == IsWearing;
+        }
+
+        public override string GetConditionDescription()
+        {
+            if (!Actor || !Item) return "Invalid";
+            // The text does not reflect IsWearing, so it reads the same for both settings.
+            return string.Format("{0} is wearing {1}", Actor ? Actor.name : "unset", Item ? Item.name : "unset");
+        }
+
+        protected override void OnCopyValues(Condition copyFrom)
+        {
+            if (copyFrom is IsWearingClothing)
+            {
+                var conditionGroupCondition = copyFrom as IsWearingClothing;
+                Actor = conditionGroupCondition.Actor;
+                Item = conditionGroupCondition.Item;
+                IsWearing = conditionGroupCondition.IsWearing;
+            }
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Spine;
+using Spine.Unity;
+using ObvoLin.Data;
+
+namespace ObvoLin.Lipsync
+{
+    [CreateAssetMenu(menuName ="ObvoLin/Lipsync/GestureLookup")]
+    public class GestureLookup : ScriptableObject
+    {
+        public virtual void Initialize()
+        {
+
+        }
+
+        public virtual Dictionary<string,int> GetGestureKeyPairs()
+        {
+            var list = new Dictionary<string,int>();
+            return list;
+        }
+
+        public virtual bool RigHasGesture( int exp )
+        {
+            return false;
+        }
+        
+        public virtual string GetGestureName( int exp )
+        {
+            return "";
+        }
+
+        public virtual float GetGestureMix( int exp )
+        {
+            return 0;
+        }
+
+        public virtual Spine.Animation GetGesture( int exp )
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// gesture is null whenever this returns false, so check the result before use.
+        /// </summary>
+        public virtual bool TryGetGesture( int exp, out Spine.Animation gesture )
+        {
+            gesture = null;
+            return false;
+        }
+    }
+}
