@@ -10,3 +10,42 @@ public static class SerializableDictionary
         public T data;
     }
 }
+
+/// <summary>
+/// A Dictionary that Unity can store: its pairs are written to the key and value lists before
+/// serialization and read back from them after.
+/// </summary>
+[System.Serializable]
+public class SerializableDictionary<TKey, TValue> : System.Collections.Generic.Dictionary<TKey, TValue>, ISerializationCallbackReceiver
+{
+    [SerializeField]
+    private System.Collections.Generic.List<TKey> m_keys = new System.Collections.Generic.List<TKey>();
+    [SerializeField]
+    private System.Collections.Generic.List<TValue> m_values = new System.Collections.Generic.List<TValue>();
+
+    public SerializableDictionary()
+    {
+    }
+
+    public SerializableDictionary(System.Collections.Generic.IDictionary<TKey, TValue> dictionary) : base(dictionary)
+    {
+    }
+
+    public void OnBeforeSerialize()
+    {
+        m_keys.Clear();
+        m_values.Clear();
+        foreach (var pair in this)
+        {
+            m_keys.Add(pair.Key);
+            m_values.Add(pair.Value);
+        }
+    }
+
+    public void OnAfterDeserialize()
+    {
+        Clear();
+        for (int i = 0; i < m_keys.Count && i < m_values.Count; i++)
+            this[m_keys[i]] = m_values[i];
+    }
+}

@@ -1,0 +1,7 @@
+namespace ObvoLin.Events
+{
+    public interface IEventObjectListener
+    {
+        void EventTriggered();
+    }
+}

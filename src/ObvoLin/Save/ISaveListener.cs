@@ -1,0 +1,8 @@
+namespace ObvoLin.Save
+{
+    public interface ISaveListener
+    {
+        void OnStartSavingGame();
+        void OnFinishedSavingGame();
+    }
+}

@@ -1,0 +1,225 @@
+// Stand-in for UnityEngine.GameObject: components, activation with Awake/OnEnable/OnDisable, messages.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> m_components = new List<Component>();
+        private bool m_activeSelf = true;
+
+        public Transform transform { get; private set; }
+        public int layer { get; set; }
+        public string tag { get; set; } = "Untagged";
+        public GameObject gameObject => this;
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name) : this(name, false)
+        {
+        }
+
+        public GameObject(string name, params Type[] components) : this(name, components.Any(t => typeof(RectTransform).IsAssignableFrom(t)))
+        {
+            foreach (var t in components.Where(t => !typeof(Transform).IsAssignableFrom(t)))
+                AddComponent(t);
+        }
+
+        internal GameObject(string name, bool rect)
+        {
+            this.name = name;
+            transform = rect ? new RectTransform() : new Transform();
+            transform.m_gameObject = this;
+            m_components.Add(transform);
+        }
+
+        public bool activeSelf => m_activeSelf;
+
+        public bool activeInHierarchy => m_activeSelf && !m_destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+
+        public void SetActive(bool value)
+        {
+            if (value == m_activeSelf)
+                return;
+            bool was = activeInHierarchy;
+            m_activeSelf = value;
+            if (was != activeInHierarchy)
+                Lifecycle.HierarchyActiveChanged(this, !was);
+        }
+
+        internal void SetActiveSilently(bool value)
+        {
+            m_activeSelf = value;
+        }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type type)
+        {
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                {
+                    if (r != null && GetComponent(r) == null && !typeof(Transform).IsAssignableFrom(r))
+                        AddComponent(r);
+                }
+            }
+            var c = (Component)Activator.CreateInstance(type, true);
+            Attach(c);
+            Lifecycle.Added(c);
+            return c;
+        }
+
+        internal void Attach(Component c)
+        {
+            c.m_gameObject = this;
+            m_components.Add(c);
+        }
+
+        public T GetComponent<T>()
+        {
+            return (T)(object)GetComponent(typeof(T));
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return m_components.FirstOrDefault(c => !c.m_destroyed && type.IsInstanceOfType(c));
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return m_components.Where(c => !c.m_destroyed).OfType<T>().ToArray();
+        }
+
+        public void GetComponents<T>(List<T> results)
+        {
+            results.Clear();
+            results.AddRange(GetComponents<T>());
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return GetComponentInChildren<T>(false);
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return GetComponentsInChildren<T>(false);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var list = new List<T>();
+            CollectInChildren(this, includeInactive, list);
+            return list.ToArray();
+        }
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        {
+            results.Clear();
+            CollectInChildren(this, includeInactive, results);
+        }
+
+        private static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> list)
+        {
+            if (!includeInactive && !go.activeInHierarchy)
+                return;
+            list.AddRange(go.GetComponents<T>());
+            foreach (var child in go.transform.m_children)
+                CollectInChildren(child.gameObject, includeInactive, list);
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return GetComponentsInParent<T>().FirstOrDefault();
+        }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            for (var t = transform; t != null; t = t.parent)
+            {
+                if (includeInactive || t.gameObject.activeInHierarchy)
+                    list.AddRange(t.gameObject.GetComponents<T>());
+            }
+            return list.ToArray();
+        }
+
+        public bool CompareTag(string t)
+        {
+            return tag == t;
+        }
+
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            foreach (var c in m_components.OfType<MonoBehaviour>().ToArray())
+                received |= Lifecycle.Send(c, methodName, value, true);
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            SendMessage(methodName, null, options);
+        }
+
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            bool received = false;
+            foreach (var c in GetComponentsInChildren<MonoBehaviour>())
+                received |= Lifecycle.Send(c, methodName, parameter, true);
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+        }
+
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
+        {
+            BroadcastMessage(methodName, null, options);
+        }
+
+        public static GameObject Find(string name)
+        {
+            return s_live.OfType<GameObject>().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        }
+
+        internal override void DestroyNow()
+        {
+            if (m_destroyed)
+                return;
+            foreach (var child in transform.m_children.ToArray())
+                child.gameObject.DestroyNow();
+            if (activeInHierarchy)
+                Lifecycle.HierarchyActiveChanged(this, false);
+            foreach (var c in m_components.ToArray())
+                c.DestroyNow();
+            transform.SetParent(null);
+            base.DestroyNow();
+        }
+    }
+
+    public enum SendMessageOptions
+    {
+        RequireReceiver,
+        DontRequireReceiver
+    }
+}
