@@ -68,7 +68,9 @@ namespace UnityEngine
             {
                 foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                 {
-                    if (r != null && GetComponent(r) == null && !typeof(Transform).IsAssignableFrom(r))
+                    if (r == typeof(RectTransform) && !(transform is RectTransform))
+                        transform = transform.ReplaceWith(new RectTransform());
+                    else if (r != null && GetComponent(r) == null && !typeof(Transform).IsAssignableFrom(r))
                         AddComponent(r);
                 }
             }

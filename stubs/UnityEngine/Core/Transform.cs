@@ -54,6 +54,26 @@ namespace UnityEngine
                 Lifecycle.HierarchyActiveChanged(gameObject, !wasActive);
         }
 
+        /// <summary>Moves this transform's place in the hierarchy to t, as Unity does when a UI part needs a RectTransform.</summary>
+        internal Transform ReplaceWith(Transform t)
+        {
+            t.m_gameObject = m_gameObject;
+            t.m_localPosition = m_localPosition;
+            t.m_localRotation = m_localRotation;
+            t.m_localScale = m_localScale;
+            t.m_parent = m_parent;
+            if (m_parent != null)
+                m_parent.m_children[m_parent.m_children.IndexOf(this)] = t;
+            foreach (var c in m_children)
+                c.m_parent = t;
+            t.m_children.AddRange(m_children);
+            m_children.Clear();
+            m_parent = null;
+            var list = m_gameObject.m_components;
+            list[list.IndexOf(this)] = t;
+            return t;
+        }
+
         internal void SetParentSilently(Transform p)
         {
             m_parent = p;

@@ -5,8 +5,6 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        private float m_aspect = -1f;
-
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         /// <summary>Vertical field of view in degrees.</summary>
@@ -19,12 +17,8 @@ namespace UnityEngine
         public int pixelWidth => (int)pixelRect.width;
         public int pixelHeight => (int)pixelRect.height;
 
-        /// <summary>Width over height; follows pixelRect until set.</summary>
-        public float aspect
-        {
-            get => m_aspect > 0f ? m_aspect : pixelRect.width / pixelRect.height;
-            set => m_aspect = value;
-        }
+        /// <summary>Width over height of pixelRect.</summary>
+        public float aspect => pixelRect.width / pixelRect.height;
 
         /// <summary>x and y from 0 to 1 across the view, z the distance in front of the camera.</summary>
         public Vector3 WorldToViewportPoint(Vector3 position)

@@ -1,37 +1,91 @@
 // Stand-in for UnityEngine.Material: a shader reference and property values kept by property id so they can be read back.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class Material : Object
     {
-        private readonly Dictionary<int, float> m_floats = new Dictionary<int, float>();
-        private readonly Dictionary<int, Color> m_colors = new Dictionary<int, Color>();
+        [Serializable]
+        private struct FloatProperty
+        {
+            public int id;
+            public float value;
+        }
 
-        public Shader shader { get; set; }
+        [Serializable]
+        private struct ColorProperty
+        {
+            public int id;
+            public Color value;
+        }
+
+        // Serialized, as Unity keeps a material's saved properties, so Instantiate copies them.
+        [SerializeField]
+        private Shader m_Shader;
+        [SerializeField]
+        private List<FloatProperty> m_Floats = new List<FloatProperty>();
+        [SerializeField]
+        private List<ColorProperty> m_Colors = new List<ColorProperty>();
+
+        private Material()
+        {
+        }
 
         public Material(Shader shader)
         {
-            this.shader = shader;
+            m_Shader = shader;
         }
 
-        /// <summary>A copy with the source's shader and property values, as Unity's copy constructor and Instantiate make.</summary>
+        /// <summary>A copy with the source's shader and property values.</summary>
         public Material(Material source)
         {
-            shader = source.shader;
+            m_Shader = source.m_Shader;
             name = source.name;
-            m_floats = new Dictionary<int, float>(source.m_floats);
-            m_colors = new Dictionary<int, Color>(source.m_colors);
+            m_Floats = new List<FloatProperty>(source.m_Floats);
+            m_Colors = new List<ColorProperty>(source.m_Colors);
         }
 
-        public void SetFloat(int nameID, float value) => m_floats[nameID] = value;
-        public float GetFloat(int nameID) => m_floats.TryGetValue(nameID, out var v) ? v : 0f;
+        public Shader shader
+        {
+            get => m_Shader;
+            set => m_Shader = value;
+        }
 
-        public void SetColor(int nameID, Color value) => m_colors[nameID] = value;
-        public Color GetColor(int nameID) => m_colors.TryGetValue(nameID, out var v) ? v : new Color(0f, 0f, 0f, 0f);
+        public void SetFloat(int nameID, float value)
+        {
+            int i = m_Floats.FindIndex(p => p.id == nameID);
+            var p = new FloatProperty { id = nameID, value = value };
+            if (i < 0)
+                m_Floats.Add(p);
+            else
+                m_Floats[i] = p;
+        }
+
+        public float GetFloat(int nameID)
+        {
+            int i = m_Floats.FindIndex(p => p.id == nameID);
+            return i < 0 ? 0f : m_Floats[i].value;
+        }
+
+        public void SetColor(int nameID, Color value)
+        {
+            int i = m_Colors.FindIndex(p => p.id == nameID);
+            var p = new ColorProperty { id = nameID, value = value };
+            if (i < 0)
+                m_Colors.Add(p);
+            else
+                m_Colors[i] = p;
+        }
+
+        public Color GetColor(int nameID)
+        {
+            int i = m_Colors.FindIndex(p => p.id == nameID);
+            return i < 0 ? new Color(0f, 0f, 0f, 0f) : m_Colors[i].value;
+        }
 
         /// <summary>Integers are kept as floats, as Unity's SetInt does.</summary>
-        public void SetInt(string name, int value) => m_floats[Shader.PropertyToID(name)] = value;
+        public void SetInt(string name, int value) => SetFloat(Shader.PropertyToID(name), value);
         public int GetInt(string name) => (int)GetFloat(Shader.PropertyToID(name));
     }
 }

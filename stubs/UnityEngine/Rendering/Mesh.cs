@@ -12,6 +12,7 @@ namespace UnityEngine
         private Color[] m_colors = new Color[0];
         private readonly Vector2[][] m_uvs = new Vector2[8][];
         private int[] m_indices = new int[0];
+        private MeshTopology m_topology = MeshTopology.Triangles;
 
         public Mesh()
         {
@@ -20,7 +21,6 @@ namespace UnityEngine
         }
 
         public Bounds bounds { get; set; }
-        public MeshTopology topology { get; private set; } = MeshTopology.Triangles;
 
         public Vector3[] vertices
         {
@@ -52,11 +52,11 @@ namespace UnityEngine
         /// <summary>Setting the triangles also recalculates the bounds, as in Unity.</summary>
         public int[] triangles
         {
-            get => topology == MeshTopology.Triangles ? (int[])m_indices.Clone() : new int[0];
+            get => m_topology == MeshTopology.Triangles ? (int[])m_indices.Clone() : new int[0];
             set
             {
                 m_indices = Copy(value);
-                topology = MeshTopology.Triangles;
+                m_topology = MeshTopology.Triangles;
                 RecalculateBounds();
             }
         }
@@ -89,7 +89,7 @@ namespace UnityEngine
             if (submesh != 0)
                 throw new ArgumentOutOfRangeException(nameof(submesh));
             m_indices = indices.ConvertAll(i => i + baseVertex).ToArray();
-            this.topology = topology;
+            m_topology = topology;
             if (calculateBounds)
                 RecalculateBounds();
         }
@@ -122,7 +122,7 @@ namespace UnityEngine
             var tan = new Vector3[n];
             var bitan = new Vector3[n];
             Vector2[] uv0 = m_uvs[0];
-            if (topology == MeshTopology.Triangles && uv0.Length == n)
+            if (m_topology == MeshTopology.Triangles && uv0.Length == n)
             {
                 for (int i = 0; i + 2 < m_indices.Length; i += 3)
                 {

@@ -16,8 +16,6 @@ namespace UnityEngine
             m_pixels = new Color[width * height];
         }
 
-        public bool isReadable => m_readable;
-
         /// <summary>Coordinates outside the texture are wrapped by wrapMode, as GetPixel does in Unity.</summary>
         public void SetPixel(int x, int y, Color color)
         {

@@ -1,0 +1,13 @@
+// Stand-in for Spine's Attachment (spine-csharp): the base of what a skin puts in a slot.
+namespace Spine
+{
+    public abstract class Attachment
+    {
+        internal readonly string name;
+
+        protected Attachment(string name)
+        {
+            this.name = name;
+        }
+    }
+}
