@@ -160,6 +160,15 @@ namespace UnityEngine
             return s_live.OfType<T>().Where(o => includeInactive || IsActive(o)).ToArray();
         }
 
+        /// <summary>The array is of the given type, as Unity makes it.</summary>
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            var found = s_live.Where(o => type.IsInstanceOfType(o) && IsActive(o)).ToArray();
+            var result = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, result, found.Length);
+            return result;
+        }
+
         private static bool IsActive(Object o)
         {
             if (o is GameObject g)

@@ -1,0 +1,16 @@
+// Stand-in for FMOD for Unity's EventNotFoundException: thrown when an event path is not known.
+using System;
+
+namespace FMODUnity
+{
+    public class EventNotFoundException : Exception
+    {
+        public string Path;
+
+        public EventNotFoundException(string path)
+            : base("[FMOD] Event not found: " + path)
+        {
+            Path = path;
+        }
+    }
+}
