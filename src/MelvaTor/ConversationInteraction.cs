@@ -1,7 +1,7 @@
 using ObvoLin.DialogSystem;
 using UnityEngine;
 using UnityEngine.Events;
-using ObvoLin.DialogSystem.Conversation;
+using static ObvoLin.DialogSystem.Conversation;
 
 namespace MelvaTor
 {

@@ -141,6 +141,7 @@ namespace MelvaTor
             // check.
             TimeManager.IncrementGameTime(Time.deltaTime, true);
             TimeManager.UpdateShaderTime();
+            LightSystemInternal.UpdateLights(Camera.main);
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using ObvoLin.Animation;
-using ObvoLin.InputManagement;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -118,7 +118,7 @@ namespace MelvaTor
             OnInteractedBase.Invoke(this);
 
             if (_onInteractAudio != null)
-                _onInteractAudio.Play();
+                _onInteractAudio.Play(0f);
         }
 
         protected virtual void OnInteract()

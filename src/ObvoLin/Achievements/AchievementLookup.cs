@@ -1,7 +1,6 @@
 using ObvoLin.Save;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace ObvoLin.Achievements
 {

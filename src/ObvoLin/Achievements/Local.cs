@@ -1,4 +1,3 @@
-using ObvoLin.GameManager;
 using ObvoLin.Save;
 using System.Collections.Generic;
 using UnityEngine;

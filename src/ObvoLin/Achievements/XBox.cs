@@ -1,5 +1,3 @@
-using ObvoLin.GameManager;
-
 namespace ObvoLin.Achievements
 {
     /// <summary>

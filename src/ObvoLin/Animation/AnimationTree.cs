@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ObvoLin.DialogSystem;
 using ObvoLin.TimeManagement;
 using UnityEngine;
-using UnityEngine.Assertions;
 using MelvaTor.Save;
 namespace ObvoLin.Animation {
     [CreateAssetMenu(menuName = "ObvoLin/Animation/AnimationTree")]

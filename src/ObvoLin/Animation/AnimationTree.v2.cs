@@ -34,6 +34,7 @@ namespace ObvoLin.Animation
         public int animationLayer { get { return _animationLayer; } set { _animationLayer = value; } }
         public AnimationTransition selfTransition => _selfTransition;
         public AnimationTree tree => _tree;
+        public float currentLocalTime => _currentLocalTime;
         public AnimationState(int id, Vector2 position, AnimationTree stateOwner, int layer)
         {
             NodeID = id;

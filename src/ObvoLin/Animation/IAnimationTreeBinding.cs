@@ -9,5 +9,6 @@ namespace ObvoLin.Animation
     public interface IAnimationTreeBinding
     {
         void StateEntered(AnimationState state, TransitionData transition, bool instant);
+        void ClothingWasApplied(DialogSystem.InventoryClothingSlot slot, DialogSystem.Clothing d, DialogSystem.ClothingSlotAction action);
     }
 }

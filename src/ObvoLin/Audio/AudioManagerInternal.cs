@@ -5,7 +5,6 @@ using FMODUnity;
 using UnityEngine;
 using System.Runtime.InteropServices;
 using System;
-using ObvoLin.Core;
 using Debug = UnityEngine.Debug;
 
 namespace ObvoLin.Audio
@@ -69,6 +68,7 @@ namespace ObvoLin.Audio
 			speakerTypes = speakers;
 			settings = s;
 			music = mu;
+			RegisterMusicManager(new MusicManager());
 			dialogueCallback = DialogueEventCallback;
 			RefreshVCAS();
 			RefreshBuses();

@@ -1,8 +1,6 @@
 using FMOD.Studio;
 using FMODUnity;
-using ObvoLin.Core;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace ObvoLin.Audio
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ObvoLin.Attributes;
 using ObvoLin.Audio;
 
 namespace ObvoLin.Audio 

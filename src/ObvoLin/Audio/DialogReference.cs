@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ObvoLin.Lipsync;
 using ObvoLin.Localization;
 using UnityEngine;
-using UnityEngine.Networking;
 
 
 #if UNITY_EDITOR

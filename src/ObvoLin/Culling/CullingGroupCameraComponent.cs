@@ -1,5 +1,4 @@
 using UnityEngine;
-using FYP.Culling;
 
 namespace ObvoLin.Culling
 {

@@ -1,5 +1,4 @@
 using System;
-using ObvoLin.DialogSystem.Conditions;
 using UnityEngine;
 using static ObvoLin.DialogSystem.ConditionUtils;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using FMODUnity;
-using ObvoLin.SaveSystem;
 using ObvoLin.TimeManagement;
 using UnityEngine;
 

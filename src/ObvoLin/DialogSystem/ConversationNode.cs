@@ -1,4 +1,3 @@
-using ObvoLin.Editor;
 using ObvoLin.TimeManagement;
 using ObvoLin.Audio;
 using ObvoLin.Localization;

@@ -6,9 +6,6 @@ using UnityEngine.Localization;
 using FMODUnity;
 
 using ObvoLin.Audio;
-using ObvoLin.Characters;
-using ObvoLin.Gameplay;
-using ObvoLin.Core;
 
 namespace ObvoLin.DialogSystem {
     public class QueuedConversationData {

@@ -1,5 +1,4 @@
 using System;
-using Unity.Mathematics;
 using UnityEngine;
 using static ObvoLin.DialogSystem.Inventory;
 

@@ -1,6 +1,5 @@
 using FMODUnity;
 using ObvoLin.Localization;
-using ObvoLin.Stats;
 using System;
 using System.ComponentModel.Design;
 using System.Linq;
@@ -417,7 +416,7 @@ namespace ObvoLin.DialogSystem
 
         public void Init()
         {
-            _conditions.Validate();
+            _conditions.Validate(null);
             if (_tagOverrides == null)
                 _tagOverrides = new System.Collections.Generic.Dictionary<string, string>();
             if (!string.IsNullOrEmpty(ApplyToTags))
@@ -472,7 +471,7 @@ namespace ObvoLin.DialogSystem
 
         public void Init()
         {
-            _conditions.Validate();
+            _conditions.Validate(null);
             if (!string.IsNullOrEmpty(ApplyToTags))
             {
                 string[] tagOverrides = ApplyToTags.Split(',');
@@ -520,7 +519,7 @@ namespace ObvoLin.DialogSystem
 
         public void Init()
         {
-            _conditions.Validate();
+            _conditions.Validate(null);
             if (_tagOverrides == null)
                 _tagOverrides = new System.Collections.Generic.Dictionary<string, string>();
             if (!string.IsNullOrEmpty(ApplyToTags))

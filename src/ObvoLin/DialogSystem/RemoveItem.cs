@@ -1,7 +1,4 @@
 using System;
-using UnityEngine.Localization;
-using UnityEngine.Localization.Settings;
-using UnityEngine.Serialization;
 
 namespace ObvoLin.DialogSystem
 {

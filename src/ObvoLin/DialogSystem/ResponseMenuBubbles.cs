@@ -351,7 +351,7 @@ namespace ObvoLin.DialogSystem
                         Vector2 _targetPos = _subtitlePositionData.Center + _offset;
 
                         // override direction to other side
-                        if (_parent.IsCrossingBounds(_targetPos, new Vector2(_subtitlePositionData.ResponseRadius + _positionOffset.x, _positionOffset.y + (_responseContainer.sizeDelta.y / 2)), _mult > 0 ? UIBase.ClampDirection.RIGHT : UIBase.ClampDirection.LEFT))
+                        if (_parent.IsCrossingBounds(_targetPos, new Vector2(_subtitlePositionData.ResponseRadius + _positionOffset.x, _positionOffset.y + (_responseContainer.sizeDelta.y / 2)), _mult > 0 ? UIBase.ClampDirection.Right : UIBase.ClampDirection.Left))
                         {
                                 _mult *= -1;
                                 _offset = new Vector2((_subtitlePositionData.ResponseRadius + _positionOffset.x) * _mult, _positionOffset.y + (_responseContainer.sizeDelta.y / 2));

@@ -1,5 +1,4 @@
 using TMPro;
-using Rewired;
 using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,8 +1,6 @@
-using Rewired;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 namespace ObvoLin.DialogSystem
 {

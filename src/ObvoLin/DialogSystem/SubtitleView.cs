@@ -1,16 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using MelvaTor;
-using JetBrains.Annotations;
-using ObvoLin.Core;
 using ObvoLin.Lipsync;
 using UnityEngine.Events;
-using ObvoLin.Core.Input;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 namespace ObvoLin.DialogSystem
 {

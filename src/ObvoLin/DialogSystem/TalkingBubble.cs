@@ -1,8 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Localization;
+using ObvoLin.Localization;
 using TMPro;
-using Rewired;
 
 namespace ObvoLin.DialogSystem
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Localization;
+using ObvoLin.Localization;
 using TMPro;
 using System.Text;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using UnityEngine.U2D;
 
 namespace ObvoLin.Input
 {
@@ -71,7 +70,6 @@ namespace ObvoLin.Input
         [NonSerialized]
         bool                                    _initialized = false;
 
-        static KeyboardLayout                   _keyboardLayout;
         static InputButtonMapping               loadedLookup;
         #endregion
 
@@ -79,7 +77,7 @@ namespace ObvoLin.Input
 
         public static KeyboardLayout keyboardLayout
         {
-            get => _keyboardLayout;
+            get => (KeyboardLayout)InputWrapper.keyboardLayout;
         }
 
         /// <summary>

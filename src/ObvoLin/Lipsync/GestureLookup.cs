@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Spine;
 using Spine.Unity;
-using ObvoLin.Data;
 
 namespace ObvoLin.Lipsync
 {

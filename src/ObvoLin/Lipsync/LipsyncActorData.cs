@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using ObvoLin.Data;
 using ObvoLin.DialogSystem;
 
 namespace ObvoLin.Lipsync

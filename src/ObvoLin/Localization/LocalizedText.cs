@@ -4,9 +4,7 @@ using UnityEngine.Localization.Tables;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Metadata;
 using TMPro;
-using Rewired;
 using ObvoLin.Input;
-using ObvoLin.Utility;
 
 namespace ObvoLin.Localization
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using ObvoLin.TimeManagement;
-using ObvoLin.Core.Memory;
 
 namespace ObvoLin.Visual
 {

@@ -75,6 +75,7 @@ namespace UnityEngine
                 }
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            SerializedFields.FillDefaults(c);
             Attach(c);
             Lifecycle.Added(c);
             return c;

@@ -47,6 +47,7 @@ namespace UnityEngine
         {
             var so = (ScriptableObject)System.Activator.CreateInstance(type, true);
             so.name = "";
+            SerializedFields.FillDefaults(so);
             Lifecycle.Send(so, "Awake", null);
             Lifecycle.Send(so, "OnEnable", null);
             return so;

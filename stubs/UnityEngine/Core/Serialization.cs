@@ -37,6 +37,38 @@ namespace UnityEngine
             return IsSerializableType(f.FieldType) || f.IsDefined(typeof(SerializeReference));
         }
 
+        /// <summary>
+        /// Gives null serialized fields the values Unity's loader gives them: empty strings, arrays and lists, and
+        /// new instances of serializable classes (to a depth of 7, as Unity limits nesting).
+        /// </summary>
+        internal static void FillDefaults(object target, int depth = 0)
+        {
+            if (depth > 7)
+                return;
+            foreach (var f in Fields(target.GetType()))
+            {
+                if (f.IsDefined(typeof(SerializeReference)))
+                    continue;
+                var t = f.FieldType;
+                object value = f.GetValue(target);
+                if (value == null && !typeof(Object).IsAssignableFrom(t))
+                {
+                    if (t == typeof(string))
+                        value = "";
+                    else if (t.IsArray)
+                        value = Array.CreateInstance(t.GetElementType(), 0);
+                    else if (t.IsClass && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                        value = Activator.CreateInstance(t, true);
+                    if (value != null)
+                    {
+                        if (!t.IsArray && t != typeof(string) && !(value is IList))
+                            FillDefaults(value, depth + 1);
+                        f.SetValue(target, value);
+                    }
+                }
+            }
+        }
+
         internal static bool IsSerializableType(Type t)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t))

@@ -207,6 +207,11 @@ namespace UnityEngine
 
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 
+        /// <summary>The rect is computed when read, so there is nothing left to bring up to date.</summary>
+        public void ForceUpdateRectTransforms()
+        {
+        }
+
         /// <summary>Bottom left, top left, top right, bottom right, as Unity orders them.</summary>
         public void GetWorldCorners(Vector3[] fourCornersArray)
         {

@@ -10,30 +10,15 @@ namespace UnityEngine
 
         public AnimationCurve(params Keyframe[] keys)
         {
-            this.keys = keys;
+            m_Keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
+            Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
         }
 
-        public AnimationCurve()
-        {
-            m_Keys = new Keyframe[0];
-        }
-
-        /// <summary>A copy of the keys, sorted by time; setting it replaces them.</summary>
-        public Keyframe[] keys
-        {
-            get { return (Keyframe[])m_Keys.Clone(); }
-            set
-            {
-                Keyframe[] sorted = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-                Array.Sort(sorted, (a, b) => a.time.CompareTo(b.time));
-                m_Keys = sorted;
-            }
-        }
-
-        public int length => m_Keys.Length;
-
-        public Keyframe this[int index] => m_Keys[index];
-
+        /// <summary>
+        /// The curve's value at a time: between two keys, the cubic Hermite spline through their values with the
+        /// left key's out tangent and the right key's in tangent (an infinite tangent holds the left value);
+        /// before the first key or after the last one, that key's value; 0 without keys.
+        /// </summary>
         public float Evaluate(float time)
         {
             int count = m_Keys.Length;
@@ -41,31 +26,24 @@ namespace UnityEngine
             {
                 return 0f;
             }
-            Keyframe first = m_Keys[0];
-            Keyframe last = m_Keys[count - 1];
-            if (count == 1 || time <= first.time)
+            if (count == 1 || time <= m_Keys[0].time)
             {
-                return first.value;
+                return m_Keys[0].value;
             }
-            if (time >= last.time)
+            if (time >= m_Keys[count - 1].time)
             {
-                return last.value;
+                return m_Keys[count - 1].value;
             }
             int i = 0;
-            while (i < count - 2 && time >= m_Keys[i + 1].time)
+            while (time >= m_Keys[i + 1].time)
             {
                 i++;
             }
             Keyframe k0 = m_Keys[i];
             Keyframe k1 = m_Keys[i + 1];
             float dt = k1.time - k0.time;
-            if (dt <= 0f)
-            {
-                return k1.value;
-            }
             if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent))
             {
-                // A stepped (constant) segment holds the left key's value.
                 return k0.value;
             }
             float s = (time - k0.time) / dt;
@@ -78,6 +56,7 @@ namespace UnityEngine
             return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
         }
 
+        /// <summary>A straight line from (timeStart, valueStart) to (timeEnd, valueEnd).</summary>
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             if (timeStart == timeEnd)
@@ -88,15 +67,7 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
         }
 
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
+        /// <summary>A flat line at the value from timeStart to timeEnd.</summary>
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
         {
             return Linear(timeStart, value, timeEnd, value);

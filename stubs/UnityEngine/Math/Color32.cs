@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Color32: an RGBA color of bytes, converting to and from Color.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -33,11 +32,6 @@ namespace UnityEngine
         private static byte ToByte(float f)
         {
             return (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a);
         }
     }
 }

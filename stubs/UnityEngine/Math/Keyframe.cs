@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Keyframe: one key of an AnimationCurve (time, value, tangents).
+// Stand-in for UnityEngine.Keyframe: one key of an AnimationCurve (time, value and its in and out tangents).
 using System;
 
 namespace UnityEngine
@@ -27,28 +27,9 @@ namespace UnityEngine
             m_OutTangent = outTangent;
         }
 
-        public float time
-        {
-            get { return m_Time; }
-            set { m_Time = value; }
-        }
-
-        public float value
-        {
-            get { return m_Value; }
-            set { m_Value = value; }
-        }
-
-        public float inTangent
-        {
-            get { return m_InTangent; }
-            set { m_InTangent = value; }
-        }
-
-        public float outTangent
-        {
-            get { return m_OutTangent; }
-            set { m_OutTangent = value; }
-        }
+        internal float time => m_Time;
+        internal float value => m_Value;
+        internal float inTangent => m_InTangent;
+        internal float outTangent => m_OutTangent;
     }
 }

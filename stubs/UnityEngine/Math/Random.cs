@@ -12,14 +12,15 @@ namespace UnityEngine
             s_random = new System.Random(seed);
         }
 
-        /// <summary>A float in [0, 1], both ends included.</summary>
-        public static float value => (float)(s_random.Next() / (double)(int.MaxValue - 1));
-
+        /// <summary>A float in [minInclusive, maxInclusive].</summary>
         public static float Range(float minInclusive, float maxInclusive)
         {
-            return minInclusive + (maxInclusive - minInclusive) * value;
+            // Next() is in [0, int.MaxValue - 1], so t is in [0, 1] with both ends reachable.
+            float t = (float)(s_random.Next() / (double)(int.MaxValue - 1));
+            return minInclusive + (maxInclusive - minInclusive) * t;
         }
 
+        /// <summary>An int in [minInclusive, maxExclusive); in (maxExclusive, minInclusive] when they are swapped; minInclusive when equal.</summary>
         public static int Range(int minInclusive, int maxExclusive)
         {
             if (maxExclusive > minInclusive)
@@ -31,16 +32,6 @@ namespace UnityEngine
                 return (int)(maxExclusive + 1 + s_random.NextInt64((long)minInclusive - maxExclusive));
             }
             return minInclusive;
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double angle = s_random.NextDouble() * Math.PI * 2.0;
-                double radius = Math.Sqrt(value);
-                return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
-            }
         }
     }
 }

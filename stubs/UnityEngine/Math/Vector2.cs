@@ -1,14 +1,13 @@
 // Stand-in for UnityEngine.Vector2: a 2D vector with Unity's vector math.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
     [Serializable]
-    public struct Vector2 : IEquatable<Vector2>
+    public struct Vector2
     {
-        public const float kEpsilon = 0.00001f;
-        public const float kEpsilonNormalSqrt = 1e-15f;
+        private const float kEpsilon = 0.00001f;
+        private const float kEpsilonNormalSqrt = 1e-15f;
 
         public float x;
         public float y;
@@ -51,26 +50,13 @@ namespace UnityEngine
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
         public float sqrMagnitude => x * x + y * y;
 
+        /// <summary>This vector with a length of 1, or zero when it is too short to normalize.</summary>
         public Vector2 normalized
         {
             get
             {
-                Vector2 v = new Vector2(x, y);
-                v.Normalize();
-                return v;
-            }
-        }
-
-        public void Normalize()
-        {
-            float mag = magnitude;
-            if (mag > kEpsilon)
-            {
-                this = this / mag;
-            }
-            else
-            {
-                this = zero;
+                float mag = magnitude;
+                return mag > kEpsilon ? this / mag : zero;
             }
         }
 
@@ -86,24 +72,6 @@ namespace UnityEngine
             return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
         }
 
-        public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t)
-        {
-            return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
-
-        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-        {
-            float dx = target.x - current.x;
-            float dy = target.y - current.y;
-            float sqDist = dx * dx + dy * dy;
-            if (sqDist == 0f || (maxDistanceDelta >= 0f && sqDist <= maxDistanceDelta * maxDistanceDelta))
-            {
-                return target;
-            }
-            float dist = (float)Math.Sqrt(sqDist);
-            return new Vector2(current.x + dx / dist * maxDistanceDelta, current.y + dy / dist * maxDistanceDelta);
-        }
-
         public static float Dot(Vector2 lhs, Vector2 rhs)
         {
             return lhs.x * rhs.x + lhs.y * rhs.y;
@@ -111,48 +79,20 @@ namespace UnityEngine
 
         public static float Distance(Vector2 a, Vector2 b)
         {
-            float dx = a.x - b.x;
-            float dy = a.y - b.y;
-            return (float)Math.Sqrt(dx * dx + dy * dy);
+            return (a - b).magnitude;
         }
 
-        public static float Angle(Vector2 from, Vector2 to)
+        /// <summary>The angle in degrees from one vector to the other, positive counter-clockwise.</summary>
+        public static float SignedAngle(Vector2 from, Vector2 to)
         {
             float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
             if (denominator < kEpsilonNormalSqrt)
             {
                 return 0f;
             }
-            float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-            return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-        }
-
-        public static float SignedAngle(Vector2 from, Vector2 to)
-        {
-            float unsignedAngle = Angle(from, to);
-            float sign = Mathf.Sign(from.x * to.y - from.y * to.x);
-            return unsignedAngle * sign;
-        }
-
-        public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
-        {
-            float sqrMag = vector.sqrMagnitude;
-            if (sqrMag > maxLength * maxLength)
-            {
-                float mag = (float)Math.Sqrt(sqrMag);
-                return new Vector2(vector.x / mag * maxLength, vector.y / mag * maxLength);
-            }
-            return vector;
-        }
-
-        public static Vector2 Perpendicular(Vector2 inDirection)
-        {
-            return new Vector2(-inDirection.y, inDirection.x);
-        }
-
-        public static Vector2 Scale(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.x * b.x, a.y * b.y);
+            float cos = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
+            float unsignedAngle = (float)(Math.Acos(cos) * 180.0 / Math.PI);
+            return unsignedAngle * Mathf.Sign(from.x * to.y - from.y * to.x);
         }
 
         public static Vector2 Min(Vector2 lhs, Vector2 rhs)
@@ -195,16 +135,12 @@ namespace UnityEngine
             return new Vector2(a.x * d, a.y * d);
         }
 
-        public static Vector2 operator *(float d, Vector2 a)
-        {
-            return new Vector2(a.x * d, a.y * d);
-        }
-
         public static Vector2 operator /(Vector2 a, float d)
         {
             return new Vector2(a.x / d, a.y / d);
         }
 
+        /// <summary>True when the vectors are closer than 1e-5 (Unity's approximate equality).</summary>
         public static bool operator ==(Vector2 lhs, Vector2 rhs)
         {
             float dx = lhs.x - rhs.x;
@@ -229,22 +165,12 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            return other is Vector2 v && Equals(v);
-        }
-
-        public bool Equals(Vector2 other)
-        {
-            return x == other.x && y == other.y;
+            return other is Vector2 v && x == v.x && y == v.y;
         }
 
         public override int GetHashCode()
         {
             return x.GetHashCode() ^ (y.GetHashCode() << 2);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
         }
     }
 }

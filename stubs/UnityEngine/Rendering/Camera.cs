@@ -1,10 +1,14 @@
 // Stand-in for UnityEngine.Camera: lens settings and the world/viewport/screen conversions for orthographic and perspective views.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
+        /// <summary>The first enabled camera tagged "MainCamera".</summary>
+        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
+
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         /// <summary>Vertical field of view in degrees.</summary>

@@ -1,0 +1,9 @@
+using System;
+
+namespace MelvaTor.Save
+{
+    [Serializable]
+    public class ResettableBool : Resettable<bool>
+    {
+    }
+}

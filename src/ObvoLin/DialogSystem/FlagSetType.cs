@@ -1,0 +1,9 @@
+namespace ObvoLin.DialogSystem
+{
+    public enum FlagSetType
+    {
+        Add,
+        Remove,
+        Set
+    }
+}

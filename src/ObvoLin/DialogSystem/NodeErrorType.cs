@@ -1,0 +1,8 @@
+namespace ObvoLin.DialogSystem
+{
+    public enum NodeErrorType
+    {
+        MissingAudio,
+        MissingLoc
+    }
+}

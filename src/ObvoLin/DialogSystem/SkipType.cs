@@ -1,0 +1,8 @@
+namespace ObvoLin.DialogSystem
+{
+    public enum SkipType
+    {
+        Slow,
+        Fast
+    }
+}

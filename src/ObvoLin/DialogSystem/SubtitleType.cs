@@ -1,0 +1,10 @@
+namespace ObvoLin.DialogSystem
+{
+    public enum SubtitleType
+    {
+        Default,
+        ActorSubtitle,
+        SpeechBubble,
+        Static
+    }
+}

@@ -1,0 +1,11 @@
+namespace ObvoLin.Localization
+{
+    /// <summary>
+    /// Registered with Localization.AddListener; told when the selected locale changed, before any
+    /// ILanguageListener.
+    /// </summary>
+    public interface IFontChangeListener
+    {
+        void PreLanguageChanged();
+    }
+}
