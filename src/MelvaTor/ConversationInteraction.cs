@@ -17,7 +17,7 @@ namespace MelvaTor
         /// -1 together with _branchName is passed through unchanged to the conversation start.
         /// </summary>
         [SerializeField] protected int _entry = -1;
-        [SerializeField] private InterruptionData _interruptionData = null;
+        [SerializeField] private InterruptionData _interruptionData = default;
         [SerializeField] protected string _branchName = null;
 
         [SerializeField] protected bool _disableOnStartInteract = false;

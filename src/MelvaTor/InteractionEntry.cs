@@ -107,7 +107,7 @@ namespace MelvaTor
                                                             : false) ||
                                                         (m_currentTalkInteraction != null
                                                             ? m_currentTalkInteraction.isFindable
-                                                            : false)) && _findConditions.Evaluate();
+                                                            : false)) && _findConditions.Evaluate(-1);
 
         InteractionIconSettings IInteractionEntry.iconType =>
             m_currentInteraction == null ? default : m_currentInteraction.iconType;

@@ -4,7 +4,6 @@ using ObvoLin.Localization;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using TMPro;
 using Random = UnityEngine.Random;
 using System.Linq;
 

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Rewired;
 using UnityEngine;
-using UnityEngine.Localization;
-using FMODUnity;
 
 using ObvoLin.Audio;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FMODUnity;
 using ObvoLin.Quests;
 namespace ObvoLin.DialogSystem
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using ObvoLin.TimeManagement;
-using FMODUnity;
 using ObvoLin.Quests;
 namespace ObvoLin.DialogSystem
 {

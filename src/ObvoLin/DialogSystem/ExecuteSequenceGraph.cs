@@ -1,9 +1,6 @@
 using System;
 using ObvoLin.SequenceGraph;
 using UnityEngine;
-using UnityEngine.Localization;
-using UnityEngine.Serialization;
-using UnityEngine.UIElements;
 
 namespace ObvoLin.DialogSystem
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 using ObvoLin.Audio;
 using ObvoLin.Lipsync;
 using ObvoLin.TimeManagement;

@@ -2,8 +2,6 @@ using System;
 using ObvoLin.Audio;
 using ObvoLin.Localization;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.Serialization;
 
 namespace ObvoLin.DialogSystem
 {

@@ -1,7 +1,6 @@
 using System;
 using ObvoLin.Lipsync;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace ObvoLin.DialogSystem
 {

@@ -1,9 +1,6 @@
 using System;
 using ObvoLin.Lipsync;
 using UnityEngine;
-using UnityEngine.Localization;
-using UnityEngine.Localization.Settings;
-using UnityEngine.Serialization;
 
 namespace ObvoLin.DialogSystem
 {
