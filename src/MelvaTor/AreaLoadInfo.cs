@@ -1,4 +1,3 @@
-using ObvoLin.Globals;
 using ObvoLin.Save;
 
 namespace MelvaTor

@@ -1,4 +1,3 @@
-using ObvoLin.LevelManagement;
 
 namespace MelvaTor {
 	public enum AreaLoadStatus : int {

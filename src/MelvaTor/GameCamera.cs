@@ -7,7 +7,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Localization.SmartFormat.Core.Settings;
 using UnityEngine.Splines;
 
 namespace MelvaTor

@@ -37,6 +37,7 @@ namespace ObvoLin.DialogSystem
         public bool timelineFinished => nodeLocalTime >= _totalTime && textFinished && sequencesFinished;
 
         private float _totalTime;
+        private float _startTime;
         private DialogSkipData _skipData;
         private bool _displayedSet;
         private bool _choicesAdded;
@@ -60,28 +61,34 @@ namespace ObvoLin.DialogSystem
         }
 
         /// <summary>
-        /// Starts the node at localStartTime; a start past zero scrubs its steps to that time.
+        /// Readies the node's steps to start at localStartTime; a start past zero is a scrub.
+        /// StartTimeline then runs the node up to that time.
         /// </summary>
         public void EnterNode(GameTimeContainer currentTime, float localStartTime, DialogSkipData skip)
         {
             _skipData = skip;
             _totalTime = node.CalculateNodeTotalTime();
+            _startTime = localStartTime;
             nodeLocalTime = 0;
 
             // A node with neither text nor line has no text to wait for.
             textFinished = !node.hasText && !node.hasDialogReference;
 
-            bool scrubbed = localStartTime > 0;
-
             for (int i = 0; i < node.numSequences; i++)
             {
-                node.Sequences[i].NodeEntered(node, this, _controller, scrubbed, in currentTime);
+                node.Sequences[i].NodeEntered(node, this, _controller, localStartTime > 0, in currentTime);
             }
 
             ConversationEditorInterface.DisplayingNode(node.conversation, node.NodeID, true);
+        }
 
-            // Steps that start at zero start on the frame the node is entered.
-            Advance(localStartTime, scrubbed);
+        /// <summary>
+        /// Runs the node from zero to its start time, so steps, text and choices due then start on
+        /// the frame the node is entered; a start past zero scrubs to it.
+        /// </summary>
+        public void StartTimeline()
+        {
+            Advance(_startTime, _startTime > 0);
         }
 
         public void Update(float delta)

@@ -161,8 +161,16 @@ namespace ObvoLin.DialogSystem
 
             LeaveAllNodes(SkipTypeInternal.Stop);
 
-            currentNode = new ActiveNode(_controller, this, n);
-            _controller.EnterNode(currentNode, branchName, currentTime, localTime);
+            ActiveNode entered = new ActiveNode(_controller, this, n);
+
+            currentNode = entered;
+            _controller.EnterNode(entered, branchName, currentTime, localTime);
+
+            // A listener of the node-entered event may have moved this branch already.
+            if (currentNode == entered && !entered.nodeLeft)
+            {
+                entered.StartTimeline();
+            }
         }
 
         /// <summary>

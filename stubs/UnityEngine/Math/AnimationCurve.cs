@@ -6,12 +6,18 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        private Keyframe[] m_Keys;
+        [SerializeField] private Keyframe[] m_Curve;
+
+        /// <summary>An empty curve, as the loader gives a serialized curve field.</summary>
+        public AnimationCurve()
+        {
+            m_Curve = new Keyframe[0];
+        }
 
         public AnimationCurve(params Keyframe[] keys)
         {
-            m_Keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
-            Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
+            m_Curve = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
+            Array.Sort(m_Curve, (a, b) => a.time.CompareTo(b.time));
         }
 
         /// <summary>
@@ -21,26 +27,26 @@ namespace UnityEngine
         /// </summary>
         public float Evaluate(float time)
         {
-            int count = m_Keys.Length;
+            int count = m_Curve.Length;
             if (count == 0)
             {
                 return 0f;
             }
-            if (count == 1 || time <= m_Keys[0].time)
+            if (count == 1 || time <= m_Curve[0].time)
             {
-                return m_Keys[0].value;
+                return m_Curve[0].value;
             }
-            if (time >= m_Keys[count - 1].time)
+            if (time >= m_Curve[count - 1].time)
             {
-                return m_Keys[count - 1].value;
+                return m_Curve[count - 1].value;
             }
             int i = 0;
-            while (time >= m_Keys[i + 1].time)
+            while (time >= m_Curve[i + 1].time)
             {
                 i++;
             }
-            Keyframe k0 = m_Keys[i];
-            Keyframe k1 = m_Keys[i + 1];
+            Keyframe k0 = m_Curve[i];
+            Keyframe k1 = m_Curve[i + 1];
             float dt = k1.time - k0.time;
             if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent))
             {

@@ -6,13 +6,13 @@ namespace UnityEngine
     [Serializable]
     public struct Bounds
     {
-        private Vector3 m_Center;
-        private Vector3 m_Extents;
+        [SerializeField] private Vector3 m_Center;
+        [SerializeField] private Vector3 m_Extent;
 
         public Bounds(Vector3 center, Vector3 size)
         {
             m_Center = center;
-            m_Extents = size * 0.5f;
+            m_Extent = size * 0.5f;
         }
 
         public Vector3 center
@@ -23,17 +23,17 @@ namespace UnityEngine
 
         public Vector3 size
         {
-            get { return m_Extents * 2f; }
-            set { m_Extents = value * 0.5f; }
+            get { return m_Extent * 2f; }
+            set { m_Extent = value * 0.5f; }
         }
 
-        public Vector3 min => m_Center - m_Extents;
-        public Vector3 max => m_Center + m_Extents;
+        public Vector3 min => m_Center - m_Extent;
+        public Vector3 max => m_Center + m_Extent;
 
         public void SetMinMax(Vector3 min, Vector3 max)
         {
-            m_Extents = (max - min) * 0.5f;
-            m_Center = min + m_Extents;
+            m_Extent = (max - min) * 0.5f;
+            m_Center = min + m_Extent;
         }
 
         /// <summary>Grows the box to include the point (a default box starts as the point 0, 0, 0).</summary>

@@ -6,30 +6,30 @@ namespace UnityEngine
     [Serializable]
     public struct Keyframe
     {
-        private float m_Time;
-        private float m_Value;
-        private float m_InTangent;
-        private float m_OutTangent;
+        [SerializeField] private float m_Time;
+        [SerializeField] private float m_Value;
+        [SerializeField] private float m_InSlope;
+        [SerializeField] private float m_OutSlope;
 
         public Keyframe(float time, float value)
         {
             m_Time = time;
             m_Value = value;
-            m_InTangent = 0f;
-            m_OutTangent = 0f;
+            m_InSlope = 0f;
+            m_OutSlope = 0f;
         }
 
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
             m_Time = time;
             m_Value = value;
-            m_InTangent = inTangent;
-            m_OutTangent = outTangent;
+            m_InSlope = inTangent;
+            m_OutSlope = outTangent;
         }
 
         internal float time => m_Time;
         internal float value => m_Value;
-        internal float inTangent => m_InTangent;
-        internal float outTangent => m_OutTangent;
+        internal float inTangent => m_InSlope;
+        internal float outTangent => m_OutSlope;
     }
 }
