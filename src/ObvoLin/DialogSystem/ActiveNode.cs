@@ -49,9 +49,19 @@ namespace ObvoLin.DialogSystem
         private int _subtitleID;
 
         /// <summary>
-        /// With the text shown for the whole node it ends with the node.
+        /// With the text shown for the whole node it ends with the node; a node with neither text
+        /// nor line has its dialog over at zero.
         /// </summary>
-        private float textEndTime => node.textDisplayForDurationOfNode ? _totalTime : node.textEndTime;
+        private float textEndTime
+        {
+            get
+            {
+                if (!node.hasText && !node.hasDialogReference)
+                    return 0;
+
+                return node.textDisplayForDurationOfNode ? _totalTime : node.textEndTime;
+            }
+        }
 
         public ActiveNode(ConversationController controller, NodeBranch branch, ConversationNode n)
         {

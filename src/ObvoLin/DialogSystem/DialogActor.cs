@@ -49,6 +49,8 @@ namespace ObvoLin.DialogSystem
         [NonSerialized]
         private LipsyncedAudio _currentDialogLipsync;
 
+        private static readonly SubtitlePosition _noSubtitlePosition = new SubtitlePosition();
+
         public int actorID => _actorID;
         public bool isPlayer => _isPlayer;
         public bool alwaysDisplaySubtitle => _alwaysDisplaySubtitle;
@@ -267,11 +269,11 @@ namespace ObvoLin.DialogSystem
         }
 
         /// <summary>
-        /// Null while no speaker is in focus.
+        /// An invalid position (no anchor) while no speaker is in focus.
         /// </summary>
         public SubtitlePosition GetSubtitlePosition()
         {
-            return _registeredActor != null ? _registeredActor.subtitlePosition : null;
+            return _registeredActor != null ? _registeredActor.subtitlePosition : _noSubtitlePosition;
         }
         #endregion
 

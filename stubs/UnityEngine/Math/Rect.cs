@@ -56,13 +56,15 @@ namespace UnityEngine
 
         public Vector2 max => new Vector2(xMax, yMax);
 
-        /// <summary>The lower x edge; with a negative width it is x + width.</summary>
-        public float xMin => Math.Min(m_XMin, m_XMin + m_Width);
-        public float yMin => Math.Min(m_YMin, m_YMin + m_Height);
-        public float xMax => Math.Max(m_XMin, m_XMin + m_Width);
-        public float yMax => Math.Max(m_YMin, m_YMin + m_Height);
+        public float xMin => m_XMin;
+        public float yMin => m_YMin;
+        public float xMax => m_XMin + m_Width;
+        public float yMax => m_YMin + m_Height;
 
-        /// <summary>True when the point lies inside; the min edges are included, the max edges are not.</summary>
+        /// <summary>
+        /// True when the point lies inside; the min edges are included, the max edges are not, and a rect with a
+        /// negative width or height contains nothing.
+        /// </summary>
         public bool Contains(Vector2 point)
         {
             return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
