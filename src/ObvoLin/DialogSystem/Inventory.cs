@@ -277,7 +277,7 @@ namespace ObvoLin.DialogSystem
 
         public void RemoveItem(ItemData d, int num = 1, bool doEvent = true) {
             if(d == null || !(num > 0)) return;
-            this.TryRemoveItem(d, num);
+            num -= this.TryRemoveItem(d, num);
             // Emptied entries are dropped before the clothing check so that GetNumItems sees the
             // new count.
             _currentInventory.RemoveAll(item => item.Num <= 0);
@@ -297,6 +297,7 @@ namespace ObvoLin.DialogSystem
 
         public void RemoveItem(InventoryItem item, int num = 1, bool doEvent = true) {
             if(item == null || !(num > 0)) return;
+            int asked = num;
             if(this.HasItem(item.ItemID, out List<int> indexes)) {
                 foreach(var index in indexes) {
                     // Removal carries over across stacks in list order; indexes stay valid because
@@ -312,8 +313,8 @@ namespace ObvoLin.DialogSystem
                 if(doEvent) {
                     for(int i = 0; i < m_listeners.Count; i++) {
                         // num now holds what could not be removed, so the event reports the
-                        // shortfall rather than the amount taken.
-                        if(m_listeners[i] != null) m_listeners[i].OnItemRemoved(item, num);
+                        // amount taken.
+                        if(m_listeners[i] != null) m_listeners[i].OnItemRemoved(item, asked - num);
                     }
                 }
             }
@@ -331,6 +332,7 @@ namespace ObvoLin.DialogSystem
 
         public void GiveItem(GiveItemData item, int num = 1, bool doEvent = true) {
             if(item.Item == null || !(num > 0)) return;
+            int given = num;
             
             // This is for notifying the event
             RecievedItemData recieve = new RecievedItemData {
@@ -362,9 +364,7 @@ namespace ObvoLin.DialogSystem
 
             if(doEvent) {
                 for(int i = 0; i < m_listeners.Count; i++) {
-                    // num is the amount left after stacking, so when everything fit into existing
-                    // stacks the listeners are told 0.
-                    if(m_listeners[i] != null) m_listeners[i].OnItemRecieved(recieve, num);
+                    if(m_listeners[i] != null) m_listeners[i].OnItemRecieved(recieve, given);
                 }
             }
 
