@@ -35,6 +35,16 @@ namespace Rewired
             s_keyboard = new Controller(ControllerType.Keyboard, 0);
             s_controllers.Add(s_keyboard);
             Host.AddFrameCallback(SyncPlayers);
+            Host.AddResetCallback(Restart);
+        }
+
+        /// <summary>Players, joysticks and event handlers go, as when the program starts again.</summary>
+        private static void Restart()
+        {
+            s_players.Clear();
+            s_controllers.RemoveAll(c => c != s_keyboard);
+            ControllerConnectedEvent = null;
+            ControllerDisconnectedEvent = null;
         }
 
         /// <summary>
