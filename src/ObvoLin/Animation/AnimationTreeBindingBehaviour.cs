@@ -523,7 +523,7 @@ namespace ObvoLin.Animation
                         time += anim.Duration;
                         if (time > state.currentLocalTime)
                         {
-                            var prevTime = Mathf.Max(state.currentLocalTime - time, 0);
+                            var prevTime = state.currentLocalTime;
                             SetAnimation(anim, trackID, false, 0, state.loop, prevTime);
                             TrackAnimation(state.NodeID, animID);
                             anyAnim = true;
