@@ -618,6 +618,14 @@ public class ConversationController : ISequenceController, IConversationControll
             m_branches[i].StartBranch();
         }
 
+        // An interrupted branch is cut again and waits for its interruption as before the save.
+        for (int i = 0; i < data.N.Length; i++)
+        {
+            var b = GetBranch(data.N[i].B);
+            if (b != null && !string.IsNullOrEmpty(data.N[i].W))
+                b.InterruptBranch(data.N[i].W);
+        }
+
         //display choices if thers a branch thats waiting for choices
         if (mainBranch)
         {
@@ -1443,7 +1451,8 @@ public class ConversationController : ISequenceController, IConversationControll
 
     public void Save(ref ActiveConversationSaveData data)
     {
-        data.N = new NodeSaveData[m_branches.Count];
+        // Only branches still running are saved; a stopped one not yet removed leaves no gap.
+        var nodes = new List<NodeSaveData>();
 
         for (int i = 0; i < m_branches.Count; i++)
         {
@@ -1456,9 +1465,12 @@ public class ConversationController : ISequenceController, IConversationControll
             nodeState.I = m_branches[i].currentNode.node.NodeID;
             nodeState.T = m_branches[i].currentNode.nodeLocalTime;
             nodeState.M = m_branches[i].isMainBranch;
+            nodeState.W = m_branches[i].interruptedBy;
 
-            data.N[i] = nodeState;
+            nodes.Add(nodeState);
         }
+
+        data.N = nodes.ToArray();
 
         data.P = new int[conversation.currentParticipants.Count];
 

@@ -82,6 +82,11 @@ namespace ObvoLin.DialogSystem {
         /// The copy constructor does not copy B, so copies leave it null.
         /// </summary>
         public string B;
+        /// <summary>
+        /// The branch this one waits for after being interrupted; null or empty when not interrupted.
+        /// The copy constructor does not copy it either.
+        /// </summary>
+        public string W;
 
         public NodeSaveData() {
 

@@ -27,6 +27,7 @@ namespace ObvoLin.DialogSystem
         public string branchName { get; private set; }
         public int branchID { get; private set; }
         public bool isInterrupted => _interruptedBy != null;
+        public string interruptedBy => _interruptedBy;
 
         public NodeBranch(ConversationController controller, ConversationNode start, int id, string name, bool isMain, float localStartTime)
         {

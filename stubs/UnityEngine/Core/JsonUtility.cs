@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.JsonUtility, handed on to Newtonsoft.Json over Unity's serialized fields.
+// Stand-in for UnityEngine.JsonUtility, handed on to Newtonsoft.Json over Unity's serialized fields (no nulls after loading, as Unity).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,12 +53,16 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json)
         {
-            return JsonConvert.DeserializeObject<T>(json, s_settings);
+            T result = JsonConvert.DeserializeObject<T>(json, s_settings);
+            if (result != null)
+                SerializedFields.FillDefaults(result);
+            return result;
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             JsonConvert.PopulateObject(json, objectToOverwrite, s_settings);
+            SerializedFields.FillDefaults(objectToOverwrite);
         }
     }
 }

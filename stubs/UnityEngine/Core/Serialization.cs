@@ -51,6 +51,16 @@ namespace UnityEngine
                     continue;
                 var t = f.FieldType;
                 object value = f.GetValue(target);
+                if (value is IList list && !(value is string))
+                {
+                    foreach (var item in list)
+                    {
+                        if (item != null && !(item is Object) && !(item is string) && item.GetType().IsClass)
+                            FillDefaults(item, depth + 1);
+                    }
+                }
+                else if (value != null && t.IsClass && !(value is Object) && !(value is string))
+                    FillDefaults(value, depth + 1);
                 if (value == null && !typeof(Object).IsAssignableFrom(t))
                 {
                     if (t == typeof(string))
@@ -101,7 +111,7 @@ namespace UnityEngine
                 int index = c.gameObject.m_components.IndexOf(c);
                 return clone.m_components[index];
             }
-            var copy = (Object)Activator.CreateInstance(original.GetType(), true);
+            var copy = (Object)New(original.GetType());
             CopyFields(original, copy, new Dictionary<object, object>());
             copy.name = original.name + "(Clone)";
             if (copy is ScriptableObject)
@@ -110,6 +120,14 @@ namespace UnityEngine
                 Lifecycle.Send(copy, "OnEnable", null);
             }
             return copy;
+        }
+
+        /// <summary>Field initialisers run where there is a constructor without parameters; Unity needs none.</summary>
+        private static object New(Type type)
+        {
+            return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
         }
 
         private static GameObject CloneHierarchy(GameObject source, Transform parent)
@@ -209,7 +227,7 @@ namespace UnityEngine
             var type = value.GetType();
             if (type.IsPrimitive || type.IsEnum)
                 return value;
-            var clone = type.IsValueType ? value : Activator.CreateInstance(type, true);
+            var clone = type.IsValueType ? value : New(type);
             CopyFields(value, clone, map);
             return clone;
         }

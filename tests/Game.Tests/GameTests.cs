@@ -1,0 +1,263 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Cinemachine;
+using Example;
+using MelvaTor;
+using ObvoLin.DialogSystem;
+using ObvoLin.Input;
+using ObvoLin.UpdateManager;
+using Rewired;
+using UnityEngine;
+using Xunit;
+using Random = UnityEngine.Random;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The game's jobs on the example's scene, stepped at 30 frames a second.
+    /// </summary>
+    public class GameTests : HostTest
+    {
+        const float Frame = 1f / 30f;
+
+        public GameTests()
+        {
+            // The dialog system is static, as in the game: a new scene starts with no conversation.
+            DialogSystemInternal.StopAllConversations(true);
+        }
+
+        static void Press(int button)
+        {
+            InputWrapper.player.SetButton(button, true);
+            Host.Step(Frame);
+            InputWrapper.player.SetButton(button, false);
+        }
+
+        /// <summary>Presses a button and runs the whole screen transition.</summary>
+        static void Switch(int button)
+        {
+            Press(button);
+            Host.Run(1.1f, Frame);
+        }
+
+        static void RunUntil(Func<bool> done, float maxSeconds)
+        {
+            for (float t = 0; !done(); t += Frame)
+            {
+                Assert.True(t < maxSeconds, "timed out");
+                Host.Step(Frame);
+            }
+        }
+
+        static float HP(ForestScene scene) => Host.GetField<float>(scene.Game, "_currentHP");
+
+        static bool Plays(GameActor actor, string animation)
+        {
+            var spine = actor.animator.skeleton;
+            return spine.state.GetCurrent(0).Animation == spine.skeleton.Data.FindAnimation(animation);
+        }
+
+        static ForestArea.TravelerState State(ForestArea area) => Host.GetField<ForestArea.TravelerState>(area, "_travelerState");
+
+        [Fact]
+        public void GameOpensOnTheFirstAreaAfterTheFadeAndSwitchesAreasWithWrapAround()
+        {
+            ForestScene scene = ForestScene.Build();
+            // Half a second of fade-out, the first area entered while black, half a second of fade-in.
+            Assert.InRange(scene.RunOpening(Frame), 1f, 1.1f);
+            Assert.Same(scene.Areas[0], scene.currentArea);
+            Assert.True(CameraTransitionEffect.FadeAlpha <= 0);
+            Assert.Null(scene.Transition.drawnMaterial);
+
+            Switch(ForestScene.ButtonPrevious);
+            Assert.Same(scene.Areas[2], scene.currentArea);
+            Switch(ForestScene.ButtonNext);
+            Assert.Same(scene.Areas[0], scene.currentArea);
+            Press(ForestScene.ButtonNext);
+            Host.Run(0.4f, Frame);
+            Assert.Same(scene.Areas[0], scene.currentArea);
+            Assert.True(CameraTransitionEffect.FadeAlpha > 0.7f);
+            Assert.NotNull(scene.Transition.drawnMaterial);
+            Host.Run(0.7f, Frame);
+            Assert.Same(scene.Areas[1], scene.currentArea);
+            Assert.Single(scene.Areas, a => a.isAreaFocused);
+            Assert.False(scene.Trees[0].isActorActive);
+            Assert.True(scene.Trees[1].isActorActive);
+        }
+
+        [Fact]
+        public void HealthDrainsWithTimeAndStoppingATravellerAddsInspirationToIt()
+        {
+            Random.InitState(5);
+            ForestScene scene = ForestScene.Build(1);
+            ForestArea area = scene.Areas[0];
+            scene.RunOpening(Frame);
+            float hp = HP(scene);
+            Host.Run(3f, Frame);
+            Assert.Equal(hp - 6f, HP(scene), 3);
+            Assert.Equal(Mathf.CeilToInt(HP(scene)).ToString(), scene.HpView.text);
+
+            RunUntil(() => area.areaHasTraveler, 60);
+            Assert.Equal("1", scene.TravelersView.text);
+            float inspiration = area.currentInspiration;
+            Assert.Equal(Mathf.CeilToInt(inspiration).ToString(), scene.InspiredView.text);
+            hp = HP(scene);
+            Press(ForestScene.ButtonInteract);
+            float added = Mathf.Min(10f, 100f - inspiration);
+            Assert.Equal(inspiration + added, area.currentInspiration, 3);
+            Assert.Equal(hp + added - 2f * Frame, HP(scene), 3);
+
+            // A second stop of the same traveller adds nothing; while it talks at the tree, its
+            // inspiration grows and health gains twice the growth against the drain.
+            hp = HP(scene);
+            Press(ForestScene.ButtonInteract);
+            Assert.Equal(hp - 2f * Frame, HP(scene), 3);
+            RunUntil(() => area.isInspiring, 5);
+            hp = HP(scene);
+            inspiration = area.currentInspiration;
+            Host.Run(1f, Frame);
+            float gained = area.currentInspiration - inspiration;
+            Assert.True(gained > 0);
+            Assert.Equal(hp - 2f + 2f * gained, HP(scene), 2);
+        }
+
+        [Fact]
+        public void ATravellerSpawnsWalksIsStoppedTalksAtTheTreeThroughTheNodesAndLeaves()
+        {
+            Random.InitState(5);
+            ForestScene scene = ForestScene.Build(1);
+            ForestArea area = scene.Areas[0];
+            var nodes = new List<int>();
+            area.GetComponentInChildren<ConversationReference>().onNodeEntered += nodes.Add;
+            scene.RunOpening(Frame);
+
+            RunUntil(() => area.areaHasTraveler, 60);
+            GameActor traveller = scene.Travellers[0].Single(t => t.isActorActive);
+            Vector3 start = traveller.position;
+            Host.Run(0.5f, Frame);
+            Assert.Equal(start.x + 0.5f, traveller.position.x, 1);
+            Assert.Equal(ObvoLin.Animation.FacingDirection.Right, traveller.facingDirection);
+            Assert.True(Plays(traveller, "walk"));
+
+            Press(ForestScene.ButtonInteract);
+            Assert.Equal(ForestArea.TravelerState.Paused, State(area));
+            Assert.True(Plays(traveller, "idle"));
+            Assert.Equal(new[] { 37 }, nodes);
+            // The conversation holds the screen.
+            Press(ForestScene.ButtonNext);
+            Host.Run(1.1f, Frame);
+            Assert.Same(area, scene.currentArea);
+            Assert.Equal(new[] { "Traveller: Oh! A tree that talks?" }, scene.subtitlesShown);
+
+            RunUntil(() => State(area) == ForestArea.TravelerState.TalkingToTree, 10);
+            Assert.Equal(-8f + 16f * 0.45f, traveller.position.x, 1);
+            Assert.True(Plays(traveller, "idle"));
+            Assert.Equal(ObvoLin.Animation.FacingDirection.Left, traveller.facingDirection);
+            RunUntil(() => !area.areaHasTraveler, 30);
+            Assert.Equal(new[] { 37, 38 }, nodes);
+            Assert.False(traveller.isActorActive);
+        }
+
+        [Fact]
+        public void PastPointBATravellerOnlyAnswersWithTheUmbrellaAndAtTheTreeWithoutConversationInteractKnocksIt()
+        {
+            Random.InitState(5);
+            ForestScene scene = ForestScene.Build(1);
+            ForestArea area = scene.Areas[0];
+            var convo = area.GetComponentInChildren<ConversationReference>();
+            var nodes = new List<int>();
+            convo.onNodeEntered += nodes.Add;
+            scene.RunOpening(Frame);
+            RunUntil(() => area.areaHasTraveler, 60);
+            GameActor traveller = scene.Travellers[0].Single(t => t.isActorActive);
+            RunUntil(() => traveller.position.x > -8f + 16f * 0.75f, 15);
+            float inspiration = area.currentInspiration;
+            Press(ForestScene.ButtonInteract);
+            Assert.Equal(new[] { 41 }, nodes);
+            Assert.Equal(ForestArea.TravelerState.WalkingPast, State(area));
+            Assert.Equal(inspiration, area.currentInspiration);
+            RunUntil(() => !area.areaHasTraveler, 10);
+
+            RunUntil(() => area.areaHasTraveler, 60);
+            Press(ForestScene.ButtonInteract);
+            // Its conversation is over before it reaches the tree; interacting while it walks there
+            // does nothing, once it stands at the tree the knock plays.
+            RunUntil(() => !convo.IsConversationActive(), 10);
+            Press(ForestScene.ButtonInteract);
+            Assert.Equal(ForestArea.TravelerState.WalkingToTree, State(area));
+            RunUntil(() => State(area) == ForestArea.TravelerState.TalkingToTree, 10);
+            Press(ForestScene.ButtonInteract);
+            Assert.Equal(new[] { 41, 37, 38, 40 }, nodes);
+        }
+
+        [Fact]
+        public void CancelSendsAStoppedTravellerAwayWithTheCancelNode()
+        {
+            Random.InitState(5);
+            ForestScene scene = ForestScene.Build(1);
+            ForestArea area = scene.Areas[0];
+            var nodes = new List<int>();
+            area.GetComponentInChildren<ConversationReference>().onNodeEntered += nodes.Add;
+            scene.RunOpening(Frame);
+            RunUntil(() => area.areaHasTraveler, 60);
+            Press(ForestScene.ButtonInteract);
+
+            Press(ForestScene.ButtonCancel);
+            Assert.Equal(ForestArea.TravelerState.LeavingTree, State(area));
+            Assert.Equal(new[] { 37, 39 }, nodes);
+            // A cancelled conversation no longer holds the screen.
+            Assert.True(area.CanChangeScreen());
+            RunUntil(() => !area.areaHasTraveler, 30);
+        }
+
+        [Fact]
+        public void TheCameraCutsToTheVirtualCameraOfTheAreaOnScreen()
+        {
+            ForestScene scene = ForestScene.Build(2);
+            scene.RunOpening(Frame);
+            Assert.Same(scene.AreaCameras[0], scene.Brain.ActiveVirtualCamera);
+            Assert.Equal(CinemachineBlendDefinition.Style.Cut, scene.Brain.m_DefaultBlend.m_Style);
+
+            Switch(ForestScene.ButtonNext);
+            Assert.Same(scene.AreaCameras[1], scene.Brain.ActiveVirtualCamera);
+            Assert.False(scene.AreaCameras[0].enabled);
+            Assert.False(scene.Brain.IsBlending);
+        }
+
+        class FocusRecorder : MonoBehaviour, IRequireFocus
+        {
+            public List<string> Log;
+            public ILevel Level;
+
+            void IRequireFocus.AreaPreFocused(in AreaFocusData d) => Log.Add(name + " pre " + Level.sceneFocused);
+            void IRequireFocus.AreaFocused(in AreaFocusData d) => Log.Add(name + " focus " + Level.sceneFocused);
+            void IRequireFocus.AreaPostFocused(in AreaFocusData d) => Log.Add(name + " post " + Level.sceneFocused);
+            void IRequireFocus.AreaUnfocused(in AreaFocusData d) => Log.Add(name + " unfocus " + Level.sceneFocused);
+        }
+
+        [Fact]
+        public void TheAreaCallsEveryFocusListenerInPreFocusFocusAndPostFocusOrder()
+        {
+            ForestScene scene = ForestScene.Build(1, activate: false);
+            var log = new List<string>();
+            FocusRecorder Recorder(string name)
+            {
+                var recorder = new GameObject(name).AddComponent<FocusRecorder>();
+                recorder.Log = log;
+                recorder.Level = scene.Area;
+                return recorder;
+            }
+            scene.FocusListeners.Insert(0, Recorder("first"));
+            scene.FocusListeners.Add(Recorder("last"));
+            scene.Activate();
+            Host.Step(Frame);
+
+            Assert.Equal(new[] { "first pre False", "last pre False", "first focus True", "last focus True", "first post True", "last post True" }, log);
+            // The forest conversation's reference was focused with the rest, so it follows its conversation.
+            var convo = scene.Areas[0].GetComponentInChildren<ConversationReference>();
+            convo.StartConversation(38);
+            Assert.True(convo.IsConversationActive());
+        }
+    }
+}
