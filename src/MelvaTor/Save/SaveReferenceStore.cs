@@ -4,9 +4,9 @@ namespace MelvaTor.Save
 {
     /// <summary>
     /// The saved values of every ISaveReference, keyed by the reference's GUID and then by an
-    /// int key chosen by the reference. There are two stores: the object store, for values that
-    /// return to their initial value on a rewind, and the global store, for values that outlive
-    /// it. Getters give the default while nothing is stored, so they work before any save exists.
+    /// int key chosen by the reference. There are two stores: the object store, for values of what
+    /// a rewind puts back to its initial value (the store itself is not cleared), and the global
+    /// store, for values that outlive a rewind. Getters give the default while nothing is stored, so they work before any save exists.
     /// </summary>
     public static class SaveReferenceStore
     {
