@@ -52,6 +52,7 @@ namespace MelvaTor
         private void Awake()
         {
             LightSystemInternal.AmbientLight = Color.black;
+            TimeManager.Init();
             TimeManager.currentUpdateMode = UpdateMode.MainLoop;
         }
 

@@ -94,8 +94,10 @@ namespace Game.Tests
             ForestArea area = scene.Areas[0];
             scene.RunOpening(Frame);
             float hp = HP(scene);
+            Vector4 gameTime = Shader.GetGlobalVector("_GoshDarnGameTime");
             Host.Run(3f, Frame);
             Assert.Equal(hp - 6f, HP(scene), 3);
+            Assert.NotEqual(gameTime, Shader.GetGlobalVector("_GoshDarnGameTime"));
             Assert.Equal(Mathf.CeilToInt(HP(scene)).ToString(), scene.HpView.text);
 
             RunUntil(() => area.areaHasTraveler, 60);
