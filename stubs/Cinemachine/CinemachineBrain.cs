@@ -21,7 +21,6 @@ namespace Cinemachine
         private float m_blendElapsed;
         private bool m_blending;
 
-        public Camera OutputCamera => GetComponent<Camera>();
         public CinemachineVirtualCameraBase ActiveVirtualCamera => m_active;
         public bool IsBlending => m_blending;
         public CameraState CurrentCameraState { get; private set; }

@@ -30,7 +30,5 @@ namespace Unity.Mathematics
             float3 t = 2f * cross(u, v);
             return v + q.value.w * t + cross(u, t);
         }
-
-        public static float3 mul(quaternion q, float3 v) => rotate(q, v);
     }
 }

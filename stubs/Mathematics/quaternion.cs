@@ -1,6 +1,5 @@
 // Stand-in for Unity.Mathematics.quaternion: a rotation stored as a float4, convertible to and from UnityEngine.Quaternion.
 #pragma warning disable CS8981 // Unity.Mathematics names its types in lower case.
-using UnityEngine;
 
 namespace Unity.Mathematics
 {
@@ -14,8 +13,5 @@ namespace Unity.Mathematics
         }
 
         public static readonly quaternion identity = new quaternion(0f, 0f, 0f, 1f);
-
-        public static implicit operator Quaternion(quaternion q) => new Quaternion(q.value.x, q.value.y, q.value.z, q.value.w);
-        public static implicit operator quaternion(Quaternion q) => new quaternion(q.x, q.y, q.z, q.w);
     }
 }

@@ -3,11 +3,5 @@ namespace Rewired
 {
     public class ControllerStatusChangedEventArgs
     {
-        private readonly Controller m_controller;
-
-        internal ControllerStatusChangedEventArgs(Controller controller)
-        {
-            m_controller = controller;
-        }
     }
 }

@@ -9,16 +9,6 @@ namespace Rewired
         internal readonly int actionId;
 
         /// <summary>
-        /// Host side (the stand-in's own; Rewired hands these to input event handlers): the event of an
-        /// action of a player.
-        /// </summary>
-        public InputActionEventData(int playerId, int actionId)
-        {
-            this.playerId = playerId;
-            this.actionId = actionId;
-        }
-
-        /// <summary>
         /// The controllers whose input gives the action a non-zero value this frame (at most one here:
         /// the controller the host last set the action from).
         /// </summary>

@@ -66,7 +66,7 @@ namespace Rewired
             s_controllers.Add(joystick);
             AssignJoystick(joystick);
             if (ControllerConnectedEvent != null)
-                ControllerConnectedEvent(new ControllerStatusChangedEventArgs(joystick));
+                ControllerConnectedEvent(new ControllerStatusChangedEventArgs());
             return joystick;
         }
 
@@ -81,7 +81,7 @@ namespace Rewired
             for (int i = 0; i < s_players.Count; i++)
                 s_players[i].controllers.RemoveJoystick(joystick);
             if (ControllerDisconnectedEvent != null)
-                ControllerDisconnectedEvent(new ControllerStatusChangedEventArgs(joystick));
+                ControllerDisconnectedEvent(new ControllerStatusChangedEventArgs());
         }
 
         internal static Player GetOrCreatePlayer(int playerId)

@@ -3,10 +3,6 @@ namespace Spine
 {
     public class PointAttachment : Attachment
     {
-        public PointAttachment(string name) : base(name)
-        {
-        }
-
         public float X { get; set; }
 
         public float Y { get; set; }

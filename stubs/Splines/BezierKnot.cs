@@ -10,10 +10,6 @@ namespace UnityEngine.Splines
         public float3 TangentOut;
         public quaternion Rotation;
 
-        public BezierKnot(float3 position) : this(position, float3.zero, float3.zero, quaternion.identity)
-        {
-        }
-
         public BezierKnot(float3 position, float3 tangentIn, float3 tangentOut, quaternion rotation)
         {
             Position = position;

@@ -47,23 +47,6 @@ namespace UnityEngine.Splines
             }
         }
 
-        public IEnumerable<BezierKnot> Knots
-        {
-            get => m_Knots;
-            set
-            {
-                m_Knots.Clear();
-                m_Knots.AddRange(value);
-                m_Lut = null;
-            }
-        }
-
-        public void Add(BezierKnot item)
-        {
-            m_Knots.Add(item);
-            m_Lut = null;
-        }
-
         /// <summary>The sum of the curves' lengths, each measured as a polyline of LutResolution segments.</summary>
         public float GetLength()
         {

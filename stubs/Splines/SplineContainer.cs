@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Splines.SplineContainer: a component holding splines, evaluated in its transform's world space.
-using System.Collections.Generic;
 using Unity.Mathematics;
 
 namespace UnityEngine.Splines
@@ -21,20 +20,9 @@ namespace UnityEngine.Splines
             }
         }
 
-        public IReadOnlyList<Spline> Splines
-        {
-            get => m_Splines;
-            set => m_Splines = new List<Spline>(value).ToArray();
-        }
-
         public float3 EvaluatePosition(float t)
         {
             return transform.TransformPoint(Spline.EvaluatePosition(t));
-        }
-
-        public float3 EvaluateTangent(float t)
-        {
-            return transform.TransformVector(Spline.EvaluateTangent(t));
         }
 
         /// <summary>The first spline's length in world space (its curves sampled through the transform).</summary>

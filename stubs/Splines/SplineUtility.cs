@@ -45,12 +45,6 @@ namespace UnityEngine.Splines
             return tangent;
         }
 
-        public static float3 EvaluateUpVector(this Spline spline, float t)
-        {
-            Evaluate(spline, t, out _, out _, out var up);
-            return up;
-        }
-
         /// <summary>
         /// Turns a spline t (0 to 1 over the whole length; wrapped on a closed spline, clamped on an
         /// open one) into a curve index and that curve's own parameter.

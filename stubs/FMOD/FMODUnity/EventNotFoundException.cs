@@ -5,12 +5,9 @@ namespace FMODUnity
 {
     public class EventNotFoundException : Exception
     {
-        public string Path;
-
         public EventNotFoundException(string path)
             : base("[FMOD] Event not found: " + path)
         {
-            Path = path;
         }
     }
 }

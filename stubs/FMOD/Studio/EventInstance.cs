@@ -112,10 +112,8 @@ namespace FMOD.Studio
 
         public RESULT set3DAttributes(ATTRIBUTES_3D attributes)
         {
-            InstanceModel i = StudioHost.FindInstance(handle);
-            if (i == null)
+            if (StudioHost.FindInstance(handle) == null)
                 return RESULT.ERR_INVALID_HANDLE;
-            i.Attributes = attributes;
             return RESULT.OK;
         }
 

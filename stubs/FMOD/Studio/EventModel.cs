@@ -6,7 +6,6 @@ namespace FMOD.Studio
     internal sealed class EventModel
     {
         public IntPtr Handle;
-        public GUID Guid;
         public string Path;
         public int Length;
         public bool ProgrammerSound;

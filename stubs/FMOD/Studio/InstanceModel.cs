@@ -16,7 +16,6 @@ namespace FMOD.Studio
         public double Position;
         public readonly Dictionary<PARAMETER_ID, float> Parameters = new Dictionary<PARAMETER_ID, float>();
         public readonly Dictionary<EVENT_PROPERTY, float> Properties = new Dictionary<EVENT_PROPERTY, float>();
-        public ATTRIBUTES_3D Attributes;
         public IntPtr UserData;
         public EVENT_CALLBACK Callback;
         public EVENT_CALLBACK_TYPE CallbackMask;

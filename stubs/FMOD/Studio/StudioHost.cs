@@ -66,7 +66,7 @@ namespace FMOD.Studio
         {
             if (!s_events.TryGetValue(guid, out EventModel e))
             {
-                e = new EventModel { Handle = Handles.Next(), Guid = guid, Bus = "bus:/" };
+                e = new EventModel { Handle = Handles.Next(), Bus = "bus:/" };
                 s_events.Add(guid, e);
                 s_descriptions.Add(e.Handle, e);
             }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -14,7 +13,6 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public GameObject gameObject => this;
 
         public GameObject() : this("New Game Object")
         {
@@ -97,21 +95,9 @@ namespace UnityEngine
             return m_components.FirstOrDefault(c => !c.m_destroyed && type.IsInstanceOfType(c));
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             return m_components.Where(c => !c.m_destroyed).OfType<T>().ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
         }
 
         public T GetComponentInChildren<T>()
@@ -136,12 +122,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            CollectInChildren(this, includeInactive, results);
-        }
-
         private static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> list)
         {
             if (!includeInactive && !go.activeInHierarchy)
@@ -149,11 +129,6 @@ namespace UnityEngine
             list.AddRange(go.GetComponents<T>());
             foreach (var child in go.transform.m_children)
                 CollectInChildren(child.gameObject, includeInactive, list);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return GetComponentsInParent<T>().FirstOrDefault();
         }
 
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
@@ -181,11 +156,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool received = false;
@@ -193,16 +163,6 @@ namespace UnityEngine
                 received |= Lifecycle.Send(c, methodName, parameter, true);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            BroadcastMessage(methodName, null, options);
-        }
-
-        public static GameObject Find(string name)
-        {
-            return s_live.OfType<GameObject>().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
         internal override void DestroyNow()

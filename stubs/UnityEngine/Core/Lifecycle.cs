@@ -14,8 +14,6 @@ namespace UnityEngine
         internal static readonly HashSet<Component> s_started = new HashSet<Component>();
         private static readonly Dictionary<(Type, string, bool), MethodInfo> s_methods = new Dictionary<(Type, string, bool), MethodInfo>();
 
-        internal static bool IsAwake(Component c) => s_awake.Contains(c);
-
         internal static void Clear()
         {
             s_behaviours.Clear();

@@ -15,11 +15,6 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            Coroutines.Stop(this, routine, null);
-        }
-
         public void StopCoroutine(IEnumerator routine)
         {
             Coroutines.Stop(this, null, routine);
@@ -28,11 +23,6 @@ namespace UnityEngine
         public void StopAllCoroutines()
         {
             Coroutines.StopAll(this);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
@@ -125,17 +115,5 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting => !m_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly System.Func<bool> m_predicate;
-
-        public WaitWhile(System.Func<bool> predicate)
-        {
-            m_predicate = predicate;
-        }
-
-        public override bool keepWaiting => m_predicate();
     }
 }

@@ -35,11 +35,6 @@ namespace UnityEngine
             s_live.Add(this);
         }
 
-        public int GetInstanceID()
-        {
-            return m_instanceId;
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().FullName + ")";
@@ -112,21 +107,10 @@ namespace UnityEngine
                 Host.ScheduleDestroy(obj);
         }
 
-        public static void Destroy(Object obj, float t)
-        {
-            if (obj)
-                Host.ScheduleDestroy(obj, t);
-        }
-
         public static void DestroyImmediate(Object obj)
         {
             if (obj)
                 obj.DestroyNow();
-        }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            DestroyImmediate(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -142,11 +126,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object
         {
             return FindObjectsOfType<T>().FirstOrDefault();
-        }
-
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
-        {
-            return FindObjectsOfType<T>(includeInactive).FirstOrDefault();
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

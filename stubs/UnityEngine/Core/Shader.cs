@@ -20,15 +20,10 @@ namespace UnityEngine
         }
 
         public static void SetGlobalFloat(int nameID, float value) => s_globals[nameID] = value;
-        public static void SetGlobalFloat(string name, float value) => SetGlobalFloat(PropertyToID(name), value);
         public static void SetGlobalVector(int nameID, Vector4 value) => s_globals[nameID] = value;
-        public static void SetGlobalVector(string name, Vector4 value) => SetGlobalVector(PropertyToID(name), value);
         public static void SetGlobalColor(int nameID, Color value) => s_globals[nameID] = (Vector4)value;
         public static void SetGlobalTexture(int nameID, Texture value) => s_globals[nameID] = value;
-        public static void SetGlobalTexture(string name, Texture value) => SetGlobalTexture(PropertyToID(name), value);
         public static void SetGlobalVectorArray(int nameID, Vector4[] values) => s_globals[nameID] = (Vector4[])values.Clone();
-        public static void SetGlobalVectorArray(int nameID, List<Vector4> values) => s_globals[nameID] = values.ToArray();
-        public static void SetGlobalFloatArray(int nameID, float[] values) => s_globals[nameID] = (float[])values.Clone();
         public static void SetGlobalInt(int nameID, int value) => s_globals[nameID] = (float)value;
 
         public static float GetGlobalFloat(int nameID) => s_globals.TryGetValue(nameID, out var v) && v is float f ? f : 0f;
@@ -39,7 +34,6 @@ namespace UnityEngine
         public static Texture GetGlobalTexture(string name) => GetGlobalTexture(PropertyToID(name));
         public static Vector4[] GetGlobalVectorArray(int nameID) => s_globals.TryGetValue(nameID, out var v) ? v as Vector4[] : null;
         public static Vector4[] GetGlobalVectorArray(string name) => GetGlobalVectorArray(PropertyToID(name));
-        public static float[] GetGlobalFloatArray(int nameID) => s_globals.TryGetValue(nameID, out var v) ? v as float[] : null;
 
         public static void EnableKeyword(string keyword) => s_keywords.Add(keyword);
         public static void DisableKeyword(string keyword) => s_keywords.Remove(keyword);

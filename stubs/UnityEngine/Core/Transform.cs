@@ -20,7 +20,6 @@ namespace UnityEngine
             set => SetParent(value);
         }
 
-        public Transform root => m_parent == null ? this : m_parent.root;
         public int childCount => m_children.Count;
 
         public Transform GetChild(int index)
@@ -80,11 +79,6 @@ namespace UnityEngine
             p.m_children.Add(this);
         }
 
-        public int GetSiblingIndex()
-        {
-            return m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (m_parent == null)
@@ -93,24 +87,9 @@ namespace UnityEngine
             m_parent.m_children.Insert(Mathf.Clamp(index, 0, m_parent.m_children.Count), this);
         }
 
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
         public void SetAsLastSibling()
         {
             SetSiblingIndex(int.MaxValue);
-        }
-
-        public Transform Find(string n)
-        {
-            foreach (var c in m_children)
-            {
-                if (c.name == n)
-                    return c;
-            }
-            return null;
         }
 
         public IEnumerator GetEnumerator()
@@ -154,12 +133,6 @@ namespace UnityEngine
             set => rotation = Quaternion.Euler(value);
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => m_localRotation.eulerAngles;
-            set => localRotation = Quaternion.Euler(value);
-        }
-
         public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
 
         public Vector3 right => rotation * Vector3.right;
@@ -182,11 +155,6 @@ namespace UnityEngine
         public Vector3 TransformVector(Vector3 v)
         {
             return TransformPoint(v) - TransformPoint(Vector3.zero);
-        }
-
-        public Vector3 TransformDirection(Vector3 d)
-        {
-            return rotation * d;
         }
     }
 

@@ -19,7 +19,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => m_calls.Add(call);
         public void RemoveListener(UnityAction call) => m_calls.Remove(call);
-        public void RemoveAllListeners() => m_calls.Clear();
 
         public void Invoke()
         {
@@ -35,7 +34,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => m_calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => m_calls.Remove(call);
-        public void RemoveAllListeners() => m_calls.Clear();
 
         public void Invoke(T0 arg0)
         {
@@ -48,10 +46,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         private readonly List<UnityAction<T0, T1>> m_calls = new List<UnityAction<T0, T1>>();
-
-        public void AddListener(UnityAction<T0, T1> call) => m_calls.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => m_calls.Remove(call);
-        public void RemoveAllListeners() => m_calls.Clear();
 
         public void Invoke(T0 arg0, T1 arg1)
         {

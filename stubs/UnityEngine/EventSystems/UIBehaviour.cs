@@ -28,10 +28,5 @@ namespace UnityEngine.EventSystems
         {
             return isActiveAndEnabled;
         }
-
-        /// <summary>Sent by Unity when the rect's size changes; overridden by layout groups.</summary>
-        protected virtual void OnRectTransformDimensionsChange()
-        {
-        }
     }
 }

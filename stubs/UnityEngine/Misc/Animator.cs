@@ -9,10 +9,8 @@ namespace UnityEngine
         private readonly Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
 
         public void SetFloat(string name, float value) => m_floats[name] = value;
-        public float GetFloat(string name) => m_floats.TryGetValue(name, out var v) ? v : 0f;
 
         public void SetBool(string name, bool value) => m_bools[name] = value;
-        public bool GetBool(string name) => m_bools.TryGetValue(name, out var v) && v;
 
         /// <summary>A trigger is a bool that stays set until a transition would consume it; GetBool reads it, as in Unity.</summary>
         public void SetTrigger(string name) => m_bools[name] = true;

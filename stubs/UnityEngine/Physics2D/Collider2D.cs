@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Collider2D: a 2D shape in its transform, registered with Physics2D while enabled, with point, circle and ray tests.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -72,8 +71,7 @@ namespace UnityEngine
 
         /// <summary>
         /// The nearest crossing of the ray with the outline within maxDistance. A ray that starts
-        /// inside an area hits at distance 0 with the normal facing back along the ray, as Unity's
-        /// queries that start in colliders do.
+        /// inside an area hits at distance 0, as Unity's queries that start in colliders do.
         /// </summary>
         internal bool Raycast(Vector2 origin, Vector2 direction, float maxDistance, out RaycastHit2D hit)
         {
@@ -83,11 +81,10 @@ namespace UnityEngine
             {
                 if (maxDistance < 0f)
                     return false;
-                hit = new RaycastHit2D(this, origin, -direction, 0f);
+                hit = new RaycastHit2D(0f);
                 return true;
             }
             float best = float.PositiveInfinity;
-            Vector2 bestNormal = Vector2.zero;
             int count = isClosed ? pts.Length : pts.Length - 1;
             for (int i = 0; i < count; i++)
             {
@@ -103,12 +100,10 @@ namespace UnityEngine
                 if (t < 0f || t > maxDistance || u < 0f || u > 1f || t >= best)
                     continue;
                 best = t;
-                Vector2 n = new Vector2(-e.y, e.x).normalized;
-                bestNormal = Vector2.Dot(n, direction) > 0f ? -n : n;
             }
             if (float.IsPositiveInfinity(best))
                 return false;
-            hit = new RaycastHit2D(this, origin + direction * best, bestNormal, best);
+            hit = new RaycastHit2D(best);
             return true;
         }
 

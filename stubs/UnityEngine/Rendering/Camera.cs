@@ -18,8 +18,6 @@ namespace UnityEngine
 
         /// <summary>The part of the screen the camera draws to, in pixels.</summary>
         public Rect pixelRect { get; set; } = new Rect(0f, 0f, 1920f, 1080f);
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
 
         /// <summary>Width over height of pixelRect.</summary>
         public float aspect => pixelRect.width / pixelRect.height;

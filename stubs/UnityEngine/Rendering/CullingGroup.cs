@@ -76,7 +76,7 @@ namespace UnityEngine
                 if (visible == was)
                     continue;
                 m_visible[i] = visible;
-                onStateChanged?.Invoke(new CullingGroupEvent(i, visible, was, 0, 0));
+                onStateChanged?.Invoke(new CullingGroupEvent(i, visible, was, 0));
                 if (m_spheres == null)
                     return;
             }

@@ -7,15 +7,13 @@ namespace UnityEngine
         private readonly bool m_IsVisible;
         private readonly bool m_WasVisible;
         private readonly int m_CurrentDistance;
-        private readonly int m_PreviousDistance;
 
-        internal CullingGroupEvent(int index, bool isVisible, bool wasVisible, int currentDistance, int previousDistance)
+        internal CullingGroupEvent(int index, bool isVisible, bool wasVisible, int currentDistance)
         {
             m_Index = index;
             m_IsVisible = isVisible;
             m_WasVisible = wasVisible;
             m_CurrentDistance = currentDistance;
-            m_PreviousDistance = previousDistance;
         }
 
         public int index => m_Index;
@@ -24,6 +22,5 @@ namespace UnityEngine
         public bool hasBecomeVisible => m_IsVisible && !m_WasVisible;
         public bool hasBecomeInvisible => !m_IsVisible && m_WasVisible;
         public int currentDistance => m_CurrentDistance;
-        public int previousDistance => m_PreviousDistance;
     }
 }

@@ -46,12 +46,6 @@ namespace UnityEngine
             m_Colors = new List<ColorProperty>(source.m_Colors);
         }
 
-        public Shader shader
-        {
-            get => m_Shader;
-            set => m_Shader = value;
-        }
-
         public void SetFloat(int nameID, float value)
         {
             int i = m_Floats.FindIndex(p => p.id == nameID);
@@ -60,12 +54,6 @@ namespace UnityEngine
                 m_Floats.Add(p);
             else
                 m_Floats[i] = p;
-        }
-
-        public float GetFloat(int nameID)
-        {
-            int i = m_Floats.FindIndex(p => p.id == nameID);
-            return i < 0 ? 0f : m_Floats[i].value;
         }
 
         public void SetColor(int nameID, Color value)
@@ -78,14 +66,7 @@ namespace UnityEngine
                 m_Colors[i] = p;
         }
 
-        public Color GetColor(int nameID)
-        {
-            int i = m_Colors.FindIndex(p => p.id == nameID);
-            return i < 0 ? new Color(0f, 0f, 0f, 0f) : m_Colors[i].value;
-        }
-
         /// <summary>Integers are kept as floats, as Unity's SetInt does.</summary>
         public void SetInt(string name, int value) => SetFloat(Shader.PropertyToID(name), value);
-        public int GetInt(string name) => (int)GetFloat(Shader.PropertyToID(name));
     }
 }

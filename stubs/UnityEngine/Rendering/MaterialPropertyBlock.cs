@@ -9,8 +9,6 @@ namespace UnityEngine
 
         public void SetColor(string name, Color value) => m_colors[Shader.PropertyToID(name)] = value;
 
-        public Color GetColor(string name) => m_colors.TryGetValue(Shader.PropertyToID(name), out var c) ? c : new Color(0f, 0f, 0f, 0f);
-
         /// <summary>Replaces this block's values with a copy of another's.</summary>
         internal void CopyFrom(MaterialPropertyBlock other)
         {

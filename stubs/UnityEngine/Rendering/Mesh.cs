@@ -34,8 +34,6 @@ namespace UnityEngine
             set => m_normals = Copy(value);
         }
 
-        public Vector4[] tangents => (Vector4[])m_tangents.Clone();
-
         public Vector2[] uv
         {
             get => (Vector2[])m_uvs[0].Clone();

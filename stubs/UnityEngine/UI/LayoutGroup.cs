@@ -168,12 +168,6 @@ namespace UnityEngine.UI
             base.OnDisable();
         }
 
-        protected override void OnRectTransformDimensionsChange()
-        {
-            base.OnRectTransformDimensionsChange();
-            SetDirty();
-        }
-
         /// <summary>Sets the field and, when the value changed, marks the layout dirty.</summary>
         protected void SetProperty<T>(ref T currentValue, T newValue)
         {

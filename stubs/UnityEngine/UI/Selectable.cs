@@ -82,12 +82,6 @@ namespace UnityEngine.UI
             base.OnDisable();
         }
 
-        public virtual void OnSelect(BaseEventData eventData)
-        {
-            m_HasSelection = true;
-            DoStateTransition(currentSelectionState, false);
-        }
-
         public virtual void OnDeselect(BaseEventData eventData)
         {
             m_HasSelection = false;
