@@ -1,16 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using ObvoLin.DialogSystem;
 using ObvoLin.Localization;
-using ObvoLin.TimeManagement;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    public class ConversationSaveTests : HostTest, IDisposable
+    public class ConversationSaveTests : ConversationScene
     {
         /// <summary>The running conversations as the game's save file holds them.</summary>
         [Serializable]
@@ -19,84 +17,22 @@ namespace Game.Tests
             public List<ActiveConversationSaveData> Active;
         }
 
-        /// <summary>Writes what a conversation tells its listeners, with the time it was told.</summary>
-        class Log : IConversationListener
-        {
-            public readonly List<string> Lines = new List<string>();
-            void Add(string s) => Lines.Add(s + " @" + Time.time.ToString(CultureInfo.InvariantCulture));
-            public void OnConversationEvent(Conversation c, Conversation.ConversationEventData e) => Add($"{e.EventType} {e.NodeID}");
-            public void OnNodeEntered(int id) => Add($"enter {id}");
-            public void OnNodeFinished(int id) => Add($"finish {id}");
-            public void OnBranchFinished(string name) => Add($"branch {name}");
-            public void OnDisplayChoicesEvent(int id, ChoiceDisplayData d) => Add($"choices {id}");
-            public IEnumerable<string> Nodes => Lines.Where(l => !l.StartsWith("Started"));
-        }
-
-        readonly DialogActor _player;
         readonly DialogActor _npc;
-        readonly Log _log = new Log();
 
         public ConversationSaveTests()
         {
-            // The running conversations and the queue are static: a new run starts with none.
-            DialogSystemInternal.StopAllConversations(true);
-            DialogSystemInternal.queuedConversations.Clear();
-            DialogSystemInternal.RegisterResponseMenu(null);
-            TimeManager.currentUpdateMode = UpdateMode.MainLoop;
             // The game's actors carry inventories, whose item database is ready before any save is loaded.
             ScriptableObject.CreateInstance<ItemDatabase>().Init();
-            _player = ScriptableObject.CreateInstance<DialogActor>();
-            Host.SetField(_player, "_isPlayer", true);
             _npc = ScriptableObject.CreateInstance<DialogActor>();
             Host.SetField(_npc, "_actorID", 1);
         }
 
-        public new void Dispose()
-        {
-            DialogSystemInternal.StopAllConversations(true);
-            DialogSystemInternal.queuedConversations.Clear();
-            base.Dispose();
-        }
-
-        /// <summary>A node that lasts delay seconds (a Delay step) and leads to the given nodes.</summary>
-        static ConversationNode Node(int id, float delay, params int[] next)
-        {
-            var n = new ConversationNode(id, Vector2.zero, null);
-            var seq = new General_DelaySequence { Delay = delay };
-            seq.SetID(0);
-            n.Sequences.Add(seq);
-            foreach (int t in next)
-                n.AddConnection(t);
-            return n;
-        }
-
-        Conversation Convo(int id, DialogActor[] participants, params ConversationNode[] nodes)
-        {
-            var c = ScriptableObject.CreateInstance<Conversation>();
-            Host.SetField(c, "m_conversationID", id);
-            Host.SetField(c, "m_initNode", nodes[0].NodeID);
-            Host.SetField(c, "_allParticipants", participants.Select(a => new Conversation.Participant(a)).ToList());
-            Host.SetField(c, "m_skipConfigs", new List<SkipConfigurations>());
-            Host.SetField(c, "m_choiceConfigurations", new List<DialogChoiceConfiguration>());
-            c.Nodes = nodes.ToList();
-            c.AddListener(_log);
-            return c;
-        }
-
-        /// <summary>The scene's dialog system with its database and the actor lookup saves name actors by.</summary>
+        /// <summary>The scene's dialog system with the actor lookup saves name actors by.</summary>
         void Dialog(params Conversation[] conversations)
         {
-            var db = ScriptableObject.CreateInstance<ConversationDatabase>();
-            db.Conversations = conversations.ToList();
             var actors = ScriptableObject.CreateInstance<ActorLookup>();
             Host.SetField(actors, "_availableActors", new List<DialogActor> { _player, _npc });
-            var go = new GameObject("DialogSystem");
-            go.SetActive(false);
-            var system = go.AddComponent<DialogSystem>();
-            system.Database = db;
-            system.Actors = actors;
-            system.InitSettings = new DialogSystemInternal.DialogSystemSettings { Player = _player };
-            go.SetActive(true);
+            Dialog(new DialogSystemInternal.DialogSystemSettings { Player = _player }, actors, conversations);
         }
 
         static void Start(Conversation c) => DialogSystemInternal.StartConversation(c, null, Conversation.StartType.Start);

@@ -1,10 +1,7 @@
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using ObvoLin.DialogSystem;
 using ObvoLin.Localization;
-using ObvoLin.TimeManagement;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -13,84 +10,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class ConversationTests : HostTest, IDisposable
+    public class ConversationTests : ConversationScene
     {
-        /// <summary>Writes what a conversation tells its listeners, with the time it was told.</summary>
-        class Log : IConversationListener, IResponseMenuListener
-        {
-            public readonly List<string> Lines = new List<string>();
-            void Add(string s) => Lines.Add(s + " @" + Time.time.ToString(CultureInfo.InvariantCulture));
-            public void OnConversationEvent(Conversation c, Conversation.ConversationEventData e) => Add($"{e.EventType} {e.NodeID}");
-            public void OnNodeEntered(int id) => Add($"enter {id}");
-            public void OnNodeFinished(int id) => Add($"finish {id}");
-            public void OnBranchFinished(string name) => Add($"branch {name}");
-            public void OnDisplayChoicesEvent(int id, ChoiceDisplayData d) => Add($"choices {id}");
-            public void ResponseSelected(DialogChoice c) => Add($"selected {c.TargetNodeID}");
-            public void DialogSkipped(SkipType t) => Add("skipped");
-            public IEnumerable<int> Entered => Lines.Where(l => l.StartsWith("enter")).Select(l => int.Parse(l.Split(' ')[1]));
-        }
-
-        readonly DialogActor _player;
-        readonly Log _log = new Log();
-
-        public ConversationTests()
-        {
-            // The running conversations and the queue are static: a new run starts with none.
-            DialogSystemInternal.StopAllConversations(true);
-            DialogSystemInternal.queuedConversations.Clear();
-            DialogSystemInternal.RegisterResponseMenu(null);
-            TimeManager.currentUpdateMode = UpdateMode.MainLoop;
-            _player = ScriptableObject.CreateInstance<DialogActor>();
-            Host.SetField(_player, "_isPlayer", true);
-        }
-
-        /// <summary>No conversation of this scene runs on into the next test.</summary>
-        public new void Dispose()
-        {
-            DialogSystemInternal.StopAllConversations(true);
-            DialogSystemInternal.queuedConversations.Clear();
-            base.Dispose();
-        }
-
-        /// <summary>A node that lasts delay seconds (a Delay step) and leads to the given nodes.</summary>
-        static ConversationNode Node(int id, float delay, params int[] next)
-        {
-            var n = new ConversationNode(id, Vector2.zero, null);
-            var seq = new General_DelaySequence { Delay = delay };
-            seq.SetID(0);
-            n.Sequences.Add(seq);
-            foreach (int t in next)
-                n.AddConnection(t);
-            return n;
-        }
-
-        Conversation Convo(int id, params ConversationNode[] nodes)
-        {
-            var c = ScriptableObject.CreateInstance<Conversation>();
-            Host.SetField(c, "m_conversationID", id);
-            Host.SetField(c, "m_initNode", nodes[0].NodeID);
-            Host.SetField(c, "_allParticipants", new List<Conversation.Participant> { new Conversation.Participant(_player) });
-            Host.SetField(c, "m_skipConfigs", new List<SkipConfigurations>());
-            Host.SetField(c, "m_choiceConfigurations", new List<DialogChoiceConfiguration>());
-            c.Nodes = nodes.ToList();
-            c.AddListener(_log);
-            return c;
-        }
+        Conversation Convo(int id, params ConversationNode[] nodes) => Convo(id, new[] { _player }, nodes);
 
         /// <summary>The scene's dialog system with its database, awake before the first frame.</summary>
-        void Dialog(params Conversation[] conversations) => Dialog(default, conversations);
+        void Dialog(params Conversation[] conversations) => Dialog(default, null, conversations);
 
-        void Dialog(DialogSystemInternal.DialogSystemSettings settings, params Conversation[] conversations)
-        {
-            var db = ScriptableObject.CreateInstance<ConversationDatabase>();
-            db.Conversations = conversations.ToList();
-            var go = new GameObject("DialogSystem");
-            go.SetActive(false);
-            var system = go.AddComponent<DialogSystem>();
-            system.Database = db;
-            system.InitSettings = settings;
-            go.SetActive(true);
-        }
+        void Dialog(DialogSystemInternal.DialogSystemSettings settings, params Conversation[] conversations) => Dialog(settings, null, conversations);
 
         static ConversationStartResult Start(Conversation c) =>
             DialogSystemInternal.StartConversation(c, null, Conversation.StartType.Start).Result;
