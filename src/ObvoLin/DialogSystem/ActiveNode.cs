@@ -334,39 +334,17 @@ namespace ObvoLin.DialogSystem
         }
 
         /// <summary>
-        /// Offers each choice of the node's preset whose target exists, is not this node and can
-        /// be entered. An empty list is only shown when the node forces its choices.
+        /// Offers the node's choices as the controller's GetChoices finds them. A node without a
+        /// valid preset shows none; an empty list is only shown when the node forces its choices.
         /// </summary>
         private void AddChoices()
         {
             _choicesAdded = true;
 
-            Conversation conversation = node.conversation;
-
-            if (!conversation.IsChoiceSettingPresetValid(node.choicePreset))
+            if (!node.conversation.IsChoiceSettingPresetValid(node.choicePreset))
                 return;
 
-            DialogChoiceConfiguration cfg = conversation.GetChoiceSettingPreset(node.choicePreset);
-            var choices = new List<RuntimeDialogChoice>();
-
-            for (int i = 0; i < cfg.choices.Count; i++)
-            {
-                DialogChoice c = conversation.GetChoicePreset(cfg.choices[i]);
-
-                if (c == null)
-                    continue;
-
-                ConversationNode target = node.GetNode(c.TargetNodeID);
-
-                if (target != null && target != node && target.canEnter(_controller))
-                {
-                    choices.Add(new RuntimeDialogChoice
-                    {
-                        Choice = c,
-                        HasBeenSaid = target.nodeEverDisplayed
-                    });
-                }
-            }
+            List<RuntimeDialogChoice> choices = _controller.GetChoices(node);
 
             if (choices.Count == 0 && !node.forceChoiceDisplay)
                 return;

@@ -849,7 +849,7 @@ public class ConversationController : ISequenceController, IConversationControll
         }
     }
 
-    private List<RuntimeDialogChoice> GetChoices(ConversationNode node)
+    public List<RuntimeDialogChoice> GetChoices(ConversationNode node)
     {
         var choices = new List<RuntimeDialogChoice>();
 
