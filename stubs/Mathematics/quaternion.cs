@@ -1,4 +1,4 @@
-// Stand-in for Unity.Mathematics.quaternion: a rotation stored as a float4, convertible to and from UnityEngine.Quaternion.
+// Stand-in for Unity.Mathematics.quaternion: a rotation stored as a float4.
 #pragma warning disable CS8981 // Unity.Mathematics names its types in lower case.
 
 namespace Unity.Mathematics

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Splines.SplineUtility: evaluation of a spline at a normalized t measured by arc length, as Unity Splines does.
-using System;
 using Unity.Mathematics;
 
 namespace UnityEngine.Splines
@@ -52,7 +51,7 @@ namespace UnityEngine.Splines
         internal static int SplineToCurveT(Spline spline, float t, out float curveT)
         {
             int curves = spline.CurveCount;
-            t = spline.Closed ? t - (float)Math.Floor(t) : math.clamp(t, 0f, 1f);
+            t = spline.Closed ? math.frac(t) : math.clamp(t, 0f, 1f);
             float distance = t * spline.GetLength();
             for (int i = 0; i < curves; i++)
             {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animator: the controller parameters (floats, bools, triggers) kept by name so they can be read back.
+// Stand-in for UnityEngine.Animator: the controller parameters (floats, bools, triggers) kept by name.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,7 +12,7 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) => m_bools[name] = value;
 
-        /// <summary>A trigger is a bool that stays set until a transition would consume it; GetBool reads it, as in Unity.</summary>
+        /// <summary>A trigger is kept as a bool that stays set until a transition would consume it, as in Unity.</summary>
         public void SetTrigger(string name) => m_bools[name] = true;
     }
 }

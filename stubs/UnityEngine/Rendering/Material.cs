@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Material: a shader reference and property values kept by property id so they can be read back.
+// Stand-in for UnityEngine.Material: a shader reference and property values kept by property id.
 using System;
 using System.Collections.Generic;
 

@@ -16,7 +16,7 @@ namespace UnityEngine
             m_pixels = new Color[width * height];
         }
 
-        /// <summary>Coordinates outside the texture are wrapped by wrapMode, as GetPixel does in Unity.</summary>
+        /// <summary>Coordinates outside the texture are ignored.</summary>
         public void SetPixel(int x, int y, Color color)
         {
             if (!m_readable)
@@ -26,6 +26,7 @@ namespace UnityEngine
             m_pixels[y * width + x] = color;
         }
 
+        /// <summary>Coordinates outside the texture are wrapped by wrapMode, as in Unity.</summary>
         public Color GetPixel(int x, int y)
         {
             if (!m_readable)

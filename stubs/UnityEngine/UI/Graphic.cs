@@ -26,8 +26,7 @@ namespace UnityEngine.UI
         /// <summary>The runner is bound to this behaviour, which hosts its fade coroutines.</summary>
         protected Graphic()
         {
-            if (m_ColorTweenRunner == null)
-                m_ColorTweenRunner = new TweenRunner<ColorTween>();
+            m_ColorTweenRunner = new TweenRunner<ColorTween>();
             m_ColorTweenRunner.Init(this);
         }
 

@@ -1,12 +1,12 @@
-// Stand-in for Unity UI's Selectable: interactable flag, selection state from select/deselect, and the colour-tint transition of its target graphic.
+// Stand-in for Unity UI's Selectable: interactable flag, the Normal or Disabled state it gives, and the colour-tint transition of its target graphic.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
     /// <summary>
     /// m_Colors is protected here (private in Unity) because src's selectables read it directly. No pointer
-    /// events reach a selectable in this stand-in, so the Highlighted and Pressed states are only entered by
-    /// subclasses.
+    /// or selection events reach a selectable in this stand-in, so the Highlighted, Pressed and Selected states
+    /// are only entered by subclasses.
     /// </summary>
     public class Selectable : UIBehaviour
     {
@@ -23,8 +23,6 @@ namespace UnityEngine.UI
         [SerializeField] private Graphic m_TargetGraphic;
         [SerializeField] private bool m_Interactable = true;
 
-        private bool m_HasSelection;
-
         protected Selectable()
         {
         }
@@ -38,8 +36,6 @@ namespace UnityEngine.UI
                 if (m_Interactable == value)
                     return;
                 m_Interactable = value;
-                if (!m_Interactable)
-                    m_HasSelection = false;
                 DoStateTransition(currentSelectionState, false);
             }
         }
@@ -49,15 +45,13 @@ namespace UnityEngine.UI
             return m_Interactable;
         }
 
-        /// <summary>Disabled when not interactable, else Selected while selected, else Normal.</summary>
+        /// <summary>Disabled when not interactable, else Normal.</summary>
         protected SelectionState currentSelectionState
         {
             get
             {
                 if (!IsInteractable())
                     return SelectionState.Disabled;
-                if (m_HasSelection)
-                    return SelectionState.Selected;
                 return SelectionState.Normal;
             }
         }
@@ -77,14 +71,12 @@ namespace UnityEngine.UI
 
         protected override void OnDisable()
         {
-            m_HasSelection = false;
             DoStateTransition(currentSelectionState, true);
             base.OnDisable();
         }
 
         public virtual void OnDeselect(BaseEventData eventData)
         {
-            m_HasSelection = false;
             DoStateTransition(currentSelectionState, false);
         }
 

@@ -6,22 +6,20 @@ namespace UnityEngine.UI
     public class VertexHelper
     {
         private readonly List<Vector3> m_Positions = new List<Vector3>();
-        private readonly List<Color32> m_Colors = new List<Color32>();
         private readonly List<Vector2> m_Uv0S = new List<Vector2>();
         private readonly List<int> m_Indices = new List<int>();
 
         public void Clear()
         {
             m_Positions.Clear();
-            m_Colors.Clear();
             m_Uv0S.Clear();
             m_Indices.Clear();
         }
 
+        /// <summary>The colour is not kept: nothing reads a UI mesh's colours here.</summary>
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
         {
             m_Positions.Add(position);
-            m_Colors.Add(color);
             m_Uv0S.Add(uv0);
         }
 
