@@ -16,11 +16,11 @@ namespace UnityEngine
             return c;
         }
 
-        internal static void Stop(MonoBehaviour owner, Coroutine routine, IEnumerator enumerator)
+        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
         {
             foreach (var c in s_running.ToArray())
             {
-                if (c.m_owner == owner && (c == routine || (enumerator != null && c.m_routine == enumerator)))
+                if (c.m_owner == owner && routine != null && c.m_routine == routine)
                     Finish(c);
             }
         }

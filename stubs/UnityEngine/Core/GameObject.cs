@@ -149,20 +149,21 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
-            bool received = false;
-            foreach (var c in m_components.OfType<MonoBehaviour>().ToArray())
-                received |= Lifecycle.Send(c, methodName, value, true);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            Deliver("SendMessage", m_components.OfType<MonoBehaviour>().ToArray(), methodName, value, options);
         }
 
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
+            Deliver("BroadcastMessage", GetComponentsInChildren<MonoBehaviour>(), methodName, parameter, options);
+        }
+
+        private static void Deliver(string call, MonoBehaviour[] receivers, string methodName, object value, SendMessageOptions options)
+        {
             bool received = false;
-            foreach (var c in GetComponentsInChildren<MonoBehaviour>())
-                received |= Lifecycle.Send(c, methodName, parameter, true);
+            foreach (var c in receivers)
+                received |= Lifecycle.Send(c, methodName, value, true);
             if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+                Debug.LogError(call + " " + methodName + " has no receiver!");
         }
 
         internal override void DestroyNow()

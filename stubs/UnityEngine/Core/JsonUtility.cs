@@ -33,14 +33,6 @@ namespace UnityEngine
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore
         };
 
-        private static readonly JsonSerializerSettings s_pretty = new JsonSerializerSettings
-        {
-            ContractResolver = s_settings.ContractResolver,
-            ObjectCreationHandling = ObjectCreationHandling.Replace,
-            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-            Formatting = Formatting.Indented
-        };
-
         public static string ToJson(object obj)
         {
             return ToJson(obj, false);
@@ -48,7 +40,7 @@ namespace UnityEngine
 
         public static string ToJson(object obj, bool prettyPrint)
         {
-            return obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? s_pretty : s_settings);
+            return obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_settings);
         }
 
         public static T FromJson<T>(string json)

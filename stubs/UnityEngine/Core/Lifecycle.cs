@@ -2,16 +2,17 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
 {
     internal static class Lifecycle
     {
-        internal static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
+        private static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         private static readonly HashSet<Component> s_awake = new HashSet<Component>();
         private static readonly HashSet<Component> s_enabled = new HashSet<Component>();
-        internal static readonly HashSet<Component> s_started = new HashSet<Component>();
+        private static readonly HashSet<Component> s_started = new HashSet<Component>();
         private static readonly Dictionary<(Type, string, bool), MethodInfo> s_methods = new Dictionary<(Type, string, bool), MethodInfo>();
 
         internal static void Clear()
@@ -27,18 +28,10 @@ namespace UnityEngine
         {
             if (s_methods.TryGetValue((type, name, allowArg), out var m))
                 return m;
-            for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+            for (var t = type; m == null && t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
             {
-                foreach (var mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (mi.Name == name && mi.GetParameters().Length <= (allowArg ? 1 : 0) && !mi.IsAbstract && !mi.ContainsGenericParameters)
-                    {
-                        m = mi;
-                        break;
-                    }
-                }
-                if (m != null)
-                    break;
+                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(mi => mi.Name == name && mi.GetParameters().Length <= (allowArg ? 1 : 0) && !mi.IsAbstract && !mi.ContainsGenericParameters);
             }
             s_methods[(type, name, allowArg)] = m;
             return m;
@@ -83,7 +76,7 @@ namespace UnityEngine
         {
             if (s_awake.Add(c))
                 Send(c, "Awake", null);
-            if (c is Behaviour b && b.enabled && !c.m_destroyed && c.gameObject.activeInHierarchy && s_enabled.Add(c))
+            if (c is Behaviour b && b.isActiveAndEnabled && s_enabled.Add(c))
                 Send(c, "OnEnable", null);
         }
 
@@ -142,7 +135,7 @@ namespace UnityEngine
         {
             foreach (var b in s_behaviours.ToArray())
             {
-                if (!b.m_destroyed && b.isActiveAndEnabled && s_started.Add(b))
+                if (b.isActiveAndEnabled && s_started.Add(b))
                     Send(b, "Start", null);
             }
         }
@@ -151,7 +144,7 @@ namespace UnityEngine
         {
             foreach (var b in s_behaviours.ToArray())
             {
-                if (!b.m_destroyed && b.isActiveAndEnabled && s_started.Contains(b))
+                if (b.isActiveAndEnabled && s_started.Contains(b))
                     Send(b, message, null);
             }
         }

@@ -17,7 +17,7 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine)
         {
-            Coroutines.Stop(this, null, routine);
+            Coroutines.Stop(this, routine);
         }
 
         public void StopAllCoroutines()

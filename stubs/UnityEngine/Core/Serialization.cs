@@ -51,7 +51,18 @@ namespace UnityEngine
                     continue;
                 var t = f.FieldType;
                 object value = f.GetValue(target);
-                if (value is IList list && !(value is string))
+                if (value == null && !typeof(Object).IsAssignableFrom(t))
+                {
+                    if (t == typeof(string))
+                        value = "";
+                    else if (t.IsArray)
+                        value = Array.CreateInstance(t.GetElementType(), 0);
+                    else if (t.IsClass && HasParameterlessConstructor(t))
+                        value = Activator.CreateInstance(t, true);
+                    if (value != null)
+                        f.SetValue(target, value);
+                }
+                if (value is IList list)
                 {
                     foreach (var item in list)
                     {
@@ -61,22 +72,12 @@ namespace UnityEngine
                 }
                 else if (value != null && t.IsClass && !(value is Object) && !(value is string))
                     FillDefaults(value, depth + 1);
-                if (value == null && !typeof(Object).IsAssignableFrom(t))
-                {
-                    if (t == typeof(string))
-                        value = "";
-                    else if (t.IsArray)
-                        value = Array.CreateInstance(t.GetElementType(), 0);
-                    else if (t.IsClass && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-                        value = Activator.CreateInstance(t, true);
-                    if (value != null)
-                    {
-                        if (!t.IsArray && t != typeof(string) && !(value is IList))
-                            FillDefaults(value, depth + 1);
-                        f.SetValue(target, value);
-                    }
-                }
             }
+        }
+
+        internal static bool HasParameterlessConstructor(Type t)
+        {
+            return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
         }
 
         internal static bool IsSerializableType(Type t)
@@ -125,7 +126,7 @@ namespace UnityEngine
         /// <summary>Field initialisers run where there is a constructor without parameters; Unity needs none.</summary>
         private static object New(Type type)
         {
-            return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+            return SerializedFields.HasParameterlessConstructor(type)
                 ? Activator.CreateInstance(type, true)
                 : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
         }

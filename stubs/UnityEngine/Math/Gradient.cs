@@ -51,37 +51,34 @@ namespace UnityEngine
         public Color Evaluate(float time)
         {
             Color c = Color.white;
-            int n = m_ColorKeys.Length;
-            if (n > 0)
+            if (m_ColorKeys.Length > 0)
             {
-                int i = 0;
-                while (i < n - 1 && time > m_ColorKeys[i + 1].time)
-                {
-                    i++;
-                }
-                GradientColorKey k0 = m_ColorKeys[i];
-                GradientColorKey k1 = m_ColorKeys[Math.Min(i + 1, n - 1)];
-                c = Color.Lerp(k0.color, k1.color, Blend(k0.time, k1.time, time));
+                float t = Between(m_ColorKeys, k => k.time, time, out GradientColorKey k0, out GradientColorKey k1);
+                c = Color.Lerp(k0.color, k1.color, t);
             }
             float alpha = 1f;
-            int m = m_AlphaKeys.Length;
-            if (m > 0)
+            if (m_AlphaKeys.Length > 0)
             {
-                int i = 0;
-                while (i < m - 1 && time > m_AlphaKeys[i + 1].time)
-                {
-                    i++;
-                }
-                GradientAlphaKey k0 = m_AlphaKeys[i];
-                GradientAlphaKey k1 = m_AlphaKeys[Math.Min(i + 1, m - 1)];
-                alpha = Mathf.Lerp(k0.alpha, k1.alpha, Blend(k0.time, k1.time, time));
+                float t = Between(m_AlphaKeys, k => k.time, time, out GradientAlphaKey k0, out GradientAlphaKey k1);
+                alpha = Mathf.Lerp(k0.alpha, k1.alpha, t);
             }
             c.a = alpha;
             return c;
         }
 
-        private static float Blend(float t0, float t1, float time)
+        /// <summary>The keys around the time (the first or last key twice outside them) and how far the time is from k0 to k1.</summary>
+        private static float Between<TKey>(TKey[] keys, Func<TKey, float> timeOf, float time, out TKey k0, out TKey k1)
         {
+            int n = keys.Length;
+            int i = 0;
+            while (i < n - 1 && time > timeOf(keys[i + 1]))
+            {
+                i++;
+            }
+            k0 = keys[i];
+            k1 = keys[Math.Min(i + 1, n - 1)];
+            float t0 = timeOf(k0);
+            float t1 = timeOf(k1);
             return t1 > t0 ? Mathf.Clamp01((time - t0) / (t1 - t0)) : (time <= t0 ? 0f : 1f);
         }
     }

@@ -73,7 +73,7 @@ namespace UnityEngine
         /// <summary>True when the point's x and y lie inside (z is ignored).</summary>
         public bool Contains(Vector3 point)
         {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+            return Contains((Vector2)point);
         }
     }
 }
