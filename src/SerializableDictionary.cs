@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class SerializableDictionary
@@ -16,18 +17,18 @@ public static class SerializableDictionary
 /// serialization and read back from them after.
 /// </summary>
 [System.Serializable]
-public class SerializableDictionary<TKey, TValue> : System.Collections.Generic.Dictionary<TKey, TValue>, ISerializationCallbackReceiver
+public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, ISerializationCallbackReceiver
 {
     [SerializeField]
-    private System.Collections.Generic.List<TKey> m_keys = new System.Collections.Generic.List<TKey>();
+    private List<TKey> m_keys = new List<TKey>();
     [SerializeField]
-    private System.Collections.Generic.List<TValue> m_values = new System.Collections.Generic.List<TValue>();
+    private List<TValue> m_values = new List<TValue>();
 
     public SerializableDictionary()
     {
     }
 
-    public SerializableDictionary(System.Collections.Generic.IDictionary<TKey, TValue> dictionary) : base(dictionary)
+    public SerializableDictionary(IDictionary<TKey, TValue> dictionary) : base(dictionary)
     {
     }
 

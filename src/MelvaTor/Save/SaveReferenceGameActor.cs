@@ -66,13 +66,13 @@ namespace MelvaTor.Save
         public void SaveActorState(GameActorState s)
         {
             _actorState.value = s;
-            SaveInt(_actorState.ResetOnRewind, 0, (int)s);
+            this.SaveInt(_actorState.ResetOnRewind, 0, (int)s);
         }
 
         public void SaveFacingDirection(FacingDirection d)
         {
             _facingDirection.value = d;
-            SaveInt(_facingDirection.ResetOnRewind, 1, (int)d);
+            this.SaveInt(_facingDirection.ResetOnRewind, 1, (int)d);
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace MelvaTor.Save
         public void SaveEnabled(bool e, GameActor source)
         {
             _enabled.value = e;
-            SaveBool(_enabled.ResetOnRewind, 0, e);
+            this.SaveBool(_enabled.ResetOnRewind, 0, e);
             GameActor[] actors = _actors.ToArray();
             for (int i = 0; i < actors.Length; i++)
             {
@@ -94,7 +94,7 @@ namespace MelvaTor.Save
         public void SaveVisible(bool v)
         {
             _isVisible.value = v;
-            SaveBool(_isVisible.ResetOnRewind, 1, v);
+            this.SaveBool(_isVisible.ResetOnRewind, 1, v);
         }
 
         /// <summary>
@@ -116,22 +116,6 @@ namespace MelvaTor.Save
             {
                 actors[i].SetActorVisible(v, false);
             }
-        }
-
-        private void SaveBool(bool resetOnRewind, int key, bool v)
-        {
-            if (resetOnRewind)
-                this.SetBoolValue(key, v);
-            else
-                this.SetGlobalBoolValue(key, v);
-        }
-
-        private void SaveInt(bool resetOnRewind, int key, int v)
-        {
-            if (resetOnRewind)
-                this.SetIntValue(key, v);
-            else
-                this.SetGlobalIntValue(key, v);
         }
     }
 }

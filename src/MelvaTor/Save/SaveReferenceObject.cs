@@ -78,10 +78,7 @@ namespace MelvaTor.Save
         public void SaveEnabled(bool e, ISaveReference source)
         {
             _enabled.value = e;
-            if (_enabled.ResetOnRewind)
-                this.SetBoolValue(0, e);
-            else
-                this.SetGlobalBoolValue(0, e);
+            this.SaveBool(_enabled.ResetOnRewind, 0, e);
 
             List<ISaveReference> others = new List<ISaveReference>(_objects);
             others.AddRange(_entries);
@@ -95,10 +92,7 @@ namespace MelvaTor.Save
         public void SaveInteractionEntry(int index)
         {
             _currentInteractionIndex.value = index;
-            if (_currentInteractionIndex.ResetOnRewind)
-                this.SetIntValue(0, index);
-            else
-                this.SetGlobalIntValue(0, index);
+            this.SaveInt(_currentInteractionIndex.ResetOnRewind, 0, index);
         }
     }
 }

@@ -48,7 +48,10 @@ namespace UnityEngine.UI
             return handler.CursorClicked(this);
         }
 
-        /// <summary>Tweens the sprite to the state's colour from the colour block.</summary>
+        /// <summary>
+        /// Fades the sprite to the state's colour from the colour block over the block's fade time, or
+        /// sets it at once.
+        /// </summary>
         protected override void DoStateTransition(SelectionState state, bool instant, bool discrete = false)
         {
             if (!gameObject.activeInHierarchy || m_targetSprite == null)
@@ -73,13 +76,7 @@ namespace UnityEngine.UI
                     tint = m_Colors.normalColor;
                     break;
             }
-            StartColorTween(m_targetSprite, tint * m_Colors.colorMultiplier, instant);
-        }
-
-        /// <summary>Fades the sprite to the colour over the block's fade time, or sets it at once.</summary>
-        protected void StartColorTween(SpriteGraphic sprite, Color targetColor, bool instant)
-        {
-            sprite.CrossFadeColor(targetColor, instant ? 0f : m_Colors.fadeDuration, true, true);
+            m_targetSprite.CrossFadeColor(tint * m_Colors.colorMultiplier, instant ? 0f : m_Colors.fadeDuration, true, true);
         }
     }
 }
