@@ -1,6 +1,4 @@
 // Stand-in for Unity Localization's Locale: a language asset known by its identifier.
-using UnityEngine;
-
 namespace UnityEngine.Localization
 {
     public class Locale : ScriptableObject

@@ -1,6 +1,5 @@
 // Stand-in for Unity Localization's LocaleIdentifier: a locale's code (for example "en" or "fr-CA").
 using System;
-using UnityEngine;
 
 namespace UnityEngine.Localization
 {
@@ -30,11 +29,6 @@ namespace UnityEngine.Localization
         public override int GetHashCode()
         {
             return (m_Code ?? string.Empty).GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return m_Code;
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for Unity Localization's TableEntryReference: names an entry of a table by its key (made from the key).
 using System;
-using UnityEngine;
 
 namespace UnityEngine.Localization.Tables
 {
@@ -35,11 +34,6 @@ namespace UnityEngine.Localization.Tables
         public override int GetHashCode()
         {
             return (m_Key ?? string.Empty).GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return m_Key;
         }
     }
 }

@@ -128,18 +128,6 @@ namespace Spine
         /// <summary>Removes every entry from every track at once.</summary>
         public void ClearTracks()
         {
-            foreach (TrackEntry current in tracks)
-            {
-                if (current == null) continue;
-                ClearNext(current);
-                TrackEntry entry = current;
-                while (entry.mixingFrom != null)
-                {
-                    TrackEntry from = entry.mixingFrom;
-                    entry.mixingFrom = null;
-                    entry = from;
-                }
-            }
             tracks.Clear();
         }
 
@@ -191,7 +179,6 @@ namespace Spine
                 else if (current.trackLast >= current.trackEnd && current.mixingFrom == null)
                 {
                     tracks[i] = null;
-                    ClearNext(current);
                     continue;
                 }
 
@@ -254,7 +241,7 @@ namespace Spine
 
         private void QueueEvents(TrackEntry entry, float animationTime)
         {
-            float duration = entry.animationEnd - entry.animationStart;
+            float duration = entry.animation.Duration;
             bool complete;
             if (entry.loop)
             {
@@ -267,7 +254,7 @@ namespace Spine
                 }
             }
             else
-                complete = animationTime >= entry.animationEnd && entry.animationLast < entry.animationEnd;
+                complete = animationTime >= duration && entry.animationLast < duration;
             if (complete) queue.Add((EventType.Complete, entry));
         }
 
@@ -308,8 +295,6 @@ namespace Spine
                 trackLast = -1,
                 nextTrackLast = -1,
                 trackEnd = float.MaxValue,
-                animationStart = 0,
-                animationEnd = animation.Duration,
                 animationLast = -1,
                 nextAnimationLast = -1,
                 mixTime = 0,

@@ -83,10 +83,8 @@ namespace Spine
         /// <returns>May be null.</returns>
         public Slot FindSlot(string slotName)
         {
-            if (slotName == null) throw new ArgumentNullException("slotName", "slotName cannot be null.");
-            foreach (Slot slot in slots)
-                if (slot.data.name == slotName) return slot;
-            return null;
+            SlotData slotData = data.FindSlot(slotName);
+            return slotData == null ? null : slots[slotData.index];
         }
 
         /// <returns>May be null.</returns>

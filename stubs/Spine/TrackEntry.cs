@@ -13,7 +13,7 @@ namespace Spine
         internal TrackEntry next, mixingFrom;
         internal bool loop;
         internal float delay, trackTime, trackLast, nextTrackLast, trackEnd;
-        internal float animationStart, animationEnd, animationLast, nextAnimationLast;
+        internal float animationLast, nextAnimationLast;
         internal float mixTime, mixDuration;
 
         /// <summary>Fired when the entry becomes the track's current entry.</summary>
@@ -53,13 +53,13 @@ namespace Spine
         {
             get
             {
+                float duration = animation.Duration;
                 if (loop)
                 {
-                    float duration = animationEnd - animationStart;
-                    if (duration == 0) return animationStart;
-                    return (trackTime % duration) + animationStart;
+                    if (duration == 0) return 0;
+                    return trackTime % duration;
                 }
-                return System.Math.Min(trackTime + animationStart, animationEnd);
+                return System.Math.Min(trackTime, duration);
             }
         }
 
@@ -68,7 +68,7 @@ namespace Spine
         {
             get
             {
-                float duration = animationEnd - animationStart;
+                float duration = animation.Duration;
                 if (duration != 0)
                 {
                     if (loop) return duration * (1 + (int)(trackTime / duration));

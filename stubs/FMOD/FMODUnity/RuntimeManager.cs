@@ -14,6 +14,14 @@ namespace FMODUnity
             public Transform transform;
             public Rigidbody rigidBody;
             public Rigidbody2D rigidBody2D;
+
+            /// <summary>Where the instance sits now: at the transform, with the 2D body's velocity if it has one, else the 3D body's.</summary>
+            public ATTRIBUTES_3D Attributes()
+            {
+                if (rigidBody2D)
+                    return RuntimeUtils.To3DAttributes(transform, rigidBody2D);
+                return RuntimeUtils.To3DAttributes(transform, rigidBody);
+            }
         }
 
         private static readonly List<AttachedInstance> s_attached = new List<AttachedInstance>();
@@ -72,26 +80,17 @@ namespace FMODUnity
 
         public static void AttachInstanceToGameObject(EventInstance instance, Transform transform)
         {
-            AttachedInstance a = Attach(instance, transform);
-            a.rigidBody = null;
-            a.rigidBody2D = null;
-            instance.set3DAttributes(RuntimeUtils.To3DAttributes(transform, (Rigidbody)null));
+            Attach(instance, transform, null, null);
         }
 
         public static void AttachInstanceToGameObject(EventInstance instance, Transform transform, Rigidbody rigidBody)
         {
-            AttachedInstance a = Attach(instance, transform);
-            a.rigidBody = rigidBody;
-            a.rigidBody2D = null;
-            instance.set3DAttributes(RuntimeUtils.To3DAttributes(transform, rigidBody));
+            Attach(instance, transform, rigidBody, null);
         }
 
         public static void AttachInstanceToGameObject(EventInstance instance, Transform transform, Rigidbody2D rigidBody2D)
         {
-            AttachedInstance a = Attach(instance, transform);
-            a.rigidBody = null;
-            a.rigidBody2D = rigidBody2D;
-            instance.set3DAttributes(RuntimeUtils.To3DAttributes(transform, rigidBody2D));
+            Attach(instance, transform, null, rigidBody2D);
         }
 
         public static void DetachInstanceFromGameObject(EventInstance instance)
@@ -145,7 +144,7 @@ namespace FMODUnity
             return new EventDescription(StudioHost.GetEvent(guid).Handle);
         }
 
-        private static AttachedInstance Attach(EventInstance instance, Transform transform)
+        private static void Attach(EventInstance instance, Transform transform, Rigidbody rigidBody, Rigidbody2D rigidBody2D)
         {
             AttachedInstance a = s_attached.Find(x => x.instance.handle == instance.handle);
             if (a == null)
@@ -155,7 +154,9 @@ namespace FMODUnity
             }
             a.instance = instance;
             a.transform = transform;
-            return a;
+            a.rigidBody = rigidBody;
+            a.rigidBody2D = rigidBody2D;
+            instance.set3DAttributes(a.Attributes());
         }
 
         private static void Update(float deltaTime)
@@ -169,13 +170,9 @@ namespace FMODUnity
                     s_attached.RemoveAt(i);
                     i--;
                 }
-                else if (a.rigidBody2D)
-                {
-                    a.instance.set3DAttributes(RuntimeUtils.To3DAttributes(a.transform, a.rigidBody2D));
-                }
                 else
                 {
-                    a.instance.set3DAttributes(RuntimeUtils.To3DAttributes(a.transform, a.rigidBody));
+                    a.instance.set3DAttributes(a.Attributes());
                 }
             }
             StudioHost.Update(Time.unscaledDeltaTime);

@@ -1,5 +1,4 @@
 // Stand-in for Spine-Unity's SkeletonDataAsset: an asset holding a SkeletonData that the host built in code (no file or atlas loading).
-using Spine;
 using UnityEngine;
 
 namespace Spine.Unity
