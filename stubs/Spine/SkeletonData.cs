@@ -47,6 +47,15 @@ namespace Spine
             return skin;
         }
 
+        /// <summary>Builder: a constraint that moves the named bones toward the target bone's world position by the translate mix (0 to 1).</summary>
+        public void AddTransformConstraint(string name, string targetBoneName, float mix, params string[] boneNames)
+        {
+            var constraint = new TransformConstraintData(name, FindBoneOrThrow(targetBoneName), mix, mix);
+            foreach (string boneName in boneNames)
+                constraint.bones.Add(FindBoneOrThrow(boneName));
+            transformConstraints.Add(constraint);
+        }
+
         /// <summary>Builder: an animation with a duration in seconds.</summary>
         public Animation AddAnimation(string name, float duration)
         {

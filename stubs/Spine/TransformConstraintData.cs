@@ -9,5 +9,13 @@ namespace Spine
         internal readonly List<BoneData> bones = new List<BoneData>();
         internal readonly BoneData target;
         internal readonly float mixX, mixY;
+
+        internal TransformConstraintData(string name, BoneData target, float mixX, float mixY)
+        {
+            this.name = name;
+            this.target = target;
+            this.mixX = mixX;
+            this.mixY = mixY;
+        }
     }
 }
