@@ -138,13 +138,12 @@ namespace Example
             // The forest areas.
             var gameGo = Child(root, "Game");
             scene.Area = gameGo.AddComponent<GameArea>();
-            var focusListeners = scene.FocusListeners;
             for (int i = 0; i < areaCount; i++)
             {
-                ForestArea area = BuildArea(scene, root, i, gameCamera, skeleton, mapping, skins, focusListeners);
+                ForestArea area = BuildArea(scene, i, gameCamera, skeleton, mapping, skins);
                 scene.Areas.Add(area);
             }
-            Host.SetField(scene.Area, "m_areaFocusListenersObjs", focusListeners);
+            Host.SetField(scene.Area, "m_areaFocusListenersObjs", scene.FocusListeners);
 
             scene.Game = gameGo.AddComponent<MelvaTor.Game>();
             Host.SetField(scene.Game, "_area", scene.Area);
@@ -177,6 +176,17 @@ namespace Example
         }
 
         /// <summary>
+        /// Holds the button for one frame. The released button is read from the frame after,
+        /// whenever that runs: the game reads the button as held, not by its edges.
+        /// </summary>
+        public static void Press(int button, float frame)
+        {
+            InputWrapper.player.SetButton(button, true);
+            Host.Step(frame);
+            InputWrapper.player.SetButton(button, false);
+        }
+
+        /// <summary>
         /// The forest area on screen, or null while the game shows none.
         /// </summary>
         public ForestArea currentArea => Areas.Find(a => a.isAreaFocused);
@@ -200,14 +210,14 @@ namespace Example
             }
         }
 
-        private static ForestArea BuildArea(ForestScene scene, GameObject root, int index, GameCamera gameCamera, SkeletonDataAsset skeleton, AnimationTreeMapping mapping, MixMatchSkin skins, List<Component> focusListeners)
+        private static ForestArea BuildArea(ForestScene scene, int index, GameCamera gameCamera, SkeletonDataAsset skeleton, AnimationTreeMapping mapping, MixMatchSkin skins)
         {
-            var areaGo = Child(root, AreaNames[index % AreaNames.Length]);
+            var areaGo = Child(scene.Root, AreaNames[index % AreaNames.Length]);
             areaGo.transform.position = new Vector3(index * 100, 0, 0);
 
             GameActor tree = CreateGameActor(areaGo, "Guywood", scene.Guywood, skeleton, mapping, FacingDirection.Right);
             scene.Trees.Add(tree);
-            focusListeners.Add(tree);
+            scene.FocusListeners.Add(tree);
 
             // The path runs from left to right past the tree.
             var path = Child(areaGo, "Path").AddComponent<PPSplineContainer>();
@@ -234,7 +244,7 @@ namespace Example
             {
                 GameActor traveller = CreateGameActor(poolGo, "Traveller " + (i + 1), scene.Traveller, skeleton, mapping, FacingDirection.Left);
                 travellers.Add(traveller);
-                focusListeners.Add(traveller);
+                scene.FocusListeners.Add(traveller);
             }
             Host.SetField(pool, "_travelers", travellers);
             scene.Travellers.Add(travellers);
@@ -246,7 +256,7 @@ namespace Example
 
             var convo = Child(areaGo, "Conversation").AddComponent<ConversationReference>();
             Host.SetField(convo, "_conversation", scene.Conversation);
-            focusListeners.Add(convo);
+            scene.FocusListeners.Add(convo);
 
             var area = areaGo.AddComponent<ForestArea>();
             Host.SetField(area, "_player", tree);

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using MelvaTor;
-using ObvoLin.Input;
 using UnityEngine;
 
 namespace Example
@@ -33,13 +32,13 @@ namespace Example
                     break;
 
                 if (command == "next" && words.Length == 1)
-                    Press(ForestScene.ButtonNext);
+                    ForestScene.Press(ForestScene.ButtonNext, Frame);
                 else if (command == "prev" && words.Length == 1)
-                    Press(ForestScene.ButtonPrevious);
+                    ForestScene.Press(ForestScene.ButtonPrevious, Frame);
                 else if (command == "interact" && words.Length == 1)
-                    Press(ForestScene.ButtonInteract);
+                    ForestScene.Press(ForestScene.ButtonInteract, Frame);
                 else if (command == "cancel" && words.Length == 1)
-                    Press(ForestScene.ButtonCancel);
+                    ForestScene.Press(ForestScene.ButtonCancel, Frame);
                 else if (command == "wait" && words.Length == 2 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds) && seconds >= 0)
                     Host.Run(seconds, Frame);
                 else
@@ -49,17 +48,6 @@ namespace Example
                 }
                 Print(scene);
             }
-        }
-
-        /// <summary>
-        /// Holds the button for one frame, then releases it for the next.
-        /// </summary>
-        private static void Press(int button)
-        {
-            InputWrapper.player.SetButton(button, true);
-            Host.Step(Frame);
-            InputWrapper.player.SetButton(button, false);
-            Host.Step(Frame);
         }
 
         private static void Print(ForestScene scene)

@@ -151,9 +151,7 @@ namespace Game.Tests
 
             // Unbound, the wave state ends after its own duration; the OnFinished transition then
             // fires and the leftover time is spent in the next state.
-            Host.Step(0.65f);
-            TimeManager.UpdateShaderTime();
-            _tree.UpdateTree();
+            Frames(0.65f, dt: 0.65f);
             Assert.True(_tree.IsInState(Idle));
             Assert.Equal(0.2f, _tree.baseLayer.currentState.currentLocalTime, 3);
 

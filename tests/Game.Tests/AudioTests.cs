@@ -22,12 +22,20 @@ namespace Game.Tests
         const int Neutral = 0, Happy = 1;
         readonly SpeakerType _speaker;
 
-        /// <summary>The scene's audio manager: one spoken language, a 2D voice event that plays a programmer sound.</summary>
         public AudioTests()
         {
+            _speaker = StartAudio();
+        }
+
+        /// <summary>
+        /// The scene's audio manager: one spoken language, a 2D voice event that plays a programmer sound;
+        /// returns the one speaker type, whose voice that is.
+        /// </summary>
+        internal static SpeakerType StartAudio()
+        {
             var voice = new EventReference { Guid = StudioHost.RegisterEvent("event:/Dialog/Voice", 0, programmerSound: true) };
-            _speaker = ScriptableObject.CreateInstance<SpeakerType>();
-            Host.SetField(_speaker, "_2dEventName", voice);
+            var speaker = ScriptableObject.CreateInstance<SpeakerType>();
+            Host.SetField(speaker, "_2dEventName", voice);
             var settings = ScriptableObject.CreateInstance<AudioSettings>();
             Host.SetField(settings, "_dialogLookup", ScriptableObject.CreateInstance<DialogLookup>());
             Host.SetField(settings, "_spokenLanguages", new List<SpokenLanguageSetting>
@@ -35,7 +43,7 @@ namespace Game.Tests
                 new SpokenLanguageSetting { LanguageName = "English", LanguageKey = "default", Bank = new AudioManagerInternal.BankData { BankName = "Dialog_EN" } }
             });
             var lookup = ScriptableObject.CreateInstance<SpeakerTypeLookup>();
-            Host.SetField(lookup, "m_lookup", new[] { _speaker });
+            Host.SetField(lookup, "m_lookup", new[] { speaker });
             var go = new GameObject("audio");
             go.SetActive(false);
             var manager = go.AddComponent<AudioManager>();
@@ -43,6 +51,7 @@ namespace Game.Tests
             manager.SpeakerTypeLookup = lookup;
             manager.Music = ScriptableObject.CreateInstance<MusicLookup>();
             go.SetActive(true);
+            return speaker;
         }
 
         /// <summary>A recorded line: its sound in the language bank and its reference with the line's length.</summary>

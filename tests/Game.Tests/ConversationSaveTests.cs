@@ -45,8 +45,10 @@ namespace Game.Tests
             return json;
         }
 
-        static void Load(string json, float scrubForward = 0, DialogSystemInternal.LoadType type = DialogSystemInternal.LoadType.LoadGame)
+        /// <summary>Loads the saved conversations; the log then holds only what comes after.</summary>
+        void Load(string json, float scrubForward = 0, DialogSystemInternal.LoadType type = DialogSystemInternal.LoadType.LoadGame)
         {
+            _log.Lines.Clear();
             var data = JsonUtility.FromJson<SaveFile>(json).Active;
             DialogSystemInternal.LoadActiveConversations(ref data, scrubForward, type);
         }
@@ -64,7 +66,6 @@ namespace Game.Tests
 
             string json = SaveAndStop();
             Assert.False(DialogSystemInternal.IsConversationActive(convo) || DialogSystemInternal.IsPlayerInConversation());
-            _log.Lines.Clear();
             Load(json);
 
             // Node 1 is 0.5 s in and the side branch's node 2 1 s in: they end 0.5 s and 1 s later.
@@ -92,7 +93,6 @@ namespace Game.Tests
             DialogSystemInternal.GetConversationController(convo).StartBranch(2, "side");
 
             string json = SaveAndStop();
-            _log.Lines.Clear();
             Load(json);
             Host.Run(1f, 0.25f);
             Assert.Equal(new[] { "enter 2 @0.5", "finish 2 @1.5", "branch side @1.5", "Finished 2 @1.5" }, _log.Nodes);
@@ -111,7 +111,6 @@ namespace Game.Tests
             Host.Run(0.5f, 0.25f);
 
             string json = SaveAndStop();
-            _log.Lines.Clear();
             Load(json);
             Host.Run(1f, 0.25f);
             // Node 0 is cut again at once; node 1 follows when the interruption ends, as unsaved.
@@ -137,7 +136,6 @@ namespace Game.Tests
             Host.Run(1.5f, 0.25f);
 
             string json = SaveAndStop();
-            _log.Lines.Clear();
             Load(json);
             Host.Run(0.5f, 0.25f);
 
@@ -165,7 +163,6 @@ namespace Game.Tests
             string json = SaveAndStop();
 
             // Loaded 1 s later: node 1 has run out, node 2 is half done.
-            _log.Lines.Clear();
             Load(json, 1f, DialogSystemInternal.LoadType.TravelForward);
             Host.Run(0.5f, 0.25f);
             Assert.Equal(new[] { "enter 2 @1.5", "finish 2 @2", "branch init @2", "Finished 2 @2" }, _log.Nodes);
@@ -175,7 +172,6 @@ namespace Game.Tests
             Assert.False(DialogSystemInternal.IsConversationActive(convo));
 
             // Travelled back: the main branch's node is replaced by its rewind node, from its start.
-            _log.Lines.Clear();
             Load(json, 0, DialogSystemInternal.LoadType.TravelBackward);
             Host.Run(0.5f, 0.25f);
             Assert.Equal(new[] { "enter 3 @2", "finish 3 @2.5", "branch init @2.5", "Finished 3 @2.5" }, _log.Nodes);

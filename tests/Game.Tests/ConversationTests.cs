@@ -194,7 +194,7 @@ namespace Game.Tests
 
         /// <summary>
         /// The scene's response menu: one bubble container (used for both display styles) with its bubble
-        /// template, the selection group and the screen rects, as the UI prefab holds them.
+        /// template, the selection group and the screen rects, as the UI prefab holds them; it tells the log.
         /// </summary>
         ResponseMenu Menu()
         {
@@ -237,6 +237,7 @@ namespace Game.Tests
             Host.SetField(menu, "_defaultResponseContainer", bubbles);
             Host.SetField(menu, "_toPointResponseContainer", bubbles);
             go.SetActive(true);
+            menu.AddListener(_log);
             return menu;
         }
 
@@ -272,7 +273,6 @@ namespace Game.Tests
             var convo = ChoiceConvo(0.5f, Choice(0, "Go left", 2), Choice(1, "Go right", 3), Choice(2, "Again", 0), Choice(3, "Nowhere", 9));
             Dialog(convo);
             var menu = Menu();
-            menu.AddListener(_log);
             Host.Step(0.25f);
 
             Start(convo);
@@ -303,7 +303,6 @@ namespace Game.Tests
             Host.SetField(convo, "_allParticipants", new List<Conversation.Participant>());
             Dialog(new DialogSystemInternal.DialogSystemSettings { Player = _player }, convo);
             var menu = Menu();
-            menu.AddListener(_log);
             Host.Step(0.25f);
             Start(convo);
             Host.Run(0.5f, 0.25f);

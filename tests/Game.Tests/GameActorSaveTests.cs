@@ -40,6 +40,24 @@ namespace Game.Tests
             return scene;
         }
 
+        /// <summary>Turns the tree to the left, facing the player, and hides it, each change saved.</summary>
+        static void Change(GameActor tree)
+        {
+            tree.SetFacingDirection(FacingDirection.Left, true);
+            tree.SetActorState(GameActorState.Face_Player, true);
+            tree.SetActorVisible(false);
+        }
+
+        /// <summary>The tree enabled and showing what <see cref="Change"/> saved.</summary>
+        static void AssertChanged(GameActor tree)
+        {
+            Assert.True(tree.isActorActive);
+            Assert.Equal(FacingDirection.Left, tree.facingDirection);
+            Assert.Equal(-1, ScaleX(tree));
+            Assert.False(tree.isActorVisible);
+            Assert.Equal(GameActorState.Face_Player, tree.actorState);
+        }
+
         /// <summary>A tree's save reference: facing right and visible at first, both reset on rewind.</summary>
         static SaveReferenceGameActor SaveReference()
         {
@@ -61,9 +79,7 @@ namespace Game.Tests
             Assert.True(tree.isActorActive && save.GetGlobalBoolValue(0, false));
             Assert.Equal(-1, save.GetIntValue(1, -1));
 
-            tree.SetFacingDirection(FacingDirection.Left, true);
-            tree.SetActorState(GameActorState.Face_Player, true);
-            tree.SetActorVisible(false);
+            Change(tree);
             Assert.Equal(-1, ScaleX(tree));
             Assert.False(tree.isActorVisible);
             // Values reset on rewind go to the object store, the others to the global one
@@ -86,11 +102,7 @@ namespace Game.Tests
             save.actorState.value = GameActorState.None;
             save.facingDirection.value = FacingDirection.Right;
             scene.Area.LoadSaveData();
-            Assert.True(tree.isActorActive);
-            Assert.Equal(FacingDirection.Left, tree.facingDirection);
-            Assert.Equal(-1, ScaleX(tree));
-            Assert.False(tree.isActorVisible);
-            Assert.Equal(GameActorState.Face_Player, tree.actorState);
+            AssertChanged(tree);
         }
 
         [Fact]
@@ -102,9 +114,7 @@ namespace Game.Tests
             Assert.True(tree.GetGlobalBoolValue(0, false));
             Assert.True(tree.GetGlobalBoolValue(1, true));
 
-            tree.SetFacingDirection(FacingDirection.Left, true);
-            tree.SetActorState(GameActorState.Face_Player, true);
-            tree.SetActorVisible(false);
+            Change(tree);
             // Its own keys: bool 1 facing right and int 0 state globally, bool 2 visible per object.
             Assert.False(tree.GetGlobalBoolValue(1, true));
             Assert.Equal((int)GameActorState.Face_Player, tree.GetGlobalIntValue(0, -1));
@@ -122,11 +132,7 @@ namespace Game.Tests
             tree.SetActorState(GameActorState.None, true, false);
             other.SetFacingDirection(FacingDirection.Left, true, false);
             scene.Area.LoadSaveData();
-            Assert.True(tree.isActorActive);
-            Assert.Equal(FacingDirection.Left, tree.facingDirection);
-            Assert.Equal(-1, ScaleX(tree));
-            Assert.False(tree.isActorVisible);
-            Assert.Equal(GameActorState.Face_Player, tree.actorState);
+            AssertChanged(tree);
             Assert.Equal(FacingDirection.Right, other.facingDirection);
             Assert.Equal(1, ScaleX(other));
         }

@@ -5,9 +5,7 @@ using Cinemachine;
 using Example;
 using MelvaTor;
 using ObvoLin.DialogSystem;
-using ObvoLin.Input;
 using ObvoLin.UpdateManager;
-using Rewired;
 using UnityEngine;
 using Xunit;
 using Random = UnityEngine.Random;
@@ -27,12 +25,7 @@ namespace Game.Tests
             DialogSystemInternal.StopAllConversations(true);
         }
 
-        static void Press(int button)
-        {
-            InputWrapper.player.SetButton(button, true);
-            Host.Step(Frame);
-            InputWrapper.player.SetButton(button, false);
-        }
+        static void Press(int button) => ForestScene.Press(button, Frame);
 
         /// <summary>Presses a button and runs the whole screen transition.</summary>
         static void Switch(int button)
@@ -59,6 +52,20 @@ namespace Game.Tests
         }
 
         static ForestArea.TravelerState State(ForestArea area) => Host.GetField<ForestArea.TravelerState>(area, "_travelerState");
+
+        /// <summary>
+        /// The example's scene with one area, after its opening, on the same random draws each time;
+        /// nodes gets the ids of the nodes its conversation enters.
+        /// </summary>
+        static ForestScene OneArea(out List<int> nodes)
+        {
+            Random.InitState(5);
+            ForestScene scene = ForestScene.Build(1);
+            nodes = new List<int>();
+            scene.Areas[0].GetComponentInChildren<ConversationReference>().onNodeEntered += nodes.Add;
+            scene.RunOpening(Frame);
+            return scene;
+        }
 
         [Fact]
         public void GameOpensOnTheFirstAreaAfterTheFadeAndSwitchesAreasWithWrapAround()
@@ -89,10 +96,8 @@ namespace Game.Tests
         [Fact]
         public void HealthDrainsWithTimeAndStoppingATravellerAddsInspirationToIt()
         {
-            Random.InitState(5);
-            ForestScene scene = ForestScene.Build(1);
+            ForestScene scene = OneArea(out _);
             ForestArea area = scene.Areas[0];
-            scene.RunOpening(Frame);
             float hp = HP(scene);
             Vector4 gameTime = Shader.GetGlobalVector("_GoshDarnGameTime");
             Host.Run(3f, Frame);
@@ -127,12 +132,8 @@ namespace Game.Tests
         [Fact]
         public void ATravellerSpawnsWalksIsStoppedTalksAtTheTreeThroughTheNodesAndLeaves()
         {
-            Random.InitState(5);
-            ForestScene scene = ForestScene.Build(1);
+            ForestScene scene = OneArea(out List<int> nodes);
             ForestArea area = scene.Areas[0];
-            var nodes = new List<int>();
-            area.GetComponentInChildren<ConversationReference>().onNodeEntered += nodes.Add;
-            scene.RunOpening(Frame);
 
             RunUntil(() => area.areaHasTraveler, 60);
             GameActor traveller = scene.Travellers[0].Single(t => t.isActorActive);
@@ -164,13 +165,9 @@ namespace Game.Tests
         [Fact]
         public void PastPointBATravellerOnlyAnswersWithTheUmbrellaAndAtTheTreeWithoutConversationInteractKnocksIt()
         {
-            Random.InitState(5);
-            ForestScene scene = ForestScene.Build(1);
+            ForestScene scene = OneArea(out List<int> nodes);
             ForestArea area = scene.Areas[0];
             var convo = area.GetComponentInChildren<ConversationReference>();
-            var nodes = new List<int>();
-            convo.onNodeEntered += nodes.Add;
-            scene.RunOpening(Frame);
             RunUntil(() => area.areaHasTraveler, 60);
             GameActor traveller = scene.Travellers[0].Single(t => t.isActorActive);
             RunUntil(() => traveller.position.x > -8f + 16f * 0.75f, 15);
@@ -196,12 +193,8 @@ namespace Game.Tests
         [Fact]
         public void CancelSendsAStoppedTravellerAwayWithTheCancelNode()
         {
-            Random.InitState(5);
-            ForestScene scene = ForestScene.Build(1);
+            ForestScene scene = OneArea(out List<int> nodes);
             ForestArea area = scene.Areas[0];
-            var nodes = new List<int>();
-            area.GetComponentInChildren<ConversationReference>().onNodeEntered += nodes.Add;
-            scene.RunOpening(Frame);
             RunUntil(() => area.areaHasTraveler, 60);
             Press(ForestScene.ButtonInteract);
 

@@ -19,6 +19,10 @@ namespace Game.Tests
             return v;
         }
 
+        /// <summary>One variable of each kind: a bool, an int, a text and a flags variable.</summary>
+        static (BoolVariable, IntVariable, TextVariable, FlagsVariable) Vars() =>
+            (Var<BoolVariable>("met"), Var<IntVariable>("coins"), Var<TextVariable>("who"), Var<FlagsVariable>("quests"));
+
         static ConversationNode Node(Conversation c, int id, params NodeSequence[] steps)
         {
             var n = new ConversationNode(id, Vector2.zero, c);
@@ -66,11 +70,8 @@ namespace Game.Tests
         [Fact]
         public void SetStepsFeedTheGatedBranchWhichWaitsForAFlag()
         {
-            var met = Var<BoolVariable>("met");
-            var coins = Var<IntVariable>("coins");
+            var (met, coins, who, quests) = Vars();
             coins.InitValue = 2;
-            var who = Var<TextVariable>("who");
-            var quests = Var<FlagsVariable>("quests");
             quests._flags = new[] { new FlagsVariable.FlagItem { FlagName = "A", FlagValue = 1 }, new FlagsVariable.FlagItem { FlagName = "B", FlagValue = 2 } };
             var lookup = ScriptableObject.CreateInstance<VariableLookup>();
             lookup.variables.AddRange(new Variable[] { met, coins, who, quests });
@@ -126,10 +127,7 @@ namespace Game.Tests
         [Fact]
         public void VariablesSavedThroughTheLookupComeBackAfterAReset()
         {
-            var met = Var<BoolVariable>("met");
-            var coins = Var<IntVariable>("coins");
-            var who = Var<TextVariable>("who");
-            var quests = Var<FlagsVariable>("quests");
+            var (met, coins, who, quests) = Vars();
             var day = Var<IntVariable>("day");
             day.ResetOnCycleReset = true;
             var lookup = ScriptableObject.CreateInstance<VariableLookup>();
@@ -215,12 +213,9 @@ namespace Game.Tests
         [Fact]
         public void ChecksCompareBoolsNumbersTextAndFlagsByTheirMode()
         {
-            var on = Var<BoolVariable>("on");
-            var n = Var<IntVariable>("n");
+            var (on, n, t, f) = Vars();
             n.intValue = 5;
-            var t = Var<TextVariable>("t");
             t.textValue = "hello world";
-            var f = Var<FlagsVariable>("f");
             f.SetFlags(1 | 4);
             bool Bool(bool isTrue) => new CheckBoolVariable { Variable = on, IsTrue = isTrue }.Evaluate(-1, default);
             bool Int(ConditionUtils.NumberComparison m, int v) => new CheckIntVariable { Variable = n, Comparison = m, Value = v }.Evaluate(-1, default);
@@ -326,23 +321,8 @@ namespace Game.Tests
         [Fact]
         public void APlayDialogLineShowsInTheSubtitleViewUntilItsSoundEnds()
         {
-            // The audio state is static: whichever test sets it up first, the voice event is this programmer-sound one.
-            var voice = new FMODUnity.EventReference { Guid = StudioHost.RegisterEvent("event:/Dialog/Voice", 0, true) };
+            AudioTests.StartAudio();
             StudioHost.RegisterSound("hello_01", 2000);
-            var speaker = ScriptableObject.CreateInstance<SpeakerType>();
-            Host.SetField(speaker, "_2dEventName", voice);
-            var speakers = ScriptableObject.CreateInstance<SpeakerTypeLookup>();
-            Host.SetField(speakers, "m_lookup", new[] { speaker });
-            var settings = ScriptableObject.CreateInstance<ObvoLin.Audio.AudioSettings>();
-            Host.SetField(settings, "_dialogLookup", ScriptableObject.CreateInstance<DialogLookup>());
-            settings.spokenLanguages.Add(new SpokenLanguageSetting { LanguageName = "English", LanguageKey = "en", Bank = new AudioManagerInternal.BankData { BankName = "Dialog_EN" } });
-            settings.DefaultLanguageCode = "en";
-            var audio = new GameObject("audio");
-            audio.SetActive(false);
-            var manager = audio.AddComponent<AudioManager>();
-            manager.Settings = settings;
-            manager.SpeakerTypeLookup = speakers;
-            audio.SetActive(true);
 
             var canvas = new GameObject("canvas", typeof(RectTransform), typeof(Canvas));
             var viewGo = new GameObject("subtitles", typeof(RectTransform), typeof(CanvasGroup));
