@@ -185,6 +185,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MusicMissingFromTheBanksIsNotPlayed()
+        {
+            var missing = ScriptableObject.CreateInstance<MusicReference>();
+            Host.SetField(missing, "_audioEvent", new EventReference { Guid = new FMOD.GUID { Data1 = 7 } });
+
+            Area("silent", Vector2.zero, missing).OnEnterZone();
+            Host.Step(0.05f);
+
+            Assert.False(missing.IsPlaying());
+            Assert.False(missing.PlayMusic());
+        }
+
+        [Fact]
         public void EmitterPlaysAndStopsOnItsFlaggedEvents()
         {
             var sound = new EventReference { Guid = StudioHost.RegisterEvent("event:/Ambience/Birds", 10000, loop: true) };

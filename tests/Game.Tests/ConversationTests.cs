@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using FMOD.Studio;
+using FMODUnity;
 using ObvoLin.DialogSystem;
 using ObvoLin.Localization;
 using TMPro;
@@ -224,6 +226,7 @@ namespace Game.Tests
                 ("m_Text", Ui<TMP_Text>("Text", template.transform)), ("_selectIcon", Ui<Image>("Select", template.transform)),
                 ("_lockedIcon", Ui<Image>("Lock", template.transform)), ("m_selectionGroup", group),
                 ("_defaultColorScheme", ScriptableObject.CreateInstance<ResponseColorScheme>()),
+                ("_submitSfx", new EventReference { Guid = StudioHost.RegisterEvent("event:/UI/Submit", 200) }),
             };
             foreach (var (field, value) in fields)
                 Host.SetField(template, field, value);

@@ -66,5 +66,19 @@ namespace Game.Tests
             Assert.Equal(new Vector2(5, 0), mesh.uv[2]);
             Assert.Equal(new Color(0.5f, 0, 0.5f, 1), mesh.colors[3]);
         }
+
+        [Fact]
+        public void ClosedStretchedRingJoinsItsLastSegmentToTheFirstPair()
+        {
+            var path = new GameObject("ring").AddComponent<PPSplineContainer>();
+            var corners = new[] { new float3(0, 0, 0), new float3(10, 0, 0), new float3(10, 0, 10), new float3(0, 0, 10) };
+            path.Spline = new Spline(System.Array.ConvertAll(corners, p => new BezierKnot(p, float3.zero, float3.zero, quaternion.identity)), true);
+            var mesh = new Mesh();
+            var settings = new MeshGenerator.MeshSettings { segments = 4, texMode = MeshGenerator.TextureMode.Stretch };
+
+            MeshGenerator.GeneratePlaneMesh(path, mesh, settings);
+
+            Assert.Equal(new[] { 2, 0, 1, 3, 2, 1, 4, 2, 3, 5, 4, 3, 6, 4, 5, 7, 6, 5, 0, 6, 7, 1, 0, 7 }, mesh.triangles);
+        }
     }
 }

@@ -169,6 +169,21 @@ namespace Game.Tests
             Assert.Equal(12, coins.intValue);
         }
 
+        [Fact]
+        public void VariablesStartAtTheirInitialValues()
+        {
+            var (met, coins, who, quests) = Vars();
+            coins.InitValue = 3;
+            who.InitValue = "Ada";
+            var lookup = ScriptableObject.CreateInstance<VariableLookup>();
+            lookup.variables.AddRange(new Variable[] { met, coins, who, quests });
+
+            StartSystem(NewConversation(), lookup);
+
+            Assert.Equal(3, coins.intValue);
+            Assert.Equal("Ada", who.textValue);
+        }
+
         static bool Gate(Condition gate, params bool[] children)
         {
             var tree = new ConditionTree();

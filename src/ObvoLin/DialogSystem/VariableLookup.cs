@@ -17,6 +17,7 @@ namespace ObvoLin.DialogSystem
         {
             for (int i = 0; i < _variables.Count; i++)
             {
+                _variables[i].ResetVariable();
             }
         }
 

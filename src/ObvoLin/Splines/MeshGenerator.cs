@@ -203,8 +203,8 @@ namespace ObvoLin.Splines
             for (int i = 0; i < settings.segments; i++)
             {
                 int z = i * 6;
-                // x is the far pair of this segment; y equals x except on the closing segment,
-                // where it wraps to pair zero.
+                // x - 2 is the near pair of this segment and y its far pair; y equals x except on
+                // the closing segment, where it wraps to pair zero.
                 int x = 2 + i * 2;
                 int y = 2 + i * 2;
 
@@ -212,17 +212,17 @@ namespace ObvoLin.Splines
                 if (closedSpline && i == settings.segments-1)
                 {
                     // Points the closing segment's far edge at the first vertex pair so the loop
-                    // has no seam; y - 1 then becomes -1.
+                    // has no seam.
                     y = 0;
                 }
 
-                data.indices[z] = x;
+                data.indices[z] = y;
                 data.indices[z + 1] = x - 2;
-                data.indices[z + 2] = y - 1;
+                data.indices[z + 2] = x - 1;
 
-                data.indices[z + 3] = x + 1;
+                data.indices[z + 3] = y + 1;
                 data.indices[z + 4] = y;
-                data.indices[z + 5] = y - 1;
+                data.indices[z + 5] = x - 1;
             }
         }
     }

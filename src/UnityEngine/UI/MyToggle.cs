@@ -5,8 +5,8 @@ namespace UnityEngine.UI
 {
     /// <summary>
     /// An on/off MySelectable: a submit flips it, its graphic shows while it is on, and each change is sent to
-    /// onValueChanged. A force-disabled toggle can still be selected and moved through, but is shown disabled
-    /// and does not flip.
+    /// onValueChanged. A force-disabled toggle can still be selected and moved through and keeps its state
+    /// colours, but does not flip; setting forceDisabled redraws the state for subclasses that show it.
     /// </summary>
     public class MyToggle : MySelectable
     {

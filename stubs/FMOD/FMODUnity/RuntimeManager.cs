@@ -1,4 +1,4 @@
-// Stand-in for FMOD for Unity's RuntimeManager: systems, events by GUID/path, one-shots, attached instances, buses, VCAs, reference-counted banks; each frame (UnityEngine.Host frame callback) it moves attached instances and runs the studio update on unscaled time (events and sound keys are defined through FMOD.Studio.StudioHost).
+// Stand-in for FMOD for Unity's RuntimeManager: systems, events by GUID/path (an unknown one throws EventNotFoundException), one-shots, attached instances, buses, VCAs, reference-counted banks; each frame (UnityEngine.Host frame callback) it moves attached instances and runs the studio update on unscaled time (events and sound keys are defined through FMOD.Studio.StudioHost).
 using System.Collections.Generic;
 using FMOD;
 using FMOD.Studio;
@@ -141,7 +141,9 @@ namespace FMODUnity
 
         private static EventDescription GetEventDescription(GUID guid)
         {
-            return new EventDescription(StudioHost.GetEvent(guid).Handle);
+            if (!StudioHost.s_events.TryGetValue(guid, out EventModel e))
+                throw new EventNotFoundException(guid);
+            return new EventDescription(e.Handle);
         }
 
         private static void Attach(EventInstance instance, Transform transform, Rigidbody rigidBody, Rigidbody2D rigidBody2D)

@@ -1,4 +1,4 @@
-// Stand-in only (not FMOD's API), the host's side of FMOD Studio: RegisterEvent(path, lengthMs, programmerSound, loop, is3D, bus) defines an event as a bank would (GUID from the path; a "snapshot:/" path is a snapshot; an unknown GUID gets an empty one-shot of length 0) and RegisterSound(key, lengthMs, bank) adds a programmer sound key (found by getSoundInfo only while its bank, if given, is loaded).
+// Stand-in only (not FMOD's API), the host's side of FMOD Studio: RegisterEvent(path, lengthMs, programmerSound, loop, is3D, bus) defines an event as a bank would (GUID from the path; a "snapshot:/" path is a snapshot) and RegisterSound(key, lengthMs, bank) adds a programmer sound key (found by getSoundInfo only while its bank, if given, is loaded).
 using System;
 using System.Collections.Generic;
 using System.Linq;
