@@ -103,7 +103,6 @@ namespace Game.Tests
             Node(c, 2, new SetTextVariable { Variable = who, Value = "fallback" });
 
             StartSystem(c, lookup);
-            DialogSystemInternal.ResetVariables(true);
             DialogSystemInternal.StartConversation(c, null, ObvoLin.DialogSystem.Conversation.StartType.Start);
             Host.Run(0.5f, 0.1f);
             Assert.True(met.boolValue);
@@ -135,7 +134,6 @@ namespace Game.Tests
             for (int i = 0; i < lookup.variables.Count; i++)
                 lookup.variables[i].OnCreated(i);
             StartSystem(NewConversation(), lookup);
-            DialogSystemInternal.ResetVariables(true);
 
             met.boolValue = true;
             coins.intValue = 12;
