@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace DentedPixel
@@ -38,7 +39,7 @@ namespace DentedPixel
         {
             this.array = array;
             if (retrieveOldestItems)
-                oldestItems = new();
+                oldestItems = new(array.Where(go => go.activeSelf));
         }
 
         /// <summary>
@@ -47,8 +48,9 @@ namespace DentedPixel
         public void giveup(GameObject go)
         {
             go.SetActive(false);
+            // A free item is no longer among the taken ones that the queue holds.
             if (oldestItems != null)
-                oldestItems.Enqueue(go);
+                oldestItems = new Queue<GameObject>(oldestItems.Where(item => item != go));
         }
 
         public GameObject retrieve()

@@ -102,6 +102,18 @@ namespace Game.Tests
             Assert.False(second.activeSelf);
             Assert.Same(second, pool.retrieve());
             Assert.True(second.activeSelf);
+            Assert.Same(first, pool.retrieve());
+            Assert.Same(second, pool.retrieve());
+        }
+
+        [Fact]
+        public void PoolFromActiveInstancesHandsOutTheOldestTaken()
+        {
+            var items = new[] { new GameObject("a"), new GameObject("b") };
+            var pool = new LeanPool();
+            pool.init(items);
+            Assert.Same(items[0], pool.retrieve());
+            Assert.Same(items[1], pool.retrieve());
         }
     }
 }

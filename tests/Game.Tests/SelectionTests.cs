@@ -124,6 +124,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SpriteGraphicFadesToTheTargetTintedOnce()
+        {
+            var go = new GameObject("icon");
+            var sprite = go.AddComponent<SpriteGraphic>();
+            var tint = new Color(1f, 0.5f, 0.5f, 1f);
+            Host.SetField(sprite, "_spriteRenderer", go.GetComponent<SpriteRenderer>());
+            Host.SetField(sprite, "_color", tint);
+
+            sprite.CrossFadeColor(new Color(0.5f, 0.5f, 0.5f, 1f), 0.2f, true, true);
+            Host.Run(0.3f, 0.05f);
+            Assert.Equal(new Color(0.5f, 0.25f, 0.25f, 1f), sprite.spriteRenderer.color);
+
+            sprite.CrossFadeColor(Color.white, 0.2f, true, true);
+            Host.Step(0.05f);
+            Assert.Equal(new Color(0.75f, 0.375f, 0.375f, 1f), sprite.spriteRenderer.color);
+            Host.Run(0.3f, 0.05f);
+            Assert.Equal(tint, sprite.spriteRenderer.color);
+        }
+
+        [Fact]
         public void ExpandableLayoutStacksChildrenAndGrowsToHoldThem()
         {
             var go = new GameObject("list", typeof(RectTransform));

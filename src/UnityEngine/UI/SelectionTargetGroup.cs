@@ -73,8 +73,12 @@ namespace UnityEngine.UI
                 for (int c = 0; c < corners.Length; c++)
                 {
                     // Corners are taken into this object's local space so the bounds match
-                    // sizeDelta.
-                    totalBounds.Encapsulate(transform.InverseTransformPoint(corners[c]));
+                    // sizeDelta. The bounds start at the first corner, not at the local origin.
+                    Vector3 corner = transform.InverseTransformPoint(corners[c]);
+                    if (k == 0 && c == 0)
+                        totalBounds = new Bounds(corner, Vector3.zero);
+                    else
+                        totalBounds.Encapsulate(corner);
                 }
             }
 

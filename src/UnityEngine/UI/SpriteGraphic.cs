@@ -82,6 +82,11 @@ namespace UnityEngine.UI
             if (_spriteRenderer == null || (!useRGB && !useAlpha))
                 return;
 
+            // The fade runs between tinted colours: the renderer holds the tinted colour, and
+            // the target is tinted by the serialized colour. A white target with tint (1, 0.5,
+            // 0.5, 1) ends at (1, 0.5, 0.5, 1).
+            targetColor *= _color;
+
             // Stops a running fade so it cannot move the colour away from a target already
             // reached.
             if (_spriteRenderer.color.Equals(targetColor))
@@ -102,9 +107,7 @@ namespace UnityEngine.UI
 
         private void SetColor(Color c)
         {
-            // Each step is tinted by the serialized colour. A white target with tint (1, 0.5, 0.5,
-            // 1) ends at (1, 0.5, 0.5, 1).
-            _spriteRenderer.color = c * _color;
+            _spriteRenderer.color = c;
         }
     }
 }

@@ -130,8 +130,8 @@ namespace UnityEngine.UI
 		
 		public void AddSelectable(MySelectable s)
 		{
-			// Remove then Add keeps entries unique and moves a re-added entry to the end. List
-			// order decides which blockers apply in UpdateCursor.
+			// Remove then Add keeps entries unique and moves a re-added entry to the end of the
+			// list passed to OnMove.
 			m_selectables.Remove(s);
 			m_selectables.Add(s);
 		}
@@ -174,8 +174,9 @@ namespace UnityEngine.UI
 					if (!m_cursorSelectables[i].selectable.interactable)
 						continue;
 				}
-				// Flags claimed by an earlier blocker are removed here. An entry still passes if
-				// its remaining flags meet the group mask.
+				// Flags claimed by an earlier blocker are removed here. A blocker still passes if
+				// its remaining flags meet the group mask; other entries sharing a claimed flag
+				// are not collected below.
 				SelectionMask mask = m_cursorSelectables[i].selectionMask & ~masksToIgnore;
 				if (!mask.ContainsAnyFlags(selectionMask))
 					continue;
@@ -194,15 +195,16 @@ namespace UnityEngine.UI
 				if (g.Raycast(m_cursor.screenPosition, m_cursor.eventCamera))
 				{
 					// A blocker hit removes candidates already collected that share any of its
-					// mask flags. Adding its flags to masksToIgnore strips them from entries later
-					// in the list, so a blocker shadows matching entries whatever their order.
+					// mask flags. Adding its flags to masksToIgnore keeps later entries that share
+					// one from being collected, so a blocker shadows matching entries whatever their
+					// order.
 					if (m_cursorSelectables[i] is CursorBlocker)
 					{
 						//There can be multiple blockers
 						m_sortedGraphics.RemoveAll(item => item.selectionMask.ContainsAnyFlags(m_cursorSelectables[i].selectionMask)); // Remove the entire mask
 						masksToIgnore |= m_cursorSelectables[i].selectionMask;
 					}
-					else
+					else if (!m_cursorSelectables[i].selectionMask.ContainsAnyFlags(masksToIgnore))
 					{
 						m_sortedGraphics.Add(m_cursorSelectables[i]);
 					}
@@ -211,16 +213,16 @@ namespace UnityEngine.UI
 				}
 			}
 			
-			// alwaysOnTop entries sort first. Otherwise the entry whose pivot is nearest the
-			// cursor wins. Squared distance keeps the same order without a square root: distances
-			// 3 and 4 compare as 9 and 16.
+			// alwaysOnTop entries sort first. Among entries alike in that, the one whose pivot is
+			// nearest the cursor wins. Squared distance keeps the same order without a square
+			// root: distances 3 and 4 compare as 9 and 16.
 			m_sortedGraphics.Sort(
 				(g1, g2) =>
 				{
-					if (g1.alwaysOnTop)
+					if (g1.alwaysOnTop && !g2.alwaysOnTop)
 					{
 						return -1;
-					}else if (g2.alwaysOnTop)
+					}else if (g2.alwaysOnTop && !g1.alwaysOnTop)
 						return 1;
 					
 					float g1D = (m_cursor.position - g1.targetSelectionGraphic.rectTransform.position).sqrMagnitude;
