@@ -245,8 +245,9 @@ namespace ObvoLin
             float denominator = (dy12 * dx34 - dx12 * dy34);
 
             float t1 = ((p1.x - p3.x) * dy34 + (p3.y - p1.y) * dx34) / denominator;
-            // A zero denominator turns t1 into infinity here, and then every out value is NaN.
-            if (float.IsInfinity(t1))
+            // A zero denominator turns t1 into infinity, or NaN for collinear lines, and then every
+            // out value is NaN.
+            if (float.IsInfinity(t1) || float.IsNaN(t1))
             {
                 result = false;
                 segments_intersect = false;
@@ -414,9 +415,10 @@ namespace ObvoLin
         /// </summary>
         public static Vector2 ForcePointInsideRectangle(Rect rect, Vector2 dir, Vector2 point)
         {
-            // Extends the ray along dir by the squared length of rect.max. For example, max (3,4)
-            // with a unit dir gives 25 units.
-            var farAwayDir = (point + dir * rect.max.sqrMagnitude);
+            // Extends the ray along dir past the far side of the rectangle: the distance to its
+            // centre plus its diagonal. For example, a point 5 from the centre of a 3 by 4 rect
+            // with a unit dir gives 10 units.
+            var farAwayDir = (point + dir * ((point - rect.center).magnitude + rect.size.magnitude));
             
             var topLeftCorner = new Vector2(rect.xMin, rect.yMax);
             var topRightCorner = new Vector2(rect.xMax, rect.yMax);

@@ -80,7 +80,9 @@ namespace ObvoLin
         [Conditional("UNITY_EDITOR")]
         public static void Arc(Transform fromPos, float radius, float arcRad, int numSegments = 20)
         {
-            var currAngle = Mathf.Atan2(fromPos.right.y, fromPos.right.x);
+            // The points are local, so angle 0 is the transform's right once TransformPoint
+            // rotates them.
+            var currAngle = 0f;
             Vector3 previousPoint = Vector3.zero;
             for(int i = 0; i < numSegments + 1; ++i)
             {

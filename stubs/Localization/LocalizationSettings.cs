@@ -1,4 +1,4 @@
-// Stand-in for Unity Localization's LocalizationSettings: available, project and selected locales, the locale change event and the string database.
+// Stand-in for Unity Localization's LocalizationSettings: available, project and selected locales, the locale change event and the string and asset databases.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Localization.Tables;
@@ -15,6 +15,7 @@ namespace UnityEngine.Localization.Settings
     {
         private static readonly LocalesProvider s_AvailableLocales = new LocalesProvider();
         private static readonly LocalizedStringDatabase s_StringDatabase = new LocalizedStringDatabase();
+        private static readonly LocalizedAssetDatabase s_AssetDatabase = new LocalizedAssetDatabase();
         private static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
         private static Locale s_ProjectLocale;
         private static Locale s_SelectedLocale;
@@ -24,6 +25,8 @@ namespace UnityEngine.Localization.Settings
         public static LocalesProvider AvailableLocales => s_AvailableLocales;
 
         public static LocalizedStringDatabase StringDatabase => s_StringDatabase;
+
+        public static LocalizedAssetDatabase AssetDatabase => s_AssetDatabase;
 
         public static Locale ProjectLocale
         {

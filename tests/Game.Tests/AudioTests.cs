@@ -376,6 +376,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NoLipShapeIsSampledBeforeTheFirstLipEntry()
+        {
+            var face = ScriptableObject.CreateInstance<LipsyncActorData>();
+            var a = ScriptableObject.CreateInstance<LipsyncedAudio>();
+            Host.SetField(a, "LipList", new List<TimeStampLips> { new TimeStampLips { Frame = 15, LipID = (byte)Lips.O } });
+            a.SetLanguage("English");
+            byte rest = face.currentLipID;
+
+            face.SampleLips(a, 0.2f, true);
+            Assert.Equal(rest, face.currentLipID);
+            face.SampleLips(a, 0.6f, false);
+            Assert.Equal((byte)Lips.O, face.currentLipID);
+        }
+
+        [Fact]
+        public void LookingAtAnActorEndsASecondaryDartsLocalDirection()
+        {
+            var face = ScriptableObject.CreateInstance<LipsyncActorData>();
+            face.LookDartSecondary(Vector2.left, false);
+            face.LookSecondary(ScriptableObject.CreateInstance<DialogActor>());
+            Assert.False(face.secondaryTarget.localPosition);
+        }
+
+        [Fact]
         public void FaceIsSavedAndRestoredWithItsActor()
         {
             Traveller();

@@ -48,5 +48,29 @@ namespace Game.Tests
             Host.Step(0.1f);
             Assert.Equal(3, visible);
         }
+
+        [Fact]
+        public void SphereEnabledBeforeTheCameraIsCulledOnceTheCameraWakes()
+        {
+            var group = ScriptableObject.CreateInstance<CullingGroupData>();
+            var go = new GameObject("sphere");
+            go.SetActive(false);
+            var sphere = go.AddComponent<CullingSphere>();
+            Host.SetField(sphere, "_group", group);
+            Host.SetField(sphere, "_radius", 1f);
+            go.SetActive(true);
+
+            var camGo = new GameObject("camera");
+            camGo.SetActive(false);
+            camGo.transform.position = new Vector3(0, 0, -10);
+            var cam = camGo.AddComponent<Camera>();
+            cam.orthographic = true;
+            var culling = camGo.AddComponent<CullingGroupCameraComponent>();
+            Host.SetField(culling, "_camera", cam);
+            Host.SetField(culling, "_groups", new[] { group });
+            camGo.SetActive(true);
+            Host.Step(0.1f);
+            Assert.True(sphere.isVisible && sphere.hasBecomeVisible);
+        }
     }
 }

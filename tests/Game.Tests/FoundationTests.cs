@@ -78,6 +78,8 @@ namespace Game.Tests
             Assert.False(Geometry.FindIntersection(new Vector2(0, 0), new Vector2(2, 0), new Vector2(3, -1), new Vector2(3, 1), out hit));
             Assert.Equal(new Vector2(3, 0), hit);
             Assert.False(Geometry.FindIntersection(new Vector2(0, 0), new Vector2(2, 0), new Vector2(0, 1), new Vector2(2, 1), out hit));
+            Assert.False(Geometry.FindIntersection(new Vector2(0, 0), new Vector2(2, 0), new Vector2(3, 0), new Vector2(5, 0), out bool meet, out hit, out Vector2 close1, out Vector2 close2));
+            Assert.Equal(new Vector2(-2, -1), Geometry.ForcePointInsideRectangle(new Rect(-4, -4, 4, 4), Vector2.down, new Vector2(-2, 3)));
 
             Assert.Equal(new Vector3(1, 0, 0), Geometry.GetClosestPoint(Vector3.zero, new Vector3(2, 0, 0), new Vector3(1, 5, 0)));
             Assert.Equal(new Vector3(2, 0, 0), Geometry.GetClosestPoint(Vector3.zero, new Vector3(2, 0, 0), new Vector3(3, 1, 0)));

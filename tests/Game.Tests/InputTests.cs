@@ -50,8 +50,10 @@ namespace Game.Tests
         {
             var go = new GameObject("input");
             go.SetActive(false);
-            Host.SetField(go.AddComponent<InputWrapper>(), "_buttonMapping", CreateMapping());
+            InputButtonMapping mapping = CreateMapping();
+            Host.SetField(go.AddComponent<InputWrapper>(), "_buttonMapping", mapping);
             go.SetActive(true);
+            Assert.Same(mapping, InputButtonMapping.GetMapping());
             var listener = new Listener();
             InputWrapper.AddListener(listener);
             Host.Step(0.1f);
@@ -81,6 +83,30 @@ namespace Game.Tests
             InputWrapper.SetKeyboardMap(InputWrapper.KeyboardLayout.QWERTY);
             InputWrapper.player.SetButton(0, false);
             InputWrapper.RemoveListener(listener);
+        }
+
+        [Fact]
+        public void RumbleRunsForTheDurationAskedFor()
+        {
+            var go = new GameObject("input");
+            go.SetActive(false);
+            Host.SetField(go.AddComponent<InputWrapper>(), "_buttonMapping", CreateMapping());
+            go.SetActive(true);
+            Host.Step(0.1f);
+            Joystick pad = ReInput.ConnectJoystick(XboxPad, true);
+            InputWrapper.player.SetButton(0, true, pad);
+            Host.Step(0.1f);
+            var rumble = ScriptableObject.CreateInstance<RumbleData>();
+            rumble.IntensityCurve = AnimationCurve.Linear(0, 1, 1, 1);
+            rumble.Time = 2;
+
+            var handle = InputWrapper.VibrateController(rumble, 0.3f);
+            Assert.True(handle.ShouldPlay);
+            Host.Run(0.5f, 0.1f);
+            Assert.False(handle.ShouldPlay);
+
+            InputWrapper.player.SetButton(0, false);
+            ReInput.DisconnectJoystick(pad);
         }
     }
 }

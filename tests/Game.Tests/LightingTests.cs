@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ObvoLin.Lighting;
 using UnityEngine;
 using Xunit;
@@ -41,6 +42,25 @@ namespace Game.Tests
             for (int i = 0; i < count; i++)
                 xs[i] = values[i].x;
             return xs;
+        }
+
+        [Fact]
+        public void LightAddedByScriptFollowsItsTransform()
+        {
+            var light = new GameObject("light").AddComponent<Light_PP>();
+            light.transform.position = new Vector3(4, 1, 0);
+            light.radius = 2;
+            Assert.Equal(new Vector4(4, 1, 0, 0), light.lightPosition);
+            Assert.Equal(new Vector3(4, 1, 0), light.bounds.center);
+        }
+
+        [Fact]
+        public void DistanceComparerPutsImportantLightsFirstThenNearest()
+        {
+            Light_PP near = AddLight(1, false), mid = AddLight(2, true), far = AddLight(3, true);
+            var lights = new List<Light_PP> { far, near, mid };
+            lights.Sort(new LightDistanceComparer { CamPos = Vector3.zero });
+            Assert.Equal(new[] { mid, far, near }, lights);
         }
 
         [Fact]

@@ -53,6 +53,8 @@ namespace Game.Tests
 
             Assert.Same(frFont.font, text.font);
             Assert.Same(frFont.font.material, text.fontSharedMaterial);
+            localizedFont.SetFontByLanguage("en");
+            Assert.Same(enFont.font, text.font);
             var hello = new LocalizedTextObject("raw", "UI", "hello");
             Assert.Equal("Bonjour", hello.text);
             Assert.Equal("Hello", hello.textSourceLanguage);

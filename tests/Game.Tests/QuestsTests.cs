@@ -43,6 +43,11 @@ namespace Game.Tests
             quest.GiveQuest();
             Assert.Equal(QuestState.Complete, quest.questState);
             Assert.Equal(1, completed);
+
+            lookup.Init();
+            Assert.Equal(QuestState.Inactive, quest.questState);
+            quest.GiveQuest(2);
+            Assert.Equal(2, completed);
         }
     }
 }

@@ -58,13 +58,22 @@ namespace Game.Tests
 
             Assert.Equal(6, settings.vertexCount);
             Vector3[] v = mesh.vertices;
-            Assert.True(v[0] == new Vector3(0, 0, -0.5f));
-            Assert.True(v[1] == new Vector3(0, 0, 0.5f));
-            Assert.True(v[2] == new Vector3(5, 0, -0.75f));
-            Assert.True(v[5] == new Vector3(10, 0, 1f));
+            Assert.True(v[0] == new Vector3(0, 0, -0.25f));
+            Assert.True(v[1] == new Vector3(0, 0, 0.25f));
+            Assert.True(v[2] == new Vector3(5, 0, -0.375f));
+            Assert.True(v[5] == new Vector3(10, 0, 0.5f));
             Assert.Equal(new[] { 2, 0, 1, 3, 2, 1, 4, 2, 3, 5, 4, 3 }, mesh.triangles);
             Assert.Equal(new Vector2(5, 0), mesh.uv[2]);
             Assert.Equal(new Color(0.5f, 0, 0.5f, 1), mesh.colors[3]);
+        }
+
+        [Fact]
+        public void RotationOffsetRollsTheRibbonAboutThePath()
+        {
+            var mesh = new Mesh();
+            MeshGenerator.GeneratePlaneMesh(CreatePath(), mesh, new MeshGenerator.MeshSettings { segments = 2, rotationOffset = 90 });
+            Assert.True(mesh.vertices[0] == new Vector3(0, 0.5f, 0));
+            Assert.True(mesh.vertices[5] == new Vector3(10, -0.5f, 0));
         }
 
         [Fact]

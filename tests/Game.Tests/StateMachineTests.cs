@@ -48,6 +48,8 @@ namespace Game.Tests
             fsm.Init(owner);
 
             Assert.True(fsm.SetState(Mode.Idle));
+            fsm.OnStateExited += (left, next) => log.Add("left " + left + " for " + next);
+            fsm.OnStateEntered += (entered, prev) => log.Add("now " + entered + " after " + prev);
             Assert.True(fsm.ChangeState(Mode.Walk));
             Assert.True(fsm.inTransition);
             Assert.False(fsm.ChangeState(Mode.Idle));
@@ -58,7 +60,7 @@ namespace Game.Tests
             Assert.False(fsm.inTransition);
             Assert.Equal(Mode.Walk, fsm.currentStateName);
             Assert.Equal(Mode.Idle, fsm.previousStateName);
-            Assert.Equal(new[] { "set Idle", "exit Idle to Walk", "exited Idle", "enter Walk from Idle", "entered Walk" }, log);
+            Assert.Equal(new[] { "set Idle", "exit Idle to Walk", "exited Idle", "left Idle for Walk", "now Walk after Idle", "enter Walk from Idle", "entered Walk" }, log);
         }
 
         [Fact]

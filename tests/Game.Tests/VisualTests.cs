@@ -36,9 +36,13 @@ namespace Game.Tests
             var go = new GameObject("camera");
             go.SetActive(false);
             Host.SetField(go.AddComponent<DistanceTintBehaviour>(), "_tint", data);
+            DistanceTint.Init(go);
+            DistanceTint.SetGradientTransition(data, 0.2f);
+            Host.Run(0.3f, 0.1f);
+            var distance = (Texture2D)Shader.GetGlobalTexture("_DistanceTintTexture");
+            Assert.Equal(new Color(0.5f, 0, 0.5f, 1), distance.GetPixel(0, 64));
             go.SetActive(true);
 
-            var distance = (Texture2D)Shader.GetGlobalTexture("_DistanceTintTexture");
             var background = (Texture2D)Shader.GetGlobalTexture("_BakgroundGradientTint");
             Assert.True(DistanceTint.IsGloballyEnabled());
             Assert.Equal(new Color(0.5f, 0, 0.5f, 1), distance.GetPixel(0, 64));

@@ -50,8 +50,8 @@ namespace ObvoLin.Culling
 			_spheres[index].position = listener.position;
 			_spheres[index].radius = listener.radius;
 			// GetHighestCount(index) keeps the new slot inside the counted range even before the
-			// listener's own sphereIndex is set.
-			_group.SetBoundingSphereCount(GetHighestCount(index));
+			// listener's own sphereIndex is set. Without a group yet, Init counts it later.
+			_group?.SetBoundingSphereCount(GetHighestCount(index));
 			return index;
 		}
 

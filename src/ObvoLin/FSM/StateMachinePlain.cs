@@ -103,7 +103,8 @@ namespace ObvoLin.FSM
         public E currentStateName { get; private set; }
 
         /// <summary>
-        /// The first argument is the state entered and the second the state it left.
+        /// For OnStateEntered the first argument is the state entered and the second the state it
+        /// left; for OnStateExited the first is the state left and the second the state entered.
         /// </summary>
         public delegate void OnStateTransitionEvent(E state, E state2);
         public event OnStateTransitionEvent OnStateEntered; 
@@ -372,6 +373,7 @@ namespace ObvoLin.FSM
                 }
                 else
                     m_currentState.ExitState(newState.StateName);
+                OnStateExited?.Invoke(prevStateName, newState.StateName);
             }
 
             // The flag is cleared before the new state's enter hook runs, so that hook can request
@@ -384,7 +386,8 @@ namespace ObvoLin.FSM
             currentStateName = m_currentState.StateName;
             previousStateName = prevStateName;
            
-            // Runs before the enter hook. This path does not raise OnStateEntered.
+            // Both run before the enter hook.
+            OnStateEntered?.Invoke(m_currentState.StateName, prevStateName);
             OnStateWasChanged();
 
             if (m_currentState.EnterCoroutine)

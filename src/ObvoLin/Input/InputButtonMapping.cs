@@ -204,13 +204,14 @@ namespace ObvoLin.Input
         }
 
         /// <summary>
-        /// Runs once per instance; a second instance still overwrites the shared static tables when
-        /// it initializes.
+        /// Runs once per instance; a second instance still overwrites the shared static tables and
+        /// the mapping GetMapping returns when it initializes.
         /// </summary>
         public void Init()
         {
             if (_initialized)
                 return;
+            loadedLookup = this;
             defaultAzertyMap = _defaultAzertyMap;
             defaultJoystickMap = _defaultJoystickMap;
             defaultPS4Map = _defaultPS4Map;
@@ -294,22 +295,22 @@ namespace ObvoLin.Input
 
         public static string GetSpriteTagForAction(int inputID)
         {
-            return GetVisualDef(inputID).representation;
+            return GetVisualDef(inputID)?.representation;
         }
 
         public static Sprite GetSpriteForAction(int inputID)
         {
-            return GetVisualDef(inputID).staticImage;
+            return GetVisualDef(inputID)?.staticImage;
         }
 
         public static string GetTextRepresentationForAction(int inputID)
         {
-            return GetVisualDef(inputID).textRepresentation;
+            return GetVisualDef(inputID)?.textRepresentation;
         }
 
         /// <summary>
         /// Logs and returns null for an unknown action, so the Sprite, tag and text helpers above
-        /// then throw on the null.
+        /// then return null too.
         /// </summary>
         public static VisualDef GetVisualDef(int inputID)
         {

@@ -376,17 +376,17 @@ namespace ObvoLin.Input
                     vibrationReference.Add(cref);
                     // Coroutines run on the first InputWrapper instance, which must exist and be
                     // active.
-                    m_instance.StartCoroutine(m_instance.VibrateController(cref, data));
+                    m_instance.StartCoroutine(m_instance.VibrateController(cref, data, time));
                 }
             }
             return cref;
         }
 
         /// <summary>
-        /// Plays the curve over data.Time seconds, then stops the motors and removes the handle
-        /// from the active list.
+        /// Plays the curve for time seconds, then stops the motors and removes the handle from the
+        /// active list.
         /// </summary>
-        System.Collections.IEnumerator  VibrateController(ControllerVibrationReference cref, RumbleData data)
+        System.Collections.IEnumerator  VibrateController(ControllerVibrationReference cref, RumbleData data, float time)
         {
             float t = 0;
             if (cref.switchVib && !cref.data.IsLooped)
@@ -395,7 +395,7 @@ namespace ObvoLin.Input
                 yield break;
             }
             
-            while ( t < data.Time)
+            while ( t < time)
             {
                 if (!cref.isValid())
                 {

@@ -406,7 +406,7 @@ namespace ObvoLin.Lighting
 
         /// <summary>
         /// RefreshBounds reads _scaledLightBounds, so that cache must be filled first. Needs
-        /// m_transform, which is set in Reset.
+        /// m_transform, which is set in Awake and Reset.
         /// </summary>
         private void RecalculateBounds()
         {
@@ -503,6 +503,11 @@ namespace ObvoLin.Lighting
             final.x = 1 / decr;
             final.y = -cosHalf * final.x;
             return final;
+        }
+
+        void Awake()
+        {
+            m_transform = transform;
         }
 
         void Reset()

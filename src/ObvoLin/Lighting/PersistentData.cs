@@ -115,9 +115,9 @@ namespace ObvoLin.Lighting
 
         public int Compare(Light_PP x, Light_PP y)
         {
-            // Lights whose importance differs compare as equal, so distance only orders lights
+            // Lights whose importance differs sort important first, so distance only orders lights
             // that share the same importance.
-            if (x.Important != y.Important) return 0;
+            if (x.Important != y.Important) return y.Important.CompareTo(x.Important);
             // Squared distance keeps the same order as true distance without a square root; nearer
             // lights sort first.
             float dx = (x.transform.position - CamPos).sqrMagnitude;

@@ -507,6 +507,7 @@ namespace ObvoLin.Lipsync
         {
             _secondaryTarget.SetTarget(p);
             _secondaryTarget.IsValid = true;
+            _secondaryTarget.SetLocal(false);
         }
         public void ResetLookSecondary()
         {

@@ -191,6 +191,7 @@ namespace ObvoLin.Lipsync
 		{
 			// A prev of -1 means "search from the start"; it is also returned unchanged when no
 			// entry matches, so callers can see -1 again.
+			int current = prev;
 			if (prev == -1)
 				prev = 0;
 
@@ -214,7 +215,7 @@ namespace ObvoLin.Lipsync
 					}
 				}
 			}
-			return prev;
+			return current;
 		}
 
 		public bool ShouldUpdateLips(float time, out int index)
@@ -235,8 +236,8 @@ namespace ObvoLin.Lipsync
 			int i = GetCurrentLipIndex(frame, m_lastLipIndex);
 			index = i;
 			// Compared against the index before the reset, so a seek that lands on the same entry
-			// reports no change.
-			return i != prev;
+			// reports no change. A -1 result, before the first entry, never triggers an update.
+			return i != prev && i >= 0;
 		}
 
 		public bool ShouldUpdateLips(float time, int current, out int index)
@@ -253,7 +254,7 @@ namespace ObvoLin.Lipsync
 
 			int i = GetCurrentLipIndex(frame, current);
 			index = i;
-			return i != prev;
+			return i != prev && i >= 0;
 		}
 
 		public byte GetLipsByte(int index)

@@ -49,7 +49,7 @@ namespace ObvoLin.Localization
         }
 
         /// <summary>
-        /// Through this path the font lookup returns null, so newData.font would throw.
+        /// language is a locale code, for example "fr".
         /// </summary>
         public void SetFontByLanguage(string language)
         {

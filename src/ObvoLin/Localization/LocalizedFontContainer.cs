@@ -2,6 +2,7 @@ namespace ObvoLin.Localization
 {
     using UnityEngine;
     using UnityEngine.Localization;
+    using UnityEngine.Localization.Settings;
 
     /// <summary>
     /// Shared font asset that reloads its localized data before text listeners update.
@@ -47,10 +48,14 @@ namespace ObvoLin.Localization
             _data = _font.LoadAsset();
         }
 
+        /// <summary>
+        /// language is a locale code, for example "fr"; the font comes from the same table entry
+        /// as data, in that locale.
+        /// </summary>
         public LocalizedFontData GetFontByLanguage(string language)
         {
-            string mainTrans = Localization.GetLocalizedText(_fontKey, language);
-            return Localization.GetFontObject(ref mainTrans);
+            Locale locale = LocalizationSettings.AvailableLocales.GetLocale(new LocaleIdentifier(language));
+            return LocalizationSettings.AssetDatabase.GetLocalizedAsset<LocalizedFontData>(_font.TableReference, _font.TableEntryReference, locale);
         }
     }
 }

@@ -59,11 +59,12 @@ namespace ObvoLin.Quests
 
         /// <summary>
         /// Has to run before any Give, Unlock or Complete call, because those go through _lookup.
-        /// It also resets each entry to its initial unlocked state.
+        /// It also resets the quest to Inactive and each entry to its initial unlocked state.
         /// </summary>
         public void Init(QuestLookup l)
         {
             _lookup = l;
+            _state = QuestState.Inactive;
 
             for(int i = 0; i < _entries.Length; i++)
             {

@@ -124,9 +124,9 @@ namespace ObvoLin.Splines
 
                 float width = spline.EvaluateWidth(ntime);
 
-                //Apply Rotation
-                up3 = Quaternion.AngleAxis(settings.rotationOffset, Vector3.forward) * up3;
-                forward3 = Quaternion.AngleAxis(settings.rotationOffset, Vector3.forward) * forward3;
+                //Apply Rotation, about the path's own tangent
+                up3 = Quaternion.AngleAxis(settings.rotationOffset, forward3) * up3;
+                forward3 = Quaternion.AngleAxis(settings.rotationOffset, forward3) * forward3;
 
                 //Calculate right
                 Vector3 right;
@@ -135,11 +135,11 @@ namespace ObvoLin.Splines
                     Vector3 normal = Vector3.Cross(up3, forward3);
                     // Half the ribbon's width on each side, scaled by the setting and the spline's
                     // own width at this point.
-                    right = normal.normalized * settings.width * width;
+                    right = normal.normalized * settings.width * width * 0.5f;
                 }
                 else //RotationMode.Local_Up
                 {
-                    right = up3.normalized * settings.width * width;
+                    right = up3.normalized * settings.width * width * 0.5f;
                 }
                 Vector3 localPos = pos3;
 

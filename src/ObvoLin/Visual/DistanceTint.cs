@@ -188,8 +188,8 @@ namespace ObvoLin.Visual
             }
 
             // A new blend starts from the previous target, not from the mid-blend colours of a
-            // cancelled one.
-            fromGradient = m_currentGradient;
+            // cancelled one. With no gradient set yet it starts from g itself.
+            fromGradient = m_currentGradient ? m_currentGradient : g;
             targetGradient = g;
             // Current switches to the target at once, so refreshes after the blend ends use the
             // new gradient.
