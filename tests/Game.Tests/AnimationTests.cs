@@ -92,6 +92,8 @@ namespace Game.Tests
             var mapping = ScriptableObject.CreateInstance<AnimationTreeMapping>();
             Host.SetField(mapping, "_skeletonData", asset);
             Host.SetField(mapping, "_animations", mapped);
+            var hum = new FMODUnity.EventReference { Guid = FMOD.Studio.StudioHost.RegisterEvent("event:/Traveller/Hum", 1000, loop: true) };
+            Host.SetField(mapping, "_audio", new List<AnimationTreeMapping.MappedAudio> { new AnimationTreeMapping.MappedAudio { AudioRef = 0, Event = hum } });
             Host.SetField(mapping, "_layers", new List<AnimationTreeMapping.LayerMapping> { new AnimationTreeMapping.LayerMapping { Layer = 1, Track = 1 } });
             mapping = Object.Instantiate(mapping);
 
@@ -227,12 +229,18 @@ namespace Game.Tests
             _tree.LoadSelf();
             Assert.Equal(Idle, _tree.baseLayer.currentStateID); // nothing written yet: initial states
 
+            Frames(1f);
             _tree.SetState(Wave);
             _tree.SetState(Blink);
             _tree.ResetTree();
             _tree.LoadSelf();
             Assert.Equal(Wave, _tree.baseLayer.currentStateID);
             Assert.Equal(Blink, _tree.animationLayers[0].currentStateID);
+
+            // The next update advances the loaded states by one frame, not by the level's whole time.
+            Frames(0.05f);
+            Assert.True(_tree.IsInState(Wave));
+            Assert.Equal(0.05f, _tree.baseLayer.currentState.currentLocalTime, 3);
         }
 
         [Fact]
@@ -241,6 +249,7 @@ namespace Game.Tests
             var skeleton = Bind(out SkeletonData data);
             var wave = _tree.GetState(Wave);
             Host.SetField(wave, "_animations", new[] { 1, 0 });
+            Assert.Equal(1, wave.GetAnimation()); // a sequence starts with its first clip
             _tree.SetState(Wave);
             Assert.Same(data.FindAnimation("wave"), Playing(skeleton, 0));
             Frames(0.65f);
@@ -260,6 +269,57 @@ namespace Game.Tests
 
             _tree.SetState(Idle, instant: true);
             Assert.Equal(1f, skeleton.state.GetCurrent(0).TrackTime);
+        }
+
+        [Fact]
+        public void AfterAnAnimatedTransitionTheStatesLoopStartsWithItsClip()
+        {
+            Bind(out _);
+            var wave = _tree.GetState(Wave);
+            Host.SetField(wave, "_audioLoop", 0);
+            Host.SetField(_tree.GetState(Idle).GetTransitionByTarget(Wave), "_animation", 3);
+            var loop = Host.GetField<AnimationTreeBindingBehaviour.AudioEvent>(_animator, "_audioLoop");
+            _tree.SetState(Wave);
+            Assert.Equal(-1, loop.EventID);
+            Frames(0.25f);
+            Assert.Equal(0, loop.EventID);
+
+            // With its clip unmapped there is nothing to wait for: the sound and loop start at once.
+            _tree.SetState(Idle);
+            Assert.Equal(-1, loop.EventID);
+            Host.SetField(wave, "_animations", new[] { 9 });
+            Host.SetField(wave, "_audio", 0);
+            _tree.SetState(Wave);
+            Assert.Equal(0, loop.EventID);
+        }
+
+        [Fact]
+        public void MixMatchSkinCombinesItsPicksWithoutChangingThem()
+        {
+            var data = new SkeletonData();
+            data.AddBone("root", null, 0, 0);
+            int hat = data.AddSlot("hat", "root", "hat");
+            foreach (string n in new[] { "default", "plain", "coat", "satchel" })
+                data.AddSkin(n);
+            data.AddSkin("cap").SetAttachment(hat, "hat", new PointAttachment());
+            var skin = ScriptableObject.CreateInstance<MixMatchSkin>();
+            skin.Data = SkeletonDataAsset.CreateRuntimeInstance(data);
+            MixMatchSkin.SkinConfig[] Pick(string n) => new[] { new MixMatchSkin.SkinConfig { SkinName = n } };
+            skin._Base = Pick("plain");
+            skin._Body = Pick("coat");
+            skin._Bag = Pick("satchel");
+            skin._Hat = Pick("cap");
+            skin.Init();
+
+            var go = new GameObject("traveller");
+            go.SetActive(false);
+            var skeleton = go.AddComponent<SkeletonAnimationPP>();
+            skeleton.skeletonDataAsset = skin.Data;
+            go.SetActive(true);
+            skeleton.Skeleton.SetSkin(skin.GetSkin(FacingDirection.None));
+            Assert.NotNull(skeleton.Skeleton.GetAttachment("hat", "hat"));
+            skeleton.Skeleton.SetSkin(data.FindSkin("plain"));
+            Assert.Null(skeleton.Skeleton.GetAttachment("hat", "hat"));
         }
 
         [Fact]

@@ -198,6 +198,45 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MusicKeepsItsLayerOverrideThroughARestartAndASave()
+        {
+            var music = Music("event:/Music/Forest");
+            music.HasLayers = true;
+            Host.SetField(music, "_layers", new[]
+            {
+                new MusicReference.LayerData { LayerID = 1, Name = "calm", TargetValue = 0 },
+                new MusicReference.LayerData { LayerID = 2, Name = "tense", TargetValue = 5 },
+            });
+            music.PlayMusic();
+            music.OverrideLayer(true, 1);
+            Assert.Equal(1, music.Save().LO);
+
+            music.PlayMusic();
+            Host.GetField<EventInstance>(music, "_musicInstance").getParameterByName("Music_Layer", out float layer);
+            Assert.Equal(5f, layer);
+        }
+
+        [Fact]
+        public void ReplayedSoundsReleaseTheirOldInstance()
+        {
+            var music = Music("event:/Music/Forest");
+            var wind = ScriptableObject.CreateInstance<AudioReference>();
+            Host.SetField(wind, "_audioEvent", new EventReference { Guid = StudioHost.RegisterEvent("event:/Ambience/Wind", 60000, loop: true) });
+            var cave = ScriptableObject.CreateInstance<SnapshotReference>();
+            Host.SetField(cave, "_audioEvent", new EventReference { Guid = StudioHost.RegisterEvent("snapshot:/Cave", 0) });
+            music.PlayMusic();
+            wind.Play();
+            cave.PlaySnapshot();
+            var old = new[] { Host.GetField<EventInstance>(music, "_musicInstance"), Host.GetField<EventInstance>(wind, "audioInstance"), Host.GetField<EventInstance>(cave, "snapshotInstance") };
+
+            music.PlayMusic();
+            wind.Play();
+            cave.PlaySnapshot();
+            Host.Step(0.05f);
+            Assert.All(old, i => Assert.False(i.isValid()));
+        }
+
+        [Fact]
         public void EmitterPlaysAndStopsOnItsFlaggedEvents()
         {
             var sound = new EventReference { Guid = StudioHost.RegisterEvent("event:/Ambience/Birds", 10000, loop: true) };
@@ -228,6 +267,22 @@ namespace Game.Tests
             var both = Emitter(null, sound, AudioEmitter.MyEmitterGameEvent.ObjectEnable, AudioEmitter.MyEmitterGameEvent.ObjectEnable);
             Host.Step(0.05f);
             Assert.False(both.IsPlaying());
+
+            // A collision tag lets only colliders with that tag play or stop the event.
+            var gate = Emitter(null, sound, AudioEmitter.MyEmitterGameEvent.CollisionEnter2D, AudioEmitter.MyEmitterGameEvent.CollisionExit2D);
+            gate.CollisionTag = "Player";
+            var deer = new GameObject("deer").AddComponent<BoxCollider2D>();
+            var player = new GameObject("player").AddComponent<BoxCollider2D>();
+            player.gameObject.tag = "Player";
+            gate.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D(deer));
+            Host.Step(0.05f);
+            Assert.False(gate.IsPlaying());
+            gate.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D(player));
+            Host.Step(0.05f);
+            Assert.True(gate.IsPlaying());
+            gate.gameObject.SendMessage("OnCollisionExit2D", new Collision2D(deer));
+            Host.Step(0.05f);
+            Assert.True(gate.IsPlaying());
         }
 
         // ---- Lipsync ----

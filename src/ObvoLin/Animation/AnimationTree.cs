@@ -354,7 +354,7 @@ namespace ObvoLin.Animation {
             l.SetState(s, d);
             // Anything other than the layer's initial state marks the tree as changed. Only then
             // does SaveSelf write anything.
-            if(id != l.initState)
+            if(id != (l == _baseLayer ? _initState : l.initState))
                 _hasChanged                     =   true;
             // Saving happens before EnterState, so the stored state ids already hold the new state
             // when bindings react to it.
@@ -700,8 +700,9 @@ namespace ObvoLin.Animation {
                 _animationLayers[i].SetState(GetState(state), null);
                 _animationLayers[i].EnterState(true, false, true);
             }
-            // The stored float is the real time written by Save. A missing value gives 0.
-            _lastUpdated            =   r.GetFloatValue(0, 0f);
+            // The stored float is the real time written by Save. As with SetState's updateTime, the
+            // update clock is backdated by the real time elapsed since then; a missing value adds none.
+            _lastUpdated            =   TimeManager.timeSinceLevelLoad - (TimeManager.currentTimeReal - r.GetFloatValue(0, TimeManager.currentTimeReal));
             
             // Slots are read with default -1, in the same order Save wrote them.
             if(gear) {

@@ -109,7 +109,7 @@ namespace ObvoLin.Animation
             switch (_playback)
             {
                 case AnimationPlaybackStyle.Sequence:
-                    return 0;
+                    return _animations[0];
 
                 case AnimationPlaybackStyle.Random:
                     return _animations[UnityEngine.Random.Range(0, _animations.Length)];

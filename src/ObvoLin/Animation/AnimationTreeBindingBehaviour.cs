@@ -378,11 +378,20 @@ namespace ObvoLin.Animation
                         // data defaults, and only the last clip may loop.
                         TrackEntry entry = AddAnimation(_animationMapping.GetAnimation(state.animations[i]), trackID, state.holdPrevious, i == 0 ? transition.Blend : -1,
                             i == state.animations.Length - 1 ? state.loop : false);
-                        if (i == 0 && aud >= 0)
+                        if (i == 0)
                         {
                             // Captured into locals so the lambda does not read a state that may
-                            // have changed by the time the entry starts.
-                            entry.Start += (c) => { PlayAudio(aud); PlayAudioLoop(audloop, layer); };
+                            // have changed by the time the entry starts. An unmapped clip queues
+                            // nothing to wait for, so the sounds start at once.
+                            if (entry != null)
+                            {
+                                entry.Start += (c) => { PlayAudio(aud); PlayAudioLoop(audloop, layer); };
+                            }
+                            else
+                            {
+                                PlayAudio(aud);
+                                PlayAudioLoop(audloop, layer);
+                            }
                         }
                         if (i == state.animations.Length - 1)
                         {
@@ -394,9 +403,14 @@ namespace ObvoLin.Animation
                 {
                     int anim = state.GetAnimation();
                     TrackEntry entry = AddAnimation(_animationMapping.GetAnimation(anim), trackID, state.holdPrevious, transition.Blend, state.loop);
-                    if (aud >= 0)
+                    if (entry != null)
                     {
                         entry.Start += (c) => { PlayAudio(aud); PlayAudioLoop(audloop, layer); };
+                    }
+                    else
+                    {
+                        PlayAudio(aud);
+                        PlayAudioLoop(audloop, layer);
                     }
                     TrackAnimation(state.NodeID, anim);
                 }

@@ -113,7 +113,8 @@ namespace ObvoLin.Animation
         /// </summary>
         public override Skin GetSkin(FacingDirection d)
         {
-            Skin s = GetSkin(ref _Base);
+            Skin s = new Skin("mixmatch");
+            s.AddSkin(GetSkin(ref _Base));
             s.AddSkin(GetSkin(ref _Body));
             s.AddSkin(GetSkin(ref _Bag));
             s.AddSkin(GetSkin(ref _Hat));

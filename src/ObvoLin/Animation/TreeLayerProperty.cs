@@ -24,7 +24,6 @@ namespace ObvoLin.Animation
         {
             var a = attribute as TreeLayerProperty;
             position = EditorGUI.PrefixLabel(position, label);
-            EditorGUI.BeginChangeCheck();
             if (a.dataField != null && a.dataField != "" && property.serializedObject.targetObject.GetType().GetField(a.dataField) != null)
             {
                 var asset = property.serializedObject.targetObject.GetType().GetField(a.dataField).GetValue(property.serializedObject.targetObject) as AnimationTree;
@@ -46,6 +45,7 @@ namespace ObvoLin.Animation
                         curSel = 0;
                         property.intValue = -1;
                     }
+                    EditorGUI.BeginChangeCheck();
                     int index = EditorGUI.Popup(position, label.text, curSel, list.ToArray());
                     if (EditorGUI.EndChangeCheck())
                     {

@@ -25,7 +25,6 @@ namespace ObvoLin.Animation
         {
             var a = attribute as TreeStateProperty;
             position = EditorGUI.PrefixLabel(position, label);
-            EditorGUI.BeginChangeCheck();
             if(a.dataField != null && a.dataField != "" && property.serializedObject.targetObject.GetType().GetField(a.dataField) != null)
             {
                 var asset = property.serializedObject.targetObject.GetType().GetField(a.dataField).GetValue(property.serializedObject.targetObject) as AnimationTree;
@@ -47,6 +46,7 @@ namespace ObvoLin.Animation
                         curSel = 0;
                         property.intValue = -1;
                     }
+                    EditorGUI.BeginChangeCheck();
                     int index = EditorGUI.Popup(position, label.text, curSel, list.ToArray());
                     if (EditorGUI.EndChangeCheck())
                     {

@@ -323,14 +323,20 @@ namespace ObvoLin.Audio
 			HandleGameEvent(MyEmitterGameEvent.ObjectDisable);
 		}
 
-		void OnCollisionEnter2D()
+		void OnCollisionEnter2D(Collision2D other)
 		{
-			HandleGameEvent(MyEmitterGameEvent.CollisionEnter2D);
+			if (string.IsNullOrEmpty(CollisionTag) || other.gameObject.CompareTag(CollisionTag))
+			{
+				HandleGameEvent(MyEmitterGameEvent.CollisionEnter2D);
+			}
 		}
 
-		void OnCollisionExit2D()
+		void OnCollisionExit2D(Collision2D other)
 		{
-			HandleGameEvent(MyEmitterGameEvent.CollisionExit2D);
+			if (string.IsNullOrEmpty(CollisionTag) || other.gameObject.CompareTag(CollisionTag))
+			{
+				HandleGameEvent(MyEmitterGameEvent.CollisionExit2D);
+			}
 		}
 	}
 }

@@ -331,8 +331,12 @@ namespace ObvoLin.Audio
 		{
 			if(m_queuedCallbacks.Count > 0)
 			{
-				m_queuedCallbacksCurrent.AddRange(m_queuedCallbacks);
-				m_queuedCallbacks.Clear();
+				// Locked against FMOD's callback thread, which appends to the same list.
+				lock (m_queuedCallbacks)
+				{
+					m_queuedCallbacksCurrent.AddRange(m_queuedCallbacks);
+					m_queuedCallbacks.Clear();
+				}
 				for (int i = 0; i < m_queuedCallbacksCurrent.Count; i++)
 				{
 					ParseCallback(m_queuedCallbacksCurrent[i]);
@@ -573,10 +577,13 @@ namespace ObvoLin.Audio
 						SOUND_INFO info;
 						// The line name is looked up among loaded audio tables, so the language
 						// bank must be loaded first. If the lookup or sound creation fails, the
-						// callback still returns OK and no sound is attached.
+						// callback still returns OK and no sound is attached; as no sound will
+						// stop, the line is reported stopped here.
 						RESULT result = RuntimeManager.StudioSystem.getSoundInfo(evtName, out info);
 						if (result != RESULT.OK)
 						{
+							if(userdata.NotifyIndex != 0)
+								lock (m_queuedCallbacks) m_queuedCallbacks.Add(new CallbackData(userdata.NotifyIndex, new CallbackEventData() { EventType = NotifyEventType.Stopped, EventName = evtName }));
 							break;
 						}
 
@@ -588,6 +595,8 @@ namespace ObvoLin.Audio
 							createSoundResult = RuntimeManager.CoreSystem.createStream(info.name_or_data, info.mode, ref info.exinfo, out sound);
 						if (createSoundResult != RESULT.OK)
 						{
+							if(userdata.NotifyIndex != 0)
+								lock (m_queuedCallbacks) m_queuedCallbacks.Add(new CallbackData(userdata.NotifyIndex, new CallbackEventData() { EventType = NotifyEventType.Stopped, EventName = evtName }));
 							break;
 						}
 
@@ -598,12 +607,12 @@ namespace ObvoLin.Audio
 					break;
 				case EVENT_CALLBACK_TYPE.SOUND_PLAYED:
 					if(userdata.NotifyIndex != 0)
-						m_queuedCallbacks.Add(new CallbackData(userdata.NotifyIndex, new CallbackEventData() {EventType = NotifyEventType.Started, EventName = evtName}));
+						lock (m_queuedCallbacks) m_queuedCallbacks.Add(new CallbackData(userdata.NotifyIndex, new CallbackEventData() {EventType = NotifyEventType.Started, EventName = evtName}));
 					break;
 				case EVENT_CALLBACK_TYPE.SOUND_STOPPED:
 					
 					if(userdata.NotifyIndex != 0)
-						m_queuedCallbacks.Add(new CallbackData( userdata.NotifyIndex, new CallbackEventData() { EventType = NotifyEventType.Stopped, EventName = evtName }));
+						lock (m_queuedCallbacks) m_queuedCallbacks.Add(new CallbackData( userdata.NotifyIndex, new CallbackEventData() { EventType = NotifyEventType.Stopped, EventName = evtName }));
 
 					break;
 				case EVENT_CALLBACK_TYPE.DESTROY_PROGRAMMER_SOUND:

@@ -78,6 +78,7 @@ namespace ObvoLin.Audio
 
         [System.NonSerialized] int m_cachedLayer = -1;
         [System.NonSerialized] bool m_layerOverridden = false;
+        [System.NonSerialized] int m_overrideLayer = 0;
         [System.NonSerialized] bool m_paused = false;
         /// <summary>
         /// Does nothing when the sound isn't Pausable or is already paused through Pause, so a menu
@@ -95,20 +96,23 @@ namespace ObvoLin.Audio
         
         
 		/// <summary>
-		/// Any current instance is faded out before a new one is created. The cached layer, if any,
-		/// is reapplied, otherwise InitLayer is used. Returns false if creation throws.
+		/// Any current instance is faded out and released before a new one is created. The cached
+		/// layer, if any, is reapplied, otherwise InitLayer is used, and an active layer override
+		/// is applied again. Returns false if creation throws.
 		/// </summary>
 		public bool Play(bool skipIntro = false)
 		{
 			if(audioInstance.isValid())
 			{
 				audioInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+				audioInstance.release();
 			}
 
 			try
 			{
 				audioInstance = RuntimeManager.CreateInstance(_audioEvent);
 				SetLayer(m_cachedLayer >= 0 ? m_cachedLayer : InitLayer);
+				if (m_layerOverridden) OverrideLayer(true, m_overrideLayer);
 				SkipIntro(skipIntro);
 				audioInstance.start();
 	            m_paused = false;
@@ -217,6 +221,7 @@ namespace ObvoLin.Audio
 			m_layerOverridden = o;
 			if(o)
 			{
+				m_overrideLayer = l;
 				if (audioInstance.isValid())
 					audioInstance.setParameterByName("MusicLayer", Layers[l].TargetValue);
 			}

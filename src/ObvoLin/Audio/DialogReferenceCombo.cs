@@ -94,7 +94,7 @@ namespace ObvoLin.Audio
             float length = 0;
             for (int i = 0; i < Variations.Count; i++)
             {
-                if (Variations[i].defaultLength > length)
+                if (Variations[i] != null && Variations[i].defaultLength > length)
                 {
                     index = i;
                     length = Variations[i].defaultLength;

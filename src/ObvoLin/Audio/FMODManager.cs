@@ -126,6 +126,7 @@ namespace ObvoLin.Audio
             attachment.transform = transform;
             attachment.instance = instance;
             attachment.rigidBody = rigidBody;
+            attachment.rigidBody2D = null;
         }
 
         public static void AttachInstanceToGameObject(FMOD.Studio.EventInstance instance, IAudioTransformScaler transform, Rigidbody2D rigidBody2D)

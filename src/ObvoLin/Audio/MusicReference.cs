@@ -129,15 +129,17 @@ namespace ObvoLin.Audio
 
             if (_musicInstance.isValid())
             {
-                // The old instance fades out and is not released, so it may overlap the new one
-                // briefly.
+                // The old instance fades out, so it may overlap the new one briefly. Releasing it
+                // frees it once the fade-out ends.
                 _musicInstance.stop(STOP_MODE.ALLOWFADEOUT);
+                _musicInstance.release();
             }
             try
             {
                 _musicInstance = FMODUnity.RuntimeManager.CreateInstance(_audioEvent);
                 // Layer and intro are set before start so the first frame already uses them.
                 SetLayer(_cachedLayer >= 0 ? _cachedLayer : _initLayer);
+                if (_layerOverridden) OverrideLayer(true, _overrideLayer);
                 SkipIntro(skipIntro);
                 // Zero means from the start; positions are in milliseconds.
                 if (playPos > 0) SetPlayPosition(playPos);
@@ -293,6 +295,7 @@ namespace ObvoLin.Audio
             _layerOverridden = o;
             if (o)
             {
+                _overrideLayer = l;
                 // Indexes by array position, not LayerID, unlike SetLayer; an invalid position
                 // throws.
                 if (_musicInstance.isValid()) _musicInstance.setParameterByName("Music_Layer", _layers[l].TargetValue);
@@ -334,7 +337,7 @@ namespace ObvoLin.Audio
         }
 
         /// <summary>
-        /// Saved and loaded only; no method here applies it.
+        /// The array position of the override layer, reapplied by PlayMusic while the override is on.
         /// </summary>
         [NonSerialized]
         private int _overrideLayer;

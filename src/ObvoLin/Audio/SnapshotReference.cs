@@ -31,8 +31,9 @@ namespace ObvoLin.Audio
         {
             if (snapshotInstance.isValid())
             {
-                // Fades out the old instance without releasing it before making a new one.
+                // Fades out and releases the old instance before making a new one.
                 snapshotInstance.stop(STOP_MODE.ALLOWFADEOUT);
+                snapshotInstance.release();
             }
             snapshotInstance = FMODUnity.RuntimeManager.CreateInstance(_audioEvent);
             snapshotInstance.start();

@@ -99,6 +99,17 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
+        /// <summary>A parameter never set reads 0.</summary>
+        public RESULT getParameterByName(string name, out float value)
+        {
+            InstanceModel i = StudioHost.FindInstance(handle);
+            value = 0f;
+            if (i == null)
+                return RESULT.ERR_INVALID_HANDLE;
+            i.Parameters.TryGetValue(StudioHost.ParameterId(name), out value);
+            return RESULT.OK;
+        }
+
         public RESULT setParameterByID(PARAMETER_ID id, float value, bool ignoreseekspeed = false)
         {
             InstanceModel i = StudioHost.FindInstance(handle);
