@@ -138,8 +138,8 @@ namespace MelvaTor
 			}
 
 			// The tween always runs 0 to 1; UpdateTransition maps that onto the stored from and
-			// target values.
-			m_tweenID = LeanTween.value(tweenObject, UpdateTransition, 0, 1, time).setDelay(delay).id;
+			// target values. It drives the colour too, so it is also the colour tween.
+			m_tweenID = m_tweenColorID = LeanTween.value(tweenObject, UpdateTransition, 0, 1, time).setDelay(delay).id;
 		}
 
 		/// <summary>
@@ -173,6 +173,7 @@ namespace MelvaTor
 			else
 			{
 				_currentTransition = data;
+				targetColor = data.TargetColor;
 				if (_currentTransition.Transition == TransitionType.FadeIn || _currentTransition.Transition == TransitionType.FadeOut)
 				{
 					if (_currentTransition.FadeFromCurrent)
@@ -191,7 +192,9 @@ namespace MelvaTor
 						RefreshMaterialColor();
 					}
 
-					// Fades use a full threshold of 1 so only the colour and alpha show.
+					// Fades use a full threshold of 1 so only the colour and alpha show; it is also
+					// the target that saving reports while the fade runs.
+					targetTransitionValue = 1;
 					SetTransitionValue(1);
 				}
 				else if (_currentTransition.Transition == TransitionType.TransitionIn || _currentTransition.Transition == TransitionType.TransitionOut)

@@ -348,6 +348,7 @@ namespace MelvaTor
 			if (!_controller.IsFinished)
 			{
 				_controller.Stop(immediate);
+				if (areaExited) OnConversationStoppedAreaExited.Invoke();
 			}
 		}
 		

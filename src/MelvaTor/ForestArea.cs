@@ -181,7 +181,7 @@ namespace MelvaTor
                 if (_travelerState == TravelerState.None)
                 {
                 }
-                else if (travelerIsWalking)
+                else if (travelerIsWalking && _travelerState != TravelerState.WalkingToTree)
                 {
                     // Past PointB every interaction plays the umbrella node instead of stopping
                     // the traveller.
@@ -388,8 +388,8 @@ namespace MelvaTor
         {
             float prevPos = _currentTravelerPosition;
             float distanceToTarget = _currentTargetPosition - _currentTravelerPosition;
-            // Within 0.01 of the target counts as arrival; steps smaller than that avoid
-            // overshooting back and forth.
+            // Within 0.01 of the target counts as arrival; a step never passes the target, so a
+            // large frame step lands on it instead of overshooting back and forth.
             if(Mathf.Abs(distanceToTarget) <= .01f)
             {
                 if (_travelerState == TravelerState.WalkingPast || _travelerState == TravelerState.LeavingTree)
@@ -412,7 +412,7 @@ namespace MelvaTor
             float dir = Mathf.Sign(distanceToTarget);
 
 
-            _currentTravelerPosition += dir * _travelerSpeed * Time.deltaTime;
+            _currentTravelerPosition += dir * Mathf.Min(_travelerSpeed * Time.deltaTime, Mathf.Abs(distanceToTarget));
 
             _currentTraveler.SetPosition(_travelerPath.EvaluateAtDistance(_currentTravelerPosition));
 

@@ -254,6 +254,11 @@ namespace MelvaTor
             // Fires on every entry; the new-cycle event follows it only when newCycle is set.
             OnEnterArea.Invoke();
 
+            for (int i = 0; i < m_areaEnteredListeners.Count; i++)
+            {
+                m_areaEnteredListeners[i].AreaEntered(info, newCycle);
+            }
+
             if (newCycle)
             {
                 OnEnterAreaNewCycle.Invoke();

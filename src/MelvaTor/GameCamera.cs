@@ -419,8 +419,8 @@ namespace MelvaTor
             _contactFilter.minDepth = defaultFilter.minDepth;
             _contactFilter.maxDepth = defaultFilter.maxDepth;
             _contactFilter.layerMask = _areaMask;
-            // The probe is at the world origin, not at the camera or the player.
-            m_lastFoundArea = FindCameraAreas(Vector3.zero, _contactFilter);
+            // The probe is at the camera, so the area under it is the one entered.
+            m_lastFoundArea = FindCameraAreas(m_cam.transform.position, _contactFilter);
 
             if (m_lastFoundArea != m_currentArea)
             {
@@ -450,7 +450,7 @@ namespace MelvaTor
 
         private CameraArea FindCameraAreas(Vector3 position, in ContactFilter2D filter2D)
         {
-            // A radius of 0.1 around the origin; every collider on the mask must carry a
+            // A radius of 0.1 around the position; every collider on the mask must carry a
             // CameraArea, or GetComponent returns null and reading Priority throws.
             int found = Physics2D.OverlapCircle(position, 0.1f, filter2D, m_overlappingCamAreas);
             uint priority = 0;

@@ -5,5 +5,6 @@ namespace MelvaTor
 	/// </summary>
 	public interface IRequireAreaEntered
 	{
+		void AreaEntered(AreaLoadInfo info, bool newCycle);
 	}
 }

@@ -49,7 +49,7 @@ namespace MelvaTor
 
         int IInteractionEntry.talkInteractionIndex => currentTalkInteractionIndex.value;
         Vector3 IInteractionEntry.lookPosition =>
-            _lookAtPosition ? _lookAtPosition.position : _UIPosition.Transform.position;
+            _lookAtPosition ? _lookAtPosition.position : (_UIPosition.Transform ? _UIPosition.Transform : transform).position;
 
         public InteractionUIPosition interactionUIPosition
         {

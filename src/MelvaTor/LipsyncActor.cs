@@ -272,6 +272,7 @@ namespace MelvaTor
         void OnSkeletonRebuild(SkeletonRenderer skeletonRenderer)
         {
             InitializePupils(false);
+            InitializeLookAt();
         }
 
         void OnSkeletonUpdateComplete(ISkeletonAnimation a)
@@ -340,7 +341,7 @@ namespace MelvaTor
             {
                 // While speaking the blink is postponed by restarting the timer instead of firing,
                 // so the next blink waits a full interval after that check.
-                if (!_dialogActor.isSpeaking)
+                if (!_dialogActor || !_dialogActor.isSpeaking)
                 {
                     DoBlink();
                 }
@@ -441,7 +442,7 @@ namespace MelvaTor
             _lastBlinkTime = ObvoLin.TimeManagement.TimeManager.timeSinceLevelLoad;
             _currentBlinkFrequency = UnityEngine.Random.Range(_blinkFrequency.x, _blinkFrequency.y);
             
-            if (!_doBlink) return;
+            if (!_doBlink || !_hasTarget) return;
 
             var expression = _target.GetExpression(_actor.currentExpressionID);
 

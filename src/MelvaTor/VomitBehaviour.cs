@@ -95,9 +95,9 @@ namespace MelvaTor
 
 			if (instant)
 			{
-				// An instant stop removes the particles already alive; otherwise emission stops
-				// and the live particles finish.
-				_vomit.Clear();
+				// An instant stop also removes the particles already alive; otherwise emission
+				// stops and the live particles finish.
+				_vomit.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
 			}
 			else
 			{

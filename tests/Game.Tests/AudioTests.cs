@@ -7,6 +7,7 @@ using ObvoLin.Animation;
 using ObvoLin.Audio;
 using ObvoLin.DialogSystem;
 using ObvoLin.Lipsync;
+using ObvoLin.TimeManagement;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
@@ -239,8 +240,9 @@ namespace Game.Tests
         LipsyncActor _lipsync;
 
         /// <summary>
-        /// A traveller whose face (LipsyncActor on a Spine rig with mouths A, O, M and moods
-        /// neutral and happy) speaks for its DialogActor once its area is focused.
+        /// A traveller whose face (LipsyncActor on a Spine rig with mouths A, O, M, moods neutral
+        /// and happy, and a pupil that the constraint "eyes" moves to its look bone) speaks for its
+        /// DialogActor once its area is focused.
         /// </summary>
         void Traveller()
         {
@@ -248,12 +250,18 @@ namespace Game.Tests
             Host.SetField(prefs, "_moods", new[] { new LipsyncPreferences.Mood { Name = "neutral" }, new LipsyncPreferences.Mood { Name = "happy" } });
             _rig = new SkeletonData();
             _rig.AddBone("root", null, 0, 0);
-            _rig.AddSkin("default");
+            _rig.AddBone("eye", "root", 0, 1.5f);
+            _rig.AddBone("look", "root", 0, 1.5f);
+            _rig.AddBone("pupil", "eye", 0, 0);
+            int eyeCenter = _rig.AddSlot("eye_center", "eye", "eye_center");
+            _rig.AddSkin("default").SetAttachment(eyeCenter, "eye_center", new PointAttachment());
+            _rig.AddTransformConstraint("eyes", "look", 0, "pupil");
             foreach (string n in new[] { "mouth_A", "mouth_O", "mouth_M", "neutral", "happy", "blink" })
                 _rig.AddAnimation(n, 1f);
             var asset = SkeletonDataAsset.CreateRuntimeInstance(_rig);
             var target = ScriptableObject.CreateInstance<LipsyncTarget>();
             Host.SetField(target, "_skeletonData", asset);
+            target.PupilControllers = new[] { new LipsyncTarget.PupilController { Controller = "eyes", EyeCenter = "eye_center" } };
             var mouths = new LipsyncCollection();
             foreach (var (lip, anim) in new[] { (Lips.A, "mouth_A"), (Lips.O, "mouth_O"), (Lips.M, "mouth_M") })
                 mouths.Lips.Add(new LipsyncCollection.MouthAnimationDef { Lip = lip, AnimationName = anim });
@@ -373,6 +381,53 @@ namespace Game.Tests
             _actor.SampleLipsync(a, 2.4f);
             Assert.Equal(Neutral, _face.currentExpressionID);
             Assert.Same(_rig.FindAnimation("blink"), Track(12));
+        }
+
+        [Fact]
+        public void AFaceWithoutDialogActorBlinksOnItsTimer()
+        {
+            Traveller();
+            Host.SetField(_lipsync, "_dialogActor", null);
+            Host.SetField(_lipsync, "_doBlink", true);
+            TimeManager.currentUpdateMode = UpdateMode.MainLoop;
+            // The first blink comes 2 to 4 seconds in, on the level clock that the game advances.
+            for (float t = 0; Track(12) != _rig.FindAnimation("blink"); t += 0.05f)
+            {
+                Assert.True(t < 4.1f, "no blink");
+                Host.Step(0.05f);
+                TimeManager.UpdateShaderTime();
+            }
+        }
+
+        [Fact]
+        public void EyesFollowTheLookTargetOnARebuiltSkeleton()
+        {
+            Traveller();
+            _face.LookPrimary(new Vector3(5, 1.5f, 0));
+            Host.Step(0.05f);
+            Assert.Equal(1f, _skeleton.skeleton.FindTransformConstraint("eyes").MixX);
+
+            // A skin or data reload builds a new skeleton.
+            _skeleton.Initialize(true);
+            Host.Step(0.05f);
+            Assert.Equal(1f, _skeleton.skeleton.FindTransformConstraint("eyes").MixX);
+        }
+
+        [Fact]
+        public void AnInstantStopOfVomitingStopsTheParticleSystem()
+        {
+            Traveller();
+            var vomit = _lipsync.gameObject.AddComponent<VomitBehaviour>();
+            var particles = new GameObject("vomit").AddComponent<ParticleSystem>();
+            Host.SetField(vomit, "_vomit", particles);
+            Host.SetField(vomit, "_data", _face);
+            var speaker = (IDialogSpeaker)_lipsync.GetComponent<GameActor>();
+            Host.SetField(speaker, "_vomitBehaviour", vomit);
+            speaker.StartVomit(false, true);
+            Assert.True(particles.isEmitting);
+            speaker.EndVomit(true, true);
+            Assert.False(vomit.isVomiting);
+            Assert.False(particles.isEmitting);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Cinemachine;
 using Example;
 using MelvaTor;
@@ -94,6 +95,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SavingDuringAFadeAfterAWipeReportsTheFadesFullThreshold()
+        {
+            // A new program run: the transition is static and set up by the first instance.
+            typeof(CameraTransitionEffect).GetField("_initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            ForestScene.Build(1).RunOpening(Frame);
+            CameraTransitionEffect.TransitionTo(new CameraTransitionEffect.TranstitionData { Transition = CameraTransitionEffect.TransitionType.TransitionIn, TargetColor = Color.black }, 0.2f);
+            Host.Run(0.3f, Frame);
+            CameraTransitionEffect.TransitionTo(new CameraTransitionEffect.TranstitionData { Transition = CameraTransitionEffect.TransitionType.FadeOut, FadeFrom = Color.black, TargetColor = Color.white }, 1f);
+            Host.Run(0.5f, Frame);
+
+            CameraTransitionEffect.GetSaveValues(out float threshold, out _);
+            Assert.Equal(1f, threshold);
+        }
+
+        [Fact]
         public void HealthDrainsWithTimeAndStoppingATravellerAddsInspirationToIt()
         {
             ForestScene scene = OneArea(out _);
@@ -163,6 +179,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATravellerWhoseStepsDoNotDivideThePathStillReachesItsEnd()
+        {
+            ForestScene scene = OneArea(out _);
+            ForestArea area = scene.Areas[0];
+            // 1.1 a second at 30 frames a second: steps of 0.037, which end 0.013 short of the end
+            // or 0.023 past it.
+            Host.SetField(area, "_travelerSpeed", 1.1f);
+            RunUntil(() => area.areaHasTraveler, 60);
+            RunUntil(() => !area.areaHasTraveler, 20);
+        }
+
+        [Fact]
         public void PastPointBATravellerOnlyAnswersWithTheUmbrellaAndAtTheTreeWithoutConversationInteractKnocksIt()
         {
             ForestScene scene = OneArea(out List<int> nodes);
@@ -181,13 +209,14 @@ namespace Game.Tests
             RunUntil(() => area.areaHasTraveler, 60);
             Press(ForestScene.ButtonInteract);
             // Its conversation is over before it reaches the tree; interacting while it walks there
-            // does nothing, once it stands at the tree the knock plays.
+            // plays the knock, and so does interacting once it stands at the tree.
             RunUntil(() => !convo.IsConversationActive(), 10);
             Press(ForestScene.ButtonInteract);
             Assert.Equal(ForestArea.TravelerState.WalkingToTree, State(area));
-            RunUntil(() => State(area) == ForestArea.TravelerState.TalkingToTree, 10);
-            Press(ForestScene.ButtonInteract);
             Assert.Equal(new[] { 41, 37, 38, 40 }, nodes);
+            RunUntil(() => State(area) == ForestArea.TravelerState.TalkingToTree && !convo.IsConversationActive(), 10);
+            Press(ForestScene.ButtonInteract);
+            Assert.Equal(new[] { 41, 37, 38, 40, 40 }, nodes);
         }
 
         [Fact]
@@ -207,6 +236,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StoppingAConversationBecauseItsAreaWasExitedRaisesTheAreaExitedEvent()
+        {
+            ForestScene scene = OneArea(out _);
+            var convo = scene.Areas[0].GetComponentInChildren<ConversationReference>();
+            int raised = 0;
+            convo.OnConversationStoppedAreaExited.AddListener(() => raised++);
+            convo.StartConversation(38);
+            convo.StopConversation(false);
+            Assert.Equal(0, raised);
+            Host.Step(Frame);
+            convo.StartConversation(38);
+            convo.StopConversation(true);
+            Assert.Equal(1, raised);
+            Host.Step(Frame);
+            Assert.False(convo.IsConversationActive());
+        }
+
+        [Fact]
         public void TheCameraCutsToTheVirtualCameraOfTheAreaOnScreen()
         {
             ForestScene scene = ForestScene.Build(2);
@@ -218,6 +265,27 @@ namespace Game.Tests
             Assert.Same(scene.AreaCameras[1], scene.Brain.ActiveVirtualCamera);
             Assert.False(scene.AreaCameras[0].enabled);
             Assert.False(scene.Brain.IsBlending);
+        }
+
+        [Fact]
+        public void TheCameraTakesTheCameraOfTheCameraAreaItStandsIn()
+        {
+            ForestScene scene = ForestScene.Build(1);
+            scene.RunOpening(Frame);
+            var gameCamera = scene.Brain.GetComponent<GameCamera>();
+            Host.SetField(gameCamera, "_areaMask", (LayerMask)(1 << 8));
+            var areaGo = new GameObject("Camera area");
+            areaGo.layer = 8;
+            areaGo.transform.position = new Vector3(20, 0, 0);
+            areaGo.AddComponent<BoxCollider2D>().size = new Vector2(4, 4);
+            var cameraArea = areaGo.AddComponent<CameraArea>();
+            cameraArea.Camera = new GameObject("Area camera").AddComponent<CinemachineVirtualCamera>();
+            cameraArea.Camera.transform.position = new Vector3(20, 0, -10);
+
+            // The area's camera moves to the camera area, and the main camera with it.
+            scene.AreaCameras[0].transform.position = new Vector3(20, 0, -10);
+            Host.Run(0.1f, Frame);
+            Assert.Same(cameraArea.Camera, gameCamera.currentGameplayCamera);
         }
 
         class FocusRecorder : MonoBehaviour, IRequireFocus
@@ -253,6 +321,33 @@ namespace Game.Tests
             var convo = scene.Areas[0].GetComponentInChildren<ConversationReference>();
             convo.StartConversation(38);
             Assert.True(convo.IsConversationActive());
+        }
+
+        class EnterRecorder : MonoBehaviour, IRequireAreaEntered
+        {
+            public List<bool> Entered = new List<bool>();
+
+            void IRequireAreaEntered.AreaEntered(AreaLoadInfo info, bool newCycle) => Entered.Add(newCycle);
+        }
+
+        [Fact]
+        public void EnteringTheAreaTellsItsAreaEnteredListeners()
+        {
+            ForestScene scene = ForestScene.Build(1, activate: false);
+            var recorder = new GameObject("listener").AddComponent<EnterRecorder>();
+            Host.SetField(scene.Area, "m_areaEnteredListenersObjs", new List<Component> { recorder });
+            scene.Activate();
+            scene.Area.EnterArea(new AreaLoadInfo(AreaLoadFinishAction.Enter_Area_Give_Control), true);
+            scene.Area.EnterArea(new AreaLoadInfo(AreaLoadFinishAction.Enter_Area_Give_Control), false);
+            Assert.Equal(new[] { true, false }, recorder.Entered);
+        }
+
+        [Fact]
+        public void AnEntryWithoutLookAtOrUIPositionLooksAtItself()
+        {
+            var entry = new GameObject("Sign").AddComponent<InteractionEntry>();
+            entry.transform.position = new Vector3(3, 1, 0);
+            Assert.Equal(new Vector3(3, 1, 0), ((IInteractionEntry)entry).lookPosition);
         }
     }
 }
