@@ -29,6 +29,9 @@ namespace Game.Tests
         {
             var convo = Convo(1, Node(0, 1f, 1), Node(1, 0.5f));
             Dialog(convo);
+            // Without a start node the estimate runs from the initial one.
+            Assert.True(ConversationController.GetRemainingDurationInit(convo, 10f, -1, out float duration));
+            Assert.Equal(1.5f, duration);
 
             Assert.Equal(ConversationStartResult.Success, Start(convo));
             Assert.True(DialogSystemInternal.IsPlayerInConversation());
@@ -117,6 +120,49 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FastForwardSkipMakesTheChangesOfStepsNotStartedAndPassesStepsWithoutAnActor()
+        {
+            var coins = ScriptableObject.CreateInstance<IntVariable>();
+            var talk = Node(0, 1f, 1);
+            var steps = new NodeSequence[]
+            {
+                new SetIntVariable { Variable = coins, Mode = VariableUtils.SetNumberMode.Add, Value = 3 },
+                new SetExpression(), new EnsureHasItem(), new ExchangeCurrency(), new PayCurrency(),
+            };
+            foreach (var step in steps)
+                Host.SetField(step, "m_startTime", 0.5f);
+            talk.Sequences.AddRange(steps);
+            var convo = Convo(1, talk, Node(1, 0.5f));
+            Dialog(convo);
+            Start(convo);
+            Host.Step(0.25f);
+
+            DialogSystemInternal.GetConversationController(convo).SkipToNextNode();
+            Host.Run(0.75f, 0.25f);
+
+            Assert.Equal(3, coins.intValue);
+            Assert.Equal(new[] { "enter 0 @0", "finish 0 @0.25", "enter 1 @0.25", "finish 1 @0.75" }, _log.Lines.Where(l => l.StartsWith("enter") || l.StartsWith("finish")));
+        }
+
+        [Fact]
+        public void StepsWithNothingToDoFinishAsTheyStart()
+        {
+            var lipsync = Node(0, 0.5f);
+            lipsync.Sequences.Add(new PlayLipsync());
+            var wait = Node(0, 0.5f);
+            wait.Sequences.Add(new WaitForItem());
+            var (lipsyncConvo, waitConvo) = (Convo(1, lipsync), Convo(2, wait));
+            Dialog(lipsyncConvo, waitConvo);
+
+            Assert.Equal(ConversationStartResult.Success, Start(lipsyncConvo));
+            Host.Run(0.75f, 0.25f);
+            Assert.Equal(ConversationStartResult.Success, Start(waitConvo));
+            Host.Run(0.75f, 0.25f);
+
+            Assert.Equal(new[] { "Finished 0 @0.5", "Finished 0 @1.25" }, _log.Lines.Where(l => l.StartsWith("Finished")));
+        }
+
+        [Fact]
         public void StopEndsTheConversationThroughItsAbortNodeAndTellsItStopped()
         {
             var abort = new ConversationNode(4, Vector2.zero, null);
@@ -192,6 +238,22 @@ namespace Game.Tests
             var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(parent, false);
             return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        [Fact]
+        public void ABubblesMaterialTakesItsSizeAndColours()
+        {
+            var bubble = Ui<Image>("Bubble", null);
+            var modifier = bubble.gameObject.AddComponent<TalkingBubbleMaterialModifier>();
+            Host.SetField(modifier, "m_img", bubble);
+            modifier.SetSizeAmount(0.5f);
+            modifier.SetColors(Color.green, Color.red);
+
+            var material = bubble.materialForRendering;
+            Assert.NotSame(bubble.material, material);
+            Assert.Equal(0.5f, material.GetFloat(Shader.PropertyToID("_Size")));
+            Assert.Equal(Color.green, material.GetColor(Shader.PropertyToID("_ComprehensionColor")));
+            Assert.Equal(Color.red, material.GetColor(Shader.PropertyToID("_IncomprehensionColor")));
         }
 
         /// <summary>
@@ -294,6 +356,44 @@ namespace Game.Tests
             Assert.False(menu.isResponsesVisible);
             Assert.Equal(new[] { "finish 0 @2.25", "enter 3 @2.25", "selected 3 @2.25", "finish 3 @2.75", "branch init @2.75", "Finished 3 @2.75" },
                 _log.Lines.Where(l => l.Contains("@2")));
+        }
+
+        /// <summary>Stops listening to the conversation when it is shown choices.</summary>
+        class LeavesOnChoices : IConversationListener
+        {
+            public Conversation Convo;
+            public void OnConversationEvent(Conversation c, Conversation.ConversationEventData e) { }
+            public void OnNodeEntered(int id) { }
+            public void OnNodeFinished(int id) { }
+            public void OnBranchFinished(string name) { }
+            public void OnDisplayChoicesEvent(int id, ChoiceDisplayData d) => Convo.RemoveListener(this);
+        }
+
+        [Fact]
+        public void AListenerLeavingWhenChoicesAreShownDoesNotKeepTheNextFromThem()
+        {
+            var convo = ChoiceConvo(0f, Choice(0, "Go left", 2));
+            convo.RemoveListener(_log);
+            convo.AddListener(new LeavesOnChoices { Convo = convo });
+            convo.AddListener(_log);
+            Dialog(convo);
+            Start(convo);
+            Host.Run(0.5f, 0.25f);
+
+            Assert.Contains("choices 0 @0", _log.Lines);
+        }
+
+        [Fact]
+        public void CopiesOfChoicesAndWaitStepsKeepTheirSettings()
+        {
+            var choice = Choice(0, "Go left", 2);
+            choice.TargetNodeIDFail = 3;
+            var copy = choice.Copy();
+            Assert.Equal(("Go left", 2, 3), (copy.dialogText, copy.TargetNodeID, copy.TargetNodeIDFail));
+
+            var wait = new WaitForItem();
+            wait.CopyValues(new WaitForItem { AnyItem = true, FailNode = 3 });
+            Assert.Equal((true, 3), (wait.AnyItem, wait.FailNode));
         }
 
         [Fact]

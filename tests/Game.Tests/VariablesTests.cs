@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using FMOD.Studio;
 using ObvoLin.Audio;
 using ObvoLin.DialogSystem;
@@ -121,6 +122,28 @@ namespace Game.Tests
             Assert.Equal(8, coins.intValue);
             Assert.Equal("fallback", who.textValue);
             Assert.False(DialogSystemInternal.IsConversationActive(c));
+        }
+
+        [Fact]
+        public void FastForwardPastANodeThatAlreadyAddedDoesNotAddAgain()
+        {
+            var coins = Var<IntVariable>("coins");
+            var c = NewConversation();
+            var add = Node(c, 0, new SetIntVariable { Variable = coins, Mode = VariableUtils.SetNumberMode.Add, Value = 3 }, new General_DelaySequence { Delay = 1f });
+            add.AddConnection(1);
+            Node(c, 1, new General_DelaySequence { Delay = 1f });
+            StartSystem(c, null);
+            DialogSystemInternal.StartConversation(c, null, ObvoLin.DialogSystem.Conversation.StartType.Start);
+            Host.Run(0.3f, 0.1f);
+            Assert.Equal(3, coins.intValue);
+
+            DialogSystemInternal.FastForwardAllConversations(Time.time, 5f);
+            Assert.Equal(3, coins.intValue);
+            Assert.False(DialogSystemInternal.IsConversationActive(c));
+
+            // A run that starts past the node still adds, once.
+            DialogSystemInternal.StartConversation(c, null, ObvoLin.DialogSystem.Conversation.StartType.Start, 1.5f);
+            Assert.Equal(6, coins.intValue);
         }
 
         [Fact]
@@ -331,12 +354,9 @@ namespace Game.Tests
             return sub;
         }
 
-        [Fact]
-        public void APlayDialogLineShowsInTheSubtitleViewUntilItsSoundEnds()
+        /// <summary>The subtitle view on its canvas, awake, with its static line and speech bubble templates; gives the static line template.</summary>
+        static StaticSubtitle SubtitleView()
         {
-            AudioTests.StartAudio();
-            StudioHost.RegisterSound("hello_01", 2000);
-
             var canvas = new GameObject("canvas", typeof(RectTransform), typeof(Canvas));
             var viewGo = new GameObject("subtitles", typeof(RectTransform), typeof(CanvasGroup));
             viewGo.transform.SetParent(canvas.transform, false);
@@ -348,13 +368,51 @@ namespace Game.Tests
             Host.SetField(view, "_staticSubTemplate", line);
             Host.SetField(view, "_speechBubbleTemplate", SubtitleTemplate<TalkingBubble>(view));
             viewGo.SetActive(true);
+            return line;
+        }
 
+        /// <summary>An actor whose subtitles always show, and a two-second line of theirs with its sound.</summary>
+        static (DialogActor, DialogReference) Speaker()
+        {
+            AudioTests.StartAudio();
+            StudioHost.RegisterSound("hello_01", 2000);
             var actor = ScriptableObject.CreateInstance<DialogActor>();
             Host.SetField(actor, "_alwaysDisplaySubtitle", true);
             var dialog = ScriptableObject.CreateInstance<DialogReference>();
             dialog.FMODName = "hello_01";
             Host.SetField(dialog, "DialogLength", 2f);
             dialog.SetLanguage("English");
+            return (actor, dialog);
+        }
+
+        static string[] Shown(StaticSubtitle line) =>
+            line.GetComponentsInChildren<StaticSubtitle>().Where(s => s != line && s.isVisible).Select(s => s.textContainer.GetComponentInChildren<TMP_Text>().text).ToArray();
+
+        [Fact]
+        public void ALineForcedToItsReferencesSubtitleShowsItAndALineWithoutActorShowsToo()
+        {
+            var line = SubtitleView();
+            var (actor, dialog) = Speaker();
+            dialog.Subtitle = new LocalizedTextObject("From the line", "", "");
+            var c = NewConversation();
+            Node(c, 0, new PlayDialog { Actor = actor, Dialog = dialog, SubtitleType = SubtitleType.Static, ForceSubtitleFromDialogReference = true, Text = new LocalizedTextObject() });
+            StartSystem(c, null);
+            Host.Step(0.1f);
+            DialogSystemInternal.StartConversation(c, null, ObvoLin.DialogSystem.Conversation.StartType.Start);
+            Host.Run(0.5f, 0.1f);
+            Assert.Equal(new[] { "From the line" }, Shown(line));
+
+            DialogSystemInternal.DisplaySubtitle(new Subtitle { SubtitleType = SubtitleType.Static, Text = "Meanwhile", DisplayDuration = 1f });
+            Host.Run(0.2f, 0.1f);
+            Assert.Contains("Meanwhile", Shown(line));
+        }
+
+        [Fact]
+        public void APlayDialogLineShowsInTheSubtitleViewUntilItsSoundEnds()
+        {
+            var line = SubtitleView();
+            var viewGo = line.transform.parent.gameObject;
+            var (actor, dialog) = Speaker();
             var c = NewConversation();
             Node(c, 0, new PlayDialog { Actor = actor, Dialog = dialog, SubtitleType = SubtitleType.Static, Text = new LocalizedTextObject("Hello there", "", "") });
             StartSystem(c, null);

@@ -78,8 +78,8 @@ namespace ObvoLin.DialogSystem
             c.BranchName = BranchName;
             c.HidePreviouslyDisplayed = HidePreviouslyDisplayed;
             c.OverrideColorScheme = OverrideColorScheme;
-            c.DisplayText = DisplayText.Copy();
-            c.DisplayTextFail = DisplayTextFail.Copy();
+            c.DisplayText = DisplayText?.Copy();
+            c.DisplayTextFail = DisplayTextFail?.Copy();
 
             return c;
         }

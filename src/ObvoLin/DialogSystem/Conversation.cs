@@ -489,11 +489,15 @@ namespace ObvoLin.DialogSystem {
         /// Send a display choices eevnt to all conversation listeners.
         /// </summary>
         public void SendDisplayChoicesEvent(int nodeID, ChoiceDisplayData d) {
-            // This dispatch does not set _sendingEvents, so a listener that removes itself here
-            // changes the list in place.
+            _sendingEvents = true;
             for(int i = 0; i < m_listeners.Count; i++) {
                 m_listeners[i].OnDisplayChoicesEvent(nodeID, d);
             }
+            for(int i = 0; i < _listenersToRemove.Count; i++) {
+                m_listeners.Remove(_listenersToRemove[i]);
+            }
+            _listenersToRemove.Clear();
+            _sendingEvents = false;
         }
 
 

@@ -208,6 +208,7 @@ public class ConversationController : ISequenceController, IConversationControll
             if (m_branches[branchIdx].branchFinished)
             {
                 m_branchesToRemove.Add(m_branches[branchIdx]);
+                continue;
             }
             
             if (m_branches[branchIdx].currentNode.waitingForChoices)
@@ -350,7 +351,7 @@ public class ConversationController : ISequenceController, IConversationControll
     {
         remainingTime = 0;
 
-        var startNode = fromNode >= 0 ? fromNode : -1;
+        var startNode = fromNode >= 0 ? fromNode : conversation.initNode;
         var tempController = new ConversationController(conversation);
 
         var nextNode = conversation.GetNode(startNode);

@@ -44,7 +44,8 @@ namespace ObvoLin.DialogSystem
 
         public override void TriggerInstant()
         {
-            // Unlike OnStart, this does not check for a missing actor or inventory.
+            if (!Actor || !ItemData.Item || !Actor.inventory)
+                return;
             Actor.inventory.EnsureHasItem(ItemData, GetAmount());
         }
 

@@ -45,6 +45,8 @@ namespace ObvoLin.DialogSystem
 
         public override void TriggerInstant()
         {
+            if (!Actor || !Actor.inventory)
+                return;
             Inventory.ExchangeCurrencyData data = ItemData;
             Actor.inventory.ExchangeCurrency(data);
         }

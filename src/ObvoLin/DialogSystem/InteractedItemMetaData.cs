@@ -47,7 +47,7 @@ namespace ObvoLin.DialogSystem
         }
         public override string GetConditionDescription()
         {
-            return string.Format("Interacted item metadata {0} is {1} to {2} ", Key, Comparison, Data);
+            return string.Format("Interacted item metadata {0} is {1} to {2} ", Key, Comparison, ComparisonTarget == DataComparison.With_Key_Entry ? OtherKey : Data);
         }
 
         protected override void OnCopyValues(Condition copyFrom)

@@ -24,8 +24,7 @@ namespace ObvoLin.DialogSystem
         public override string GetConditionDescription()
         {
             if (!Actor || !Item) return "Invalid";
-            // The text does not reflect IsWearing, so it reads the same for both settings.
-            return string.Format("{0} is wearing {1}", Actor ? Actor.name : "unset", Item ? Item.name : "unset");
+            return string.Format(IsWearing ? "{0} is wearing {1}" : "{0} is not wearing {1}", Actor ? Actor.name : "unset", Item ? Item.name : "unset");
         }
 
         protected override void OnCopyValues(Condition copyFrom)

@@ -42,7 +42,8 @@ namespace ObvoLin.DialogSystem
 
         public override void TriggerInstant()
         {
-            // Unlike OnStart, this does not check for a missing actor or inventory.
+            if (!Actor || !Actor.inventory)
+                return;
             Actor.inventory.PayCurrency(Data);
         }
 

@@ -82,9 +82,9 @@ namespace ObvoLin.DialogSystem
                 TimeIndependant = owner.alwaysUpdate,
                 StartTime = time
             });
-            // No subtitle is shown without text, even when forced from the reference; _subtitleID
-            // then keeps its previous value.
-            if (Text.hasText)
+            // No subtitle is shown when the text it would show is empty; _subtitleID then keeps its
+            // previous value.
+            if (ForceSubtitleFromDialogReference ? Dialog.hasSubtitle : Text.hasText)
             {
                 _subtitleID = DialogSystemInternal.DisplaySubtitle(new Subtitle()
                 {

@@ -58,6 +58,9 @@ namespace ObvoLin.DialogSystem
 
         protected override void OnUpdate(float nodeLocalTime,float prevTime, ISequenceController controller)
         {
+            // Also called right after an OnStart that finished the step for want of an actor or data.
+            if (isFinished) return;
+
             // Sampling uses the absolute node time, so scrubbing lands on the matching frame.
             float time = nodeLocalTime - _sequenceStartTime;
 

@@ -266,7 +266,7 @@ namespace ObvoLin.DialogSystem
                         }
                         else
                         {
-                                DoStateTransition(currentSelectionState, false);
+                                DoStateTransition(currentSelectionState, false, true);
                         }
                 }
 

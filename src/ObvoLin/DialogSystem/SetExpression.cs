@@ -69,11 +69,11 @@ namespace ObvoLin.DialogSystem
             isFinished = true;
         }
 
-        /// <summary>
-        /// Unlike OnStart, this does not check for a missing actor.
-        /// </summary>
         public override void TriggerInstant()
         {
+            if (!Actor)
+                return;
+
             Actor.lipsyncActorData.SetMood(ExpressionID, Lip, Mix, true, BlockBlinking);
 
             if (SetMouth)

@@ -73,9 +73,10 @@ namespace ObvoLin.DialogSystem {
 
         protected override void OnNodeScrubbedPast(ISequenceNode owner, ISequenceController controller)
         {
-            // Scrubbing past always reapplies the change, even if the node already ran. Add and
-            // Subtract therefore pile up on repeated scrubs.
-            TriggerInstant();
+            // A change already made in the node the branch is still in is not made again; a node
+            // passed without being entered makes it, so Add and Subtract count each pass.
+            if (!started || !(nodeController is ActiveNode node) || node.nodeLeft)
+                TriggerInstant();
         }
 
         protected override void OnNodeSkipped(ISequenceNode owner, ISequenceController controller)

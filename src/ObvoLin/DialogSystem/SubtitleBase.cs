@@ -139,7 +139,7 @@ namespace ObvoLin.DialogSystem
             {
                 _colorScheme = t.OverrideColors;
             }
-            else if (t.Actor.SubtitleColorScheme != null)
+            else if (t.Actor && t.Actor.SubtitleColorScheme != null)
             {
                 _colorScheme = t.Actor.SubtitleColorScheme; 
             }

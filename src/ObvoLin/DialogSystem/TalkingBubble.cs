@@ -226,7 +226,7 @@ namespace ObvoLin.DialogSystem
         public override void DoLateUpdate(SubtitleView view, bool instant = false)
         {
             RefreshVisibility(false);
-            CachePosition(view, false);
+            CachePosition(view, instant);
             Vector2 pos = Vector2.zero;
 
             // While clamped to the side during a player conversation, the bubble sits at the
@@ -240,7 +240,7 @@ namespace ObvoLin.DialogSystem
                 pos = GetDesiredPosition(view, new Rect(_bounds.anchoredPosition, _bounds.sizeDelta));
             }
             
-            SetPosition(pos, false, view);
+            SetPosition(pos, instant, view);
 
             _arrow.DoUpdate();
         }

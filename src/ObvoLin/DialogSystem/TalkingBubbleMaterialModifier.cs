@@ -65,6 +65,9 @@ namespace ObvoLin.DialogSystem
                 _comID = Shader.PropertyToID("_ComprehensionColor");
                 _incompID = Shader.PropertyToID("_IncomprehensionColor");
             }
+            m.SetFloat(_sizeID, _containerSize);
+            m.SetColor(_comID, _compColor);
+            m.SetColor(_incompID, _incompColor);
             return m;
         }
     }

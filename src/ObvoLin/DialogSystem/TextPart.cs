@@ -75,6 +75,7 @@ namespace ObvoLin.DialogSystem
                 
                 string newText = t.Substring(0, strIndex);
                 TextInstance.text = newText;
+                TextInstance.ForceMeshUpdate(true, true);
                 _text = new StringBuilder(newText);
                 firstOverflowCharacterIndex = strIndex;
 

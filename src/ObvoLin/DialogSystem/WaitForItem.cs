@@ -75,8 +75,9 @@ namespace ObvoLin.DialogSystem {
         protected override void OnUpdate(float nodeLocalTime, float prevTime,
             ISequenceController controller)
         {
-           // When OnStart finished early, _waitData stays unset, so this read depends on the node
-           // no longer being updated once it is finished.
+           // Also called right after an OnStart that finished early and left _waitData unset.
+           if (isFinished) return;
+
            if(_waitData.Finished)
             {
                 isFinished = true;
@@ -93,9 +94,10 @@ namespace ObvoLin.DialogSystem {
             if (copyFrom is WaitForItem)
             {
                 WaitForItem src = copyFrom as WaitForItem;
-                // FailNode is not copied, and the array reference is shared with the source.
+                // The array reference is shared with the source.
                 AcceptedItems = src.AcceptedItems;
                 AnyItem = src.AnyItem;
+                FailNode = src.FailNode;
             }
         }
     }

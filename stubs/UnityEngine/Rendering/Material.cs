@@ -66,6 +66,20 @@ namespace UnityEngine
                 m_Colors[i] = p;
         }
 
+        /// <summary>The value set for the property, or 0 when none was set.</summary>
+        public float GetFloat(int nameID)
+        {
+            int i = m_Floats.FindIndex(p => p.id == nameID);
+            return i < 0 ? 0f : m_Floats[i].value;
+        }
+
+        /// <summary>The colour set for the property, or clear black when none was set.</summary>
+        public Color GetColor(int nameID)
+        {
+            int i = m_Colors.FindIndex(p => p.id == nameID);
+            return i < 0 ? default : m_Colors[i].value;
+        }
+
         /// <summary>Integers are kept as floats, as Unity's SetInt does.</summary>
         public void SetInt(string name, int value) => SetFloat(Shader.PropertyToID(name), value);
     }
