@@ -151,6 +151,7 @@ namespace Game.Tests
             lipsync.Sequences.Add(new PlayLipsync());
             var wait = Node(0, 0.5f);
             wait.Sequences.Add(new WaitForItem());
+            wait.Sequences.Add(new WaitForWatchFilled());
             var (lipsyncConvo, waitConvo) = (Convo(1, lipsync), Convo(2, wait));
             Dialog(lipsyncConvo, waitConvo);
 
@@ -394,6 +395,9 @@ namespace Game.Tests
             var wait = new WaitForItem();
             wait.CopyValues(new WaitForItem { AnyItem = true, FailNode = 3 });
             Assert.Equal((true, 3), (wait.AnyItem, wait.FailNode));
+            var watch = new WaitForWatchFilled();
+            watch.CopyValues(new WaitForWatchFilled { FailNode = 3 });
+            Assert.Equal(3, watch.FailNode);
         }
 
         [Fact]

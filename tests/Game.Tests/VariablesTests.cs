@@ -128,8 +128,10 @@ namespace Game.Tests
         public void FastForwardPastANodeThatAlreadyAddedDoesNotAddAgain()
         {
             var coins = Var<IntVariable>("coins");
+            var who = Var<TextVariable>("who");
             var c = NewConversation();
-            var add = Node(c, 0, new SetIntVariable { Variable = coins, Mode = VariableUtils.SetNumberMode.Add, Value = 3 }, new General_DelaySequence { Delay = 1f });
+            var add = Node(c, 0, new SetIntVariable { Variable = coins, Mode = VariableUtils.SetNumberMode.Add, Value = 3 },
+                new SetTextVariable { Variable = who, Mode = VariableUtils.SetTextMode.Add, Value = "a" }, new General_DelaySequence { Delay = 1f });
             add.AddConnection(1);
             Node(c, 1, new General_DelaySequence { Delay = 1f });
             StartSystem(c, null);
@@ -139,11 +141,13 @@ namespace Game.Tests
 
             DialogSystemInternal.FastForwardAllConversations(Time.time, 5f);
             Assert.Equal(3, coins.intValue);
+            Assert.Equal("a", who.textValue);
             Assert.False(DialogSystemInternal.IsConversationActive(c));
 
             // A run that starts past the node still adds, once.
             DialogSystemInternal.StartConversation(c, null, ObvoLin.DialogSystem.Conversation.StartType.Start, 1.5f);
             Assert.Equal(6, coins.intValue);
+            Assert.Equal("aa", who.textValue);
         }
 
         [Fact]

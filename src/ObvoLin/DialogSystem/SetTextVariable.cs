@@ -67,9 +67,11 @@ namespace ObvoLin.DialogSystem {
 
         protected override void OnNodeScrubbedPast(ISequenceNode owner, ISequenceController controller)
         {
-            // Scrubbing always reapplies, even after the node ran. No skip override exists, unlike
-            // the int and flag nodes.
-            TriggerInstant();
+            // A change already made in the node the branch is still in is not made again; a node
+            // passed without being entered makes it, so Add counts each pass. No skip override
+            // exists, unlike the int and flag nodes.
+            if (!started || !(nodeController is ActiveNode node) || node.nodeLeft)
+                TriggerInstant();
         }
 
         protected override void OnCopyValues(NodeSequence copyFrom)

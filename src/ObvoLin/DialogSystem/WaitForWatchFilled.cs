@@ -61,8 +61,9 @@ namespace ObvoLin.DialogSystem {
         protected override void OnUpdate(float nodeLocalTime, float prevTime,
             ISequenceController controller)
         {
-           // _waitData is unset when OnStart finished early, so this read depends on a finished
-           // node no longer being updated.
+           // Also called right after an OnStart that finished early and left _waitData unset.
+           if (isFinished) return;
+
            if(_waitData.Finished)
             {
                 isFinished = true;
@@ -79,8 +80,9 @@ namespace ObvoLin.DialogSystem {
             if (copyFrom is WaitForWatchFilled)
             {
                 WaitForWatchFilled src = copyFrom as WaitForWatchFilled;
-                // Only AcceptedItems is copied, by reference; FailNode keeps its own value.
+                // The array reference is shared with the source.
                 AcceptedItems = src.AcceptedItems;
+                FailNode = src.FailNode;
             }
         }
     }
