@@ -39,6 +39,109 @@ namespace Game.Tests
             Assert.Empty(convo.currentParticipants);
         }
 
+        static T Step<T>(ConversationNode n, int id, float start, T step) where T : NodeSequence
+        {
+            step.SetID(id);
+            Host.SetField(step, "m_startTime", start);
+            n.Sequences.Add(step);
+            return step;
+        }
+
+        [Fact]
+        public void AStepChainedOnStartBeginsAtItsPredecessorsStartPlusTheOffset()
+        {
+            var node = new ConversationNode(0, Vector2.zero, null);
+            Step(node, 0, 1f, new General_DelaySequence { Delay = 2f });
+            var chained = Step(node, 1, 0f, new General_DelaySequence { Delay = 1f, ChainAfter = 0 });
+            Host.SetField(chained, "_chainOnStart", true);
+            Host.SetField(chained, "_chainOffset", 0.5f);
+
+            Assert.Equal(1.5f, node.GetSequenceStartTime(chained));
+            Assert.Equal(3f, node.CalculateNodeTotalTime());
+            // A copy of the node keeps the chain.
+            var copy = new ConversationNode(1, Vector2.zero, null);
+            copy.CopyValues(node);
+            Assert.Equal(1.5f, copy.GetSequenceStartTime(copy.Sequences[1]));
+        }
+
+        [Fact]
+        public void ConditionalStartPollsInItsWindowFromTheEndOfItsChainAndStartsTheOtherConversation()
+        {
+            var ask = Node(0, 1f);
+            var met = new DummyCondition { IsTrue = true };
+            met.SetID(0);
+            var conditions = new ConditionTree();
+            Host.SetField(conditions, "m_conditions", new List<Condition> { met });
+            Host.SetField(conditions, "m_initNode", 0);
+            var other = Convo(2, new DialogActor[0], Node(0, 5f));
+            // Waits for the delay to end, then fires the first time the condition is false within a second.
+            Step(ask, 1, 0f, new ConditionalStartConversation { Conditions = conditions, Convo = other, Comparison = ConditionUtils.BoolComparison.IsFalse, Duration = 1f, ChainAfter = 0 });
+            var convo = Convo(1, ask);
+            Dialog(convo, other);
+            Start(convo);
+            Host.Run(1f, 0.25f);
+            met.IsTrue = false;
+            Host.Run(0.5f, 0.25f);
+
+            Assert.Contains("Started 0 @1.25", _log.Lines);
+            Assert.True(DialogSystemInternal.IsConversationActive(other));
+        }
+
+        [Fact]
+        public void AConversationStartedDuringTheUpdateStillLetsTheEndedOnesGoThatFrame()
+        {
+            var ends = Convo(1, Node(0, 0.5f));
+            var starter = Convo(2, new DialogActor[0], Node(0, 1f));
+            var started = Convo(3, new DialogActor[0], Node(0, 1f));
+            Step(starter.Nodes[0], 1, 0.5f, new StartConversation { Convo = started });
+            Dialog(ends, starter, started);
+            Start(ends);
+            Start(starter);
+            Host.Run(0.5f, 0.25f);
+
+            Assert.True(DialogSystemInternal.IsConversationActive(started));
+            Assert.False(DialogSystemInternal.IsConversationActive(ends));
+        }
+
+        /// <summary>A step that ends as it starts and counts the times it is told it finished.</summary>
+        class Instant : NodeSequence
+        {
+            public int finished;
+            protected override void OnStart(ISequenceController controller, float nodeLocalTime) => isFinished = true;
+            protected override void OnFinished(ISequenceController controller) => finished++;
+        }
+
+        [Fact]
+        public void AStepThatEndsAsItStartsIsToldItFinished()
+        {
+            var node = Node(0, 1f);
+            var instant = Step(node, 1, 0.5f, new Instant());
+            var convo = Convo(1, node);
+            Dialog(convo);
+            Start(convo);
+            Host.Run(1f, 0.25f);
+
+            Assert.Equal(1, instant.finished);
+        }
+
+        [Fact]
+        public void AStepThatSkipsScrubbingStartsWhenPlayedAfterAScrubbedEntry()
+        {
+            var node = Node(0, 2f);
+            var passed = Step(node, 1, 0.25f, new SetDynamicTransition { NodeID = 5 });
+            var later = Step(node, 2, 1.1f, new SetDynamicTransition { NodeID = 7 });
+            Host.SetField(passed, "_triggerOnScrubbed", false);
+            Host.SetField(later, "_triggerOnScrubbed", false);
+            var convo = Convo(1, node);
+            Dialog(convo);
+
+            DialogSystemInternal.StartConversation(convo, null, Conversation.StartType.Start, 0.5f);
+            var controller = DialogSystemInternal.GetConversationController(convo);
+            Assert.NotEqual(5, controller.dynamicTransitionTarget);
+            Host.Run(1f, 0.25f);
+            Assert.Equal(7, controller.dynamicTransitionTarget);
+        }
+
         /// <summary>A conversation whose first node leads to nodes 1, 2 and 3 the given way.</summary>
         Conversation Hub(int id, ConnectionSelectionType type, params uint[] priorities)
         {
@@ -114,6 +217,46 @@ namespace Game.Tests
             Assert.Contains("Finished 3 @1.25", _log.Lines);
             // Only conversations the player is in are skipped.
             Assert.True(DialogSystemInternal.IsConversationActive(npcTalk));
+        }
+
+        [Fact]
+        public void FastForwardPastItemStepsWithoutAnActorGoesOnToTheNextNode()
+        {
+            var node = Node(0, 5f, 1);
+            Step(node, 1, 1f, new GiveItem { ItemData = new Inventory.GiveItemData() });
+            Step(node, 2, 1f, new RemoveItem());
+            var convo = Convo(1, node, Node(1, 0.5f));
+            Dialog(new DialogSystemInternal.DialogSystemSettings { Player = _player }, convo);
+            Start(convo);
+            Host.Run(0.5f, 0.25f);
+
+            DialogSystemInternal.SkipToNextNode();
+            Host.Run(0.5f, 0.25f);
+
+            Assert.Equal(new[] { 0, 1 }, _log.Entered);
+            Assert.Contains("Finished 1 @1", _log.Lines);
+        }
+
+        [Fact]
+        public void SkippingIntoANodeThatStartsAnotherConversationGoesOn()
+        {
+            var others = new[] { Convo(2, new DialogActor[0], Node(0, 5f)), Convo(3, new DialogActor[0], Node(0, 5f)) };
+            var nodes = new[] { Node(0, 5f, 1), Node(1, 5f, 2), Node(2, 5f) };
+            for (int i = 0; i < 2; i++)
+            {
+                others[i].RemoveListener(_log);
+                Step(nodes[i + 1], 1, 0f, new StartConversation { Convo = others[i] });
+            }
+            var convo = Convo(1, nodes);
+            Dialog(new DialogSystemInternal.DialogSystemSettings { Player = _player }, convo, others[0], others[1]);
+            Start(convo);
+            Host.Step(0.25f);
+
+            DialogSystemInternal.SkipInstant();
+            DialogSystemInternal.SkipToNextNode();
+
+            Assert.Equal(new[] { 0, 1, 2 }, _log.Entered);
+            Assert.All(others, c => Assert.True(DialogSystemInternal.IsConversationActive(c)));
         }
 
         [Fact]
@@ -294,6 +437,39 @@ namespace Game.Tests
             Assert.False(menu.isResponsesVisible);
             Assert.Equal(new[] { "finish 0 @2.25", "enter 3 @2.25", "selected 3 @2.25", "finish 3 @2.75", "branch init @2.75", "Finished 3 @2.75" },
                 _log.Lines.Where(l => l.Contains("@2")));
+        }
+
+        [Fact]
+        public void HiddenSkipsAreNoLongerReportedVisible()
+        {
+            var menu = Menu();
+            Host.Step(0.25f);
+            menu.DisplaySkips(new List<DialogSkipData> { new DialogSkipData { IsValid = true } });
+            Assert.True(menu.isSkipVisible);
+
+            menu.HideSkips(false, SkipType.Fast);
+            Assert.False(menu.isSkipVisible);
+        }
+
+        [Fact]
+        public void AResponseListOfOneIsSizedToItsItemAndThePadding()
+        {
+            var go = new GameObject("Responses", typeof(RectTransform));
+            var group = go.AddComponent<UISelectionGroup>();
+            group.SelectionChanged = new UnityEvent<MySelectable, MySelectable>();
+            var list = Ui<VerticalLayoutGroup>("List", go.transform);
+            list.padding.top = list.padding.bottom = 10;
+            var item = Ui<ResponseMenuItem>("Item", go.transform);
+            ((RectTransform)item.transform).sizeDelta = new Vector2(300, 40);
+            Host.SetField(item, "m_Text", Ui<TMP_Text>("Text", item.transform));
+            var container = go.AddComponent<ResponseMenuContainer>();
+            foreach (var (field, value) in new (string, object)[] { ("_selectionGroup", group), ("_responseItemTemplate", item),
+                ("_responseContainer", list.transform), ("_responseContainerLayout", list), ("_group", go.AddComponent<CanvasGroup>()) })
+                Host.SetField(container, field, value);
+
+            container.BuildResponses(new List<DialogChoice> { Choice(0, "Hello", 1) });
+
+            Assert.Equal(60f, ((RectTransform)list.transform).sizeDelta.y);
         }
 
         [Fact]

@@ -149,6 +149,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MetadataConditionWithoutCheckAllDecidesOnTheFirstMatchByItsComparison()
+        {
+            Give(_apple, 1, Tag("origin", "orchard"));
+            var check = new CheckForItemItemMetaData { Actor = _actors.availableActors[0], Items = new[] { _sugar, _apple }, CheckAll = false, Key = "origin", Data = "orchard" };
+            Assert.True(check.Evaluate(0, default));
+
+            check.Comparison = ConditionUtils.TextComparison.Not_Equal;
+            Assert.False(check.Evaluate(0, default));
+        }
+
+        [Fact]
+        public void LookIconOverrideAppliesOnlyToItemsWithItsTag()
+        {
+            var (plain, rotten) = (Sprite.Create(null, new Rect(0, 0, 4, 4), Vector2.zero), Sprite.Create(null, new Rect(0, 0, 4, 4), Vector2.zero));
+            var rule = new ItemIconDefinition { ApplyToTags = "fresh=no", Icon = rotten };
+            Host.SetField(rule, "_conditions", new ConditionTree());
+            Host.SetField(_apple, "_lookIcon", plain);
+            Host.SetField(_apple, "_lookIconOverrides", new[] { rule });
+            _apple.Init();
+            Give(_apple, 1);
+            var apple = _inv.GetItemDataFromItemID(_apple.ItemID);
+
+            Assert.Same(plain, _apple.GetLookIcon(apple));
+            apple.SetData("fresh", "no");
+            Assert.Same(rotten, _apple.GetLookIcon(apple));
+        }
+
+        [Fact]
         public void RecipeCombinesTwoItemsIntoANewOneThatInheritsMetadata()
         {
             Give(_apple, 3, Tag("origin", "orchard"));
@@ -162,6 +190,25 @@ namespace Game.Tests
             Assert.Equal(2, juice.Num);
             Assert.Equal("orchard", juice.GetData("origin"));
             Assert.Same(juice, results.Single().Item);
+            Assert.Equal(1, _inv.GetNumItems(_apple));
+            Assert.False(_inv.HasItem(_sugar));
+        }
+
+        [Fact]
+        public void RecipeAnyItemEntryIsTheInputInItsPlaceAndPassesItsMetadataOn()
+        {
+            var recipe = Host.GetField<List<ItemRecipe>>(Host.GetField<ItemDatabase>(_inv, "_database"), "_itemRecipes")[0];
+            (recipe.Items[0].ItemType, recipe.Items[0].Item) = (RecipeItemType.Any_Item, null);
+            var inherit = new[] { new TagInheritDefinition { Name = "origin", InheritFrom = 0 } };
+            recipe.Results = new[] { recipe.Results[0], new ItemCombinationResult { Item = _juice, InheritTags = false, InheritOverrides = inherit } };
+            Give(_apple, 3, Tag("origin", "orchard"));
+            Give(_sugar, 1);
+            int apples = _inv.GetItemDataFromItemID(_apple.ItemID).InventoryID;
+            int sugar = _inv.GetItemDataFromItemID(_sugar.ItemID).InventoryID;
+
+            Assert.True(_inv.CombineItems(sugar, apples, true, out var results));
+
+            Assert.Equal(new[] { "orchard", "orchard" }, results.Select(r => r.Item.GetData("origin")));
             Assert.Equal(1, _inv.GetNumItems(_apple));
             Assert.False(_inv.HasItem(_sugar));
         }
@@ -216,6 +263,7 @@ namespace Game.Tests
             Give(_coin10, 3);
             _inv.ExchangeCurrency(new Inventory.ExchangeCurrencyData { From = _coin, To = _gem, Amount = 2 });
             Assert.Equal(2, _inv.GetNumItems(_gemItem));
+            Assert.Equal(1, _inv.GetNumItems(_coin10));
 
             Assert.Equal(2, Currency.ExchangeCurrency(_coin, _gem, 29));
             Assert.Equal(new[] { (10, 3) }, Currency.ExchangeCurrency(_gemItem, _coin, 3).Select(d => (d.GetDefinition().currencyValue, d.Num)));

@@ -29,9 +29,9 @@ namespace ObvoLin.DialogSystem
                     var result = Actor.inventory.HasAnyItemWithMetaData(Items[i], Key, Data);
                     CheckExist = true;
                     CheckResult |= result;
-                    // With CheckAll off, the first held item with matching metadata passes
-                    // straight away, even under a Not_Equal comparison.
-                    if (!CheckAll & CheckResult) { return true; }
+                    // With CheckAll off, the first held item with matching metadata decides at
+                    // once: Equals passes, other comparisons fail.
+                    if (!CheckAll & CheckResult) { return Comparison == ConditionUtils.TextComparison.Equals; }
                 }
             }
 

@@ -58,15 +58,13 @@ namespace ObvoLin.DialogSystem
 
             if (!_everTriggered)
             {
-                // The flag is overwritten by the raw evaluation result, so a later update repeats
-                // the check only while the evaluation keeps returning false.
-                _everTriggered = Conditions.Evaluate(owner.nodeID, _controller);
+                // Comparison decides which result counts as a trigger; the check repeats each
+                // update until it fires.
+                bool result = Conditions.Evaluate(owner.nodeID, _controller);
 
-                // Comparison decides which result counts as a trigger; for a comparison that fires
-                // on false, the flag stays false and a repeat is prevented only by isFinished
-                // being set.
-                if (EvaluateBool(in _everTriggered, Comparison))
+                if (EvaluateBool(in result, Comparison))
                 {
+                    _everTriggered = true;
                     isFinished = true;
                     StartConvo(0);
                 }

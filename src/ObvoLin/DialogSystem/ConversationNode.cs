@@ -492,12 +492,10 @@ namespace ObvoLin.DialogSystem
                     break;
                 }
 
-                // For a chain on end, wait for the whole predecessor; for a chain on start, add
-                // only its start time.
+                // For a chain on end, wait for the whole predecessor; for a chain on start, only
+                // its start counts, which the lines below add.
                 if (!atEnd)
                     chain += node.length;
-                else
-                    chain += node.startTime;
 
                 if (!node.Chain)
                     chain += node.startTime;

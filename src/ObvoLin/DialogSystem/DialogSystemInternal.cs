@@ -303,14 +303,14 @@ namespace ObvoLin.DialogSystem
 
         public static void Update(float delta)
         {
-            // Update may remove controllers; if the count drops, enumeration stops at once to
-            // avoid the invalidated-enumerator exception.
+            // Update may remove or add controllers; if the count changes, enumeration stops at
+            // once to avoid the invalidated-enumerator exception.
             int count = m_activeConversations.Count;
             foreach(int convoID in m_activeConversations.Keys)
             {
                 m_activeConversations[convoID].Update(delta);
 
-                if(count > m_activeConversations.Count)
+                if(count != m_activeConversations.Count)
                     break;
 
                 // Finished conversations are only marked here and are finished and removed after
@@ -695,7 +695,8 @@ namespace ObvoLin.DialogSystem
 
         public static void SkipHeld(float delta)
         {
-            foreach(var c in m_activeConversations.Values)
+            // A skip may start another conversation, so the loop runs over a copy.
+            foreach(var c in new List<ConversationController>(m_activeConversations.Values))
             {
                 // Time.deltaTime is passed rather than the delta argument.
                 if(c.conversation.playerInConversation) c.SkipHeld(Time.deltaTime);
@@ -712,7 +713,7 @@ namespace ObvoLin.DialogSystem
 
         public static void SkipInstant()
         {
-            foreach(var c in m_activeConversations.Values)
+            foreach(var c in new List<ConversationController>(m_activeConversations.Values))
             {
                 if(c.conversation.playerInConversation) c.SkipInstant();
             }
@@ -720,7 +721,7 @@ namespace ObvoLin.DialogSystem
 
         public static void SkipToNextNode()
         {
-            foreach(var c in m_activeConversations.Values)
+            foreach(var c in new List<ConversationController>(m_activeConversations.Values))
             {
                 if(c.conversation.playerInConversation) c.SkipToNextNode();
             }
@@ -832,7 +833,8 @@ namespace ObvoLin.DialogSystem
 
         public static void FastForwardAllConversations(float from, float delta)
         {
-            foreach(ConversationController c in m_activeConversations.Values)
+            // Steps passed may start another conversation, so the loop runs over a copy.
+            foreach(ConversationController c in new List<ConversationController>(m_activeConversations.Values))
             {
                 c.FastForward(from, delta);
             }

@@ -53,7 +53,9 @@ namespace ObvoLin.DialogSystem
 
         public override void TriggerInstant()
         {
-            // Unlike OnStart, this does not check for a missing actor or inventory.
+            // Like OnStart, a missing actor, item or inventory gives nothing.
+            if (!Actor || !ItemData.Item || !Actor.inventory)
+                return;
             Actor.inventory.GiveItem(ItemData, GetAmount());
         }
 
@@ -72,11 +74,11 @@ namespace ObvoLin.DialogSystem
             {
                 var csc = copyFrom as GiveItem;
                 Actor = csc.Actor;
-                // The item data is copied so the two nodes do not share one instance; EventID is
-                // not copied.
+                // The item data is copied so the two nodes do not share one instance.
                 ItemData = csc.ItemData.Copy();
                 AmountVariable = csc.AmountVariable;
                 Amount = csc.Amount;
+                EventID = csc.EventID;
             }
         }
     }

@@ -583,8 +583,10 @@ namespace ObvoLin.DialogSystem
             // value; e.g. 3 units worth 10 each gives 30.
             amount *= d.FromData.GetDefinition().currencyValue;
             // The conversion is done once as a value check and again for the items, and nothing is
-            // given unless the value is positive.
+            // given or taken unless the value is positive.
             if(Currency.ExchangeCurrency(d.FromData.GetDefinition().currencyType, d.To, amount) > 0) {
+                // The exchanged units of the source item are taken out.
+                RemoveItem(d.FromData.GetDefinition(), amount / d.FromData.GetDefinition().currencyValue);
                 List<ItemData> newCurrency = Currency.ExchangeCurrency(d.FromData.GetDefinition(), d.To, amount);
                 foreach(var item in newCurrency) {
                     GiveItemData giveData = new GiveItemData {
@@ -613,9 +615,9 @@ namespace ObvoLin.DialogSystem
             newData = r.Craft(ref items);
             
             for(int i = 0; i < r.Items.Length; i++) {
-                // Each recipe ingredient is taken from the first combined item whose definition
-                // matches it.
-                this.TryRemoveItem(items.Find(item => item.GetDefinition() == r.Items[i].Item), r.Items[i].RemoveAmount);
+                // Craft has put the combined items in recipe order, so each ingredient is taken
+                // from the item at its own position, an any-item entry too.
+                this.TryRemoveItem(items[i], r.Items[i].RemoveAmount);
             }
             
             _currentInventory.RemoveAll(item => item.Num <= 0);

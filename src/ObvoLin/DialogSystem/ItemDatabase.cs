@@ -488,6 +488,8 @@ namespace ObvoLin.DialogSystem
                 results.Add(Craft(Results[i], ref sorted));
             }
 
+            // The caller gets the inputs back in recipe order.
+            requiredItems = sorted;
             return results;
         }
         public class CraftResult
@@ -535,14 +537,14 @@ namespace ObvoLin.DialogSystem
             }
 
             // Metadata is copied from each input whose entry has InheritMetadata set, in Items
-            // order.
+            // order; the inputs are sorted, so requiredItems[i] is entry i's input.
             if (r.InheritTags)
             {
                 for (int i = 0; i < Items.Length; i++)
                 {
                     if (!Items[i].InheritMetadata)
                         continue;
-                    var item = requiredItems.Find(item => item.GetDefinition() == Items[i].Item);
+                    var item = requiredItems[i];
                     if (item != null)
                     {
                         item.CopyMetaData(ref result.Item.MetaData);
@@ -551,10 +553,10 @@ namespace ObvoLin.DialogSystem
             }
 
             // Runs after tag inheritance. InheritFrom is an index into Items, and the named value
-            // is taken from the input matching that entry's template.
+            // is taken from that entry's input.
             for (int i = 0; i < r.InheritOverrides.Length; i++)
             {
-                var item = requiredItems.Find(item => item.GetDefinition() == Items[r.InheritOverrides[i].InheritFrom].Item);
+                var item = requiredItems[r.InheritOverrides[i].InheritFrom];
                 if (item != null)
                 {
                     result.Item.SetData(r.InheritOverrides[i].Name, item.GetData(r.InheritOverrides[i].Name));

@@ -201,6 +201,10 @@ namespace ObvoLin.DialogSystem
             {
                 _iconOverrides[i].Init();
             }
+            for (int i = 0; i < _lookIconOverrides.Length; i++)
+            {
+                _lookIconOverrides[i].Init();
+            }
         }
 
         /// <summary>
@@ -432,8 +436,7 @@ namespace ObvoLin.DialogSystem
 
         /// <summary>
         /// When conditions exist they alone decide, and a tag match changes nothing. Without
-        /// conditions, any matching tag applies it, and otherwise the result of Evaluate is
-        /// returned.
+        /// conditions, only a matching tag applies it.
         /// </summary>
         public bool ShouldApply(Inventory.ItemData d)
         {
@@ -451,7 +454,7 @@ namespace ObvoLin.DialogSystem
                     return true;
                 }
             }
-            return condResult;
+            return _conditions.hasAny && condResult;
         }
     }
     /// <summary>
@@ -499,7 +502,7 @@ namespace ObvoLin.DialogSystem
                     return true;
                 }
             }
-            return condResult;
+            return _conditions.hasAny && condResult;
         }
     }
     /// <summary>
@@ -549,7 +552,7 @@ namespace ObvoLin.DialogSystem
                     return true;
                 }
             }
-            return condResult;
+            return _conditions.hasAny && condResult;
         }
     }
 }

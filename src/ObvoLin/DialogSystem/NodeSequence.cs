@@ -159,8 +159,9 @@ namespace ObvoLin.DialogSystem
             }
 
             OnNodeSkipped(owner, controller);
-            // Subclasses that return false from autoFinishOnSkip keep running after a skip.
-            isFinished = autoFinishOnSkip;
+            // Subclasses that return false from autoFinishOnSkip keep running after a skip; one
+            // already finished stays finished.
+            isFinished |= autoFinishOnSkip;
         }
 
         protected virtual void OnNodeSkipped(ISequenceNode owner, ISequenceController controller) { }
@@ -201,14 +202,14 @@ namespace ObvoLin.DialogSystem
 
             _startedCalled = true;
             // The start counts as scrubbed when this frame is a scrub, or when the node was
-            // entered by scrubbing and its time is already past the start.
-            _sequenceScrubbed = _scrubbingThisFrame || (_nodeScrubbed && nodeLocalTime > sequenceStartTime);
+            // entered by scrubbing and its time was already past the start before this frame.
+            _sequenceScrubbed = _scrubbingThisFrame || (_nodeScrubbed && prevTime > sequenceStartTime);
 
             // When the actor is absent and the step does not trigger off-screen, it is marked
             // started and finished without running.
             _startSuccess = _triggerWhenNotDisplayed || controller.IsActorPresent(owner.Actor);
 
-            if (_nodeScrubbed && !_triggerOnScrubbed)
+            if (_sequenceScrubbed && !_triggerOnScrubbed)
                 _startSuccess = false;
 
             _sequenceStartTime = sequenceStartTime;
@@ -224,6 +225,11 @@ namespace ObvoLin.DialogSystem
                 started = true;
                 // An immediate update lets zero-length steps finish in the same frame they start.
                 OnUpdate(nodeLocalTime, prevTime, controller);
+
+                if (isFinished)
+                {
+                    OnFinished(controller);
+                }
             }
             else
             {
@@ -285,7 +291,8 @@ namespace ObvoLin.DialogSystem
                             if (_currentChainOffset >= _chainOffset)
                             {
                                 returnDelta = delta - (_currentChainOffset - _chainOffset);
-                                Start(m_chainAfter._sequenceStartTime + _chainOffset, nodeLocalTime, prevTime, controller);
+                                // Pinned to the chained step's end plus the offset.
+                                Start(m_chainAfter._sequenceStartTime + m_chainAfter.length + _chainOffset, nodeLocalTime, prevTime, controller);
                             }
                             if(!_nodeScrubbed)
                                 _currentChainOffset += delta;
@@ -380,6 +387,9 @@ namespace ObvoLin.DialogSystem
             // The chained reference is not serialized, so after copying it stays stale until the
             // next NodeEntered resolves ChainAfter again.
             m_chainAfter = copyFrom.m_chainAfter;
+            ChainAfter = copyFrom.ChainAfter;
+            _chainOnStart = copyFrom._chainOnStart;
+            _chainOffset = copyFrom._chainOffset;
             m_sequenceID = copyFrom.m_sequenceID;
             _triggerOnScrubbed = copyFrom.triggerOnScrubbed;
             _triggerWhenNotDisplayed = copyFrom.triggerWhenNotDisplayed;

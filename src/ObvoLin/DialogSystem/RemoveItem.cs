@@ -64,10 +64,12 @@ namespace ObvoLin.DialogSystem
             isFinished = true;
         }
         /// <summary>
-        /// Unlike OnStart, this does not check for a null actor, item or inventory.
+        /// Like OnStart, a missing actor, item or inventory removes nothing.
         /// </summary>
         public override void TriggerInstant()
         {
+            if (!Actor || !Item || !Actor.inventory)
+                return;
             Actor.inventory.RemoveItem(Item, GetAmount(), true);
         }
 

@@ -146,15 +146,19 @@ namespace ObvoLin.DialogSystem
                                 }
                         }
 
+                        SetSkipVisible(false);
                 }
 
                 /// <summary>
                 /// The container is chosen before anything else, so ResetScroll and BuildResponses
-                /// act on the right one.
+                /// act on the right one; a switch of container while shown hides the old one, and
+                /// the new one is shown afresh.
                 /// </summary>
                 public void DisplayResponses(List<RuntimeDialogChoice> choices, ConversationController controller, int branchID, ChoiceDisplayData data)
                 {
-                        _currentResponseContainer = data.IsToPoint ? _toPointResponseContainer : _defaultResponseContainer;
+                        ResponseMenuBubbles container = data.IsToPoint ? _toPointResponseContainer : _defaultResponseContainer;
+                        if (container != _currentResponseContainer) SetResponsesVisible(false);
+                        _currentResponseContainer = container;
 
                         m_branchID = branchID;
                         _controller = controller;

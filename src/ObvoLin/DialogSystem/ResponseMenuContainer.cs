@@ -148,9 +148,12 @@ namespace ObvoLin.DialogSystem
 
             EntriesRebuild();
 
-            // A single item gets no navigation links and adds nothing to the size, leaving the
-            // container at padding only.
-            if (_responseItemInstances.Count > 1)
+            // A single item gets no navigation links; only its size is added.
+            if (_responseItemInstances.Count == 1)
+            {
+                AddContainerSize(_responseItemInstances[0].rectTransform.sizeDelta.y, false);
+            }
+            else if (_responseItemInstances.Count > 1)
             {
                 for (int i = 0; i < _responseItemInstances.Count; i++)
                 {
