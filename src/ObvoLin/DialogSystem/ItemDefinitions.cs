@@ -436,7 +436,7 @@ namespace ObvoLin.DialogSystem
 
         /// <summary>
         /// When conditions exist they alone decide, and a tag match changes nothing. Without
-        /// conditions, only a matching tag applies it.
+        /// conditions, only a matching tag applies it, and one with no tags applies to every item.
         /// </summary>
         public bool ShouldApply(Inventory.ItemData d)
         {
@@ -454,7 +454,7 @@ namespace ObvoLin.DialogSystem
                     return true;
                 }
             }
-            return _conditions.hasAny && condResult;
+            return (_conditions.hasAny || _tagOverrides.Count == 0) && condResult;
         }
     }
     /// <summary>
@@ -502,7 +502,7 @@ namespace ObvoLin.DialogSystem
                     return true;
                 }
             }
-            return _conditions.hasAny && condResult;
+            return (_conditions.hasAny || _tagOverrides.Count == 0) && condResult;
         }
     }
     /// <summary>
@@ -552,7 +552,7 @@ namespace ObvoLin.DialogSystem
                     return true;
                 }
             }
-            return _conditions.hasAny && condResult;
+            return (_conditions.hasAny || _tagOverrides.Count == 0) && condResult;
         }
     }
 }
