@@ -6,10 +6,9 @@ namespace Game.Tests
 {
     public class CullingTests : HostTest
     {
-        [Fact]
-        public void SphereGetsVisibleAndInvisibleEventsAsTheCameraMoves()
+        /// <summary>An orthographic camera at z -10 culling the group.</summary>
+        static GameObject CullingCamera(CullingGroupData group)
         {
-            var group = ScriptableObject.CreateInstance<CullingGroupData>();
             var camGo = new GameObject("camera");
             camGo.SetActive(false);
             camGo.transform.position = new Vector3(0, 0, -10);
@@ -19,13 +18,28 @@ namespace Game.Tests
             Host.SetField(culling, "_camera", cam);
             Host.SetField(culling, "_groups", new[] { group });
             camGo.SetActive(true);
+            return camGo;
+        }
 
+        static CullingSphere Sphere(CullingGroupData group)
+        {
             var go = new GameObject("sphere");
             go.SetActive(false);
             var sphere = go.AddComponent<CullingSphere>();
             Host.SetField(sphere, "_group", group);
             Host.SetField(sphere, "_radius", 1f);
             go.SetActive(true);
+            return sphere;
+        }
+
+        [Fact]
+        public void SphereGetsVisibleAndInvisibleEventsAsTheCameraMoves()
+        {
+            var group = ScriptableObject.CreateInstance<CullingGroupData>();
+            var camGo = CullingCamera(group);
+
+            var sphere = Sphere(group);
+            var go = sphere.gameObject;
             int visible = 0, invisible = 0;
             sphere.OnVisible.AddListener(() => visible++);
             sphere.OnInvisible.AddListener(() => invisible++);
@@ -53,22 +67,9 @@ namespace Game.Tests
         public void SphereEnabledBeforeTheCameraIsCulledOnceTheCameraWakes()
         {
             var group = ScriptableObject.CreateInstance<CullingGroupData>();
-            var go = new GameObject("sphere");
-            go.SetActive(false);
-            var sphere = go.AddComponent<CullingSphere>();
-            Host.SetField(sphere, "_group", group);
-            Host.SetField(sphere, "_radius", 1f);
-            go.SetActive(true);
+            var sphere = Sphere(group);
 
-            var camGo = new GameObject("camera");
-            camGo.SetActive(false);
-            camGo.transform.position = new Vector3(0, 0, -10);
-            var cam = camGo.AddComponent<Camera>();
-            cam.orthographic = true;
-            var culling = camGo.AddComponent<CullingGroupCameraComponent>();
-            Host.SetField(culling, "_camera", cam);
-            Host.SetField(culling, "_groups", new[] { group });
-            camGo.SetActive(true);
+            CullingCamera(group);
             Host.Step(0.1f);
             Assert.True(sphere.isVisible && sphere.hasBecomeVisible);
         }
