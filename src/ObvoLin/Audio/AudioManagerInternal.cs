@@ -578,13 +578,11 @@ namespace ObvoLin.Audio
 						// The line name is looked up among loaded audio tables, so the language
 						// bank must be loaded first. If the lookup or sound creation fails, the
 						// callback still returns OK and no sound is attached; as no sound will
-						// stop, the line is reported stopped here.
+						// stop, the line is reported stopped as SOUND_STOPPED would.
 						RESULT result = RuntimeManager.StudioSystem.getSoundInfo(evtName, out info);
 						if (result != RESULT.OK)
 						{
-							if(userdata.NotifyIndex != 0)
-								lock (m_queuedCallbacks) m_queuedCallbacks.Add(new CallbackData(userdata.NotifyIndex, new CallbackEventData() { EventType = NotifyEventType.Stopped, EventName = evtName }));
-							break;
+							goto case EVENT_CALLBACK_TYPE.SOUND_STOPPED;
 						}
 
 						FMOD.Sound sound;
@@ -595,9 +593,7 @@ namespace ObvoLin.Audio
 							createSoundResult = RuntimeManager.CoreSystem.createStream(info.name_or_data, info.mode, ref info.exinfo, out sound);
 						if (createSoundResult != RESULT.OK)
 						{
-							if(userdata.NotifyIndex != 0)
-								lock (m_queuedCallbacks) m_queuedCallbacks.Add(new CallbackData(userdata.NotifyIndex, new CallbackEventData() { EventType = NotifyEventType.Stopped, EventName = evtName }));
-							break;
+							goto case EVENT_CALLBACK_TYPE.SOUND_STOPPED;
 						}
 
 						parameter.sound = sound.handle;
