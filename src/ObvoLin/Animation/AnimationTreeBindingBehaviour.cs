@@ -370,6 +370,7 @@ namespace ObvoLin.Animation
                 int aud = state.audio;
                 int audloop = state.audioLoop;
                 int layer = state.animationLayer;
+                void StartStateSounds() { PlayAudio(aud); PlayAudioLoop(audloop, layer); }
                 if (state.playback == AnimationPlaybackStyle.Sequence)
                 {
                     for (int i = 0; i < state.animations.Length; i++)
@@ -380,18 +381,11 @@ namespace ObvoLin.Animation
                             i == state.animations.Length - 1 ? state.loop : false);
                         if (i == 0)
                         {
-                            // Captured into locals so the lambda does not read a state that may
+                            // Captured into locals so the sounds do not read a state that may
                             // have changed by the time the entry starts. An unmapped clip queues
                             // nothing to wait for, so the sounds start at once.
-                            if (entry != null)
-                            {
-                                entry.Start += (c) => { PlayAudio(aud); PlayAudioLoop(audloop, layer); };
-                            }
-                            else
-                            {
-                                PlayAudio(aud);
-                                PlayAudioLoop(audloop, layer);
-                            }
+                            if (entry != null) entry.Start += (c) => StartStateSounds();
+                            else StartStateSounds();
                         }
                         if (i == state.animations.Length - 1)
                         {
@@ -403,15 +397,8 @@ namespace ObvoLin.Animation
                 {
                     int anim = state.GetAnimation();
                     TrackEntry entry = AddAnimation(_animationMapping.GetAnimation(anim), trackID, state.holdPrevious, transition.Blend, state.loop);
-                    if (entry != null)
-                    {
-                        entry.Start += (c) => { PlayAudio(aud); PlayAudioLoop(audloop, layer); };
-                    }
-                    else
-                    {
-                        PlayAudio(aud);
-                        PlayAudioLoop(audloop, layer);
-                    }
+                    if (entry != null) entry.Start += (c) => StartStateSounds();
+                    else StartStateSounds();
                     TrackAnimation(state.NodeID, anim);
                 }
 
