@@ -137,11 +137,9 @@ namespace UnityEngine.UI
 			              || player.GetNegativeButton(navigateVertical)
 			              || player.GetNegativeButton(navigateHorizontal);
 
-			bool started = moving;
-			
 			// m_moveUsed lets one held press make only one move. It clears once both navigation
 			// axes are released. A move that OnMove rejects is tried again next frame.
-			if (started && !m_moveUsed)
+			if (moving && !m_moveUsed)
 			{
 				AxisEventData axisData = new AxisEventData(EventSystem.current);
 				axisData.moveVector = new Vector2(player.GetAxis(navigateHorizontal), player.GetAxis(navigateVertical));
