@@ -82,12 +82,12 @@ namespace UnityEngine.UI
                 }
             }
 
-            Vector3 scale = totalBounds.size;
+            Vector3 size = totalBounds.size;
             var center = totalBounds.center;
             // Moves the pivot so the rect covers the bounds without moving the transform. For
             // example, center x 10 and width 100 give pivot x 0.4, spanning -40 to 60.
-            Vector2 pivot = new Vector2(0.5f - (center.x / scale.x), 0.5f - (center.y / scale.y));
-            rectTransform.sizeDelta = scale;
+            Vector2 pivot = new Vector2(0.5f - (center.x / size.x), 0.5f - (center.y / size.y));
+            rectTransform.sizeDelta = size;
             rectTransform.pivot = pivot;
         }
     }
