@@ -9,7 +9,7 @@ public class ButtonGlow : MonoBehaviour, IMaterialModifier
 	public Image image { get { return m_img; } }
 	public bool GlowEnabled;
 
-	Material m;
+	Material m_material;
 
 	void Reset()
 	{
@@ -32,9 +32,9 @@ public class ButtonGlow : MonoBehaviour, IMaterialModifier
 	{
 		// The copy is made once from the first base material passed in; later calls reuse it and
 		// only refresh the glow flag.
-		if (m == null)
-			m = new Material(baseMaterial);
-		m.SetInt("_Glow", GlowEnabled ? 1 : 0);
-		return m;
+		if (m_material == null)
+			m_material = new Material(baseMaterial);
+		m_material.SetInt("_Glow", GlowEnabled ? 1 : 0);
+		return m_material;
 	}
 }
