@@ -35,11 +35,11 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is CanExchangeCurrencyAmount)
             {
-                var active = copyFrom as CanExchangeCurrencyAmount;
-                this.Actor = active.Actor;
-                this.FromInteractedItem = active.FromInteractedItem;
-                this.FromItem = active.FromItem;
-                this.ToCurrency = active.ToCurrency;
+                var c = copyFrom as CanExchangeCurrencyAmount;
+                this.Actor = c.Actor;
+                this.FromInteractedItem = c.FromInteractedItem;
+                this.FromItem = c.FromItem;
+                this.ToCurrency = c.ToCurrency;
             }
         }
     }

@@ -48,14 +48,14 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is CheckForItemItemMetaData)
             {
-                var active = copyFrom as CheckForItemItemMetaData;
-                this.Actor = active.Actor;
-                this.Comparison = active.Comparison;
-                this.Key = active.Key;
-                this.Data = active.Data;
+                var c = copyFrom as CheckForItemItemMetaData;
+                this.Actor = c.Actor;
+                this.Comparison = c.Comparison;
+                this.Key = c.Key;
+                this.Data = c.Data;
                 // Shares the same array reference with the source rather than copying it.
-                this.Items = active.Items;
-                this.CheckAll = active.CheckAll;
+                this.Items = c.Items;
+                this.CheckAll = c.CheckAll;
             }
         }
     }

@@ -45,9 +45,9 @@ namespace ObvoLin.DialogSystem
         {
             if(copyFrom is ConversationStarted)
             {
-                var active = copyFrom as ConversationStarted;
-                this.Conversation = active.Conversation;
-                this.Condition = active.Condition;
+                var c = copyFrom as ConversationStarted;
+                this.Conversation = c.Conversation;
+                this.Condition = c.Condition;
             }
         }
     }

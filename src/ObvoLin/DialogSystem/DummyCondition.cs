@@ -24,8 +24,8 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is DummyCondition)
             {
-                var conditionGroupCondition = copyFrom as DummyCondition;
-                IsTrue = conditionGroupCondition.IsTrue;
+                var c = copyFrom as DummyCondition;
+                IsTrue = c.IsTrue;
             }
         }
     }

@@ -62,11 +62,11 @@ namespace ObvoLin.DialogSystem
 
             if (copyFrom is EnsureHasItem)
             {
-                var csc = copyFrom as EnsureHasItem;
-                Actor = csc.Actor;
-                ItemData = csc.ItemData.Copy();
-                AmountVariable = csc.AmountVariable;
-                Amount = csc.Amount;
+                var other = copyFrom as EnsureHasItem;
+                Actor = other.Actor;
+                ItemData = other.ItemData.Copy();
+                AmountVariable = other.AmountVariable;
+                Amount = other.Amount;
             }
         }
     }

@@ -64,10 +64,10 @@ namespace ObvoLin.DialogSystem
 
             if (copyFrom is ExchangeCurrency)
             {
-                var csc = copyFrom as ExchangeCurrency;
-                Actor = csc.Actor;
+                var other = copyFrom as ExchangeCurrency;
+                Actor = other.Actor;
                 // The exchange data is copied so the two nodes do not share one instance.
-                ItemData = csc.ItemData.Copy();
+                ItemData = other.ItemData.Copy();
             }
         }
     }

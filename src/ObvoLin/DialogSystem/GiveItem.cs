@@ -72,13 +72,13 @@ namespace ObvoLin.DialogSystem
 
             if (copyFrom is GiveItem)
             {
-                var csc = copyFrom as GiveItem;
-                Actor = csc.Actor;
+                var other = copyFrom as GiveItem;
+                Actor = other.Actor;
                 // The item data is copied so the two nodes do not share one instance.
-                ItemData = csc.ItemData.Copy();
-                AmountVariable = csc.AmountVariable;
-                Amount = csc.Amount;
-                EventID = csc.EventID;
+                ItemData = other.ItemData.Copy();
+                AmountVariable = other.AmountVariable;
+                Amount = other.Amount;
+                EventID = other.EventID;
             }
         }
     }

@@ -42,12 +42,12 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is HasCurrencyAmount)
             {
-                var conditionGroupCondition = copyFrom as HasCurrencyAmount;
-                Actor = conditionGroupCondition.Actor;
-                Currency = conditionGroupCondition.Currency;
-                AmountVariable = conditionGroupCondition.AmountVariable;
-                Amount = conditionGroupCondition.Amount;
-                Comparison = conditionGroupCondition.Comparison;
+                var c = copyFrom as HasCurrencyAmount;
+                Actor = c.Actor;
+                Currency = c.Currency;
+                AmountVariable = c.AmountVariable;
+                Amount = c.Amount;
+                Comparison = c.Comparison;
             }
         }
     }

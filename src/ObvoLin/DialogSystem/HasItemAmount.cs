@@ -41,12 +41,12 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is HasItemAmount)
             {
-                var conditionGroupCondition = copyFrom as HasItemAmount;
-                Actor = conditionGroupCondition.Actor;
-                Item = conditionGroupCondition.Item;
-                AmountVariable = conditionGroupCondition.AmountVariable;
-                Amount = conditionGroupCondition.Amount;
-                Comparison = conditionGroupCondition.Comparison;
+                var c = copyFrom as HasItemAmount;
+                Actor = c.Actor;
+                Item = c.Item;
+                AmountVariable = c.AmountVariable;
+                Amount = c.Amount;
+                Comparison = c.Comparison;
             }
         }
     }

@@ -41,12 +41,12 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is HasItemTagAmount)
             {
-                var conditionGroupCondition = copyFrom as HasItemTagAmount;
-                Actor = conditionGroupCondition.Actor;
-                Tag = conditionGroupCondition.Tag;
-                AmountVariable = conditionGroupCondition.AmountVariable;
-                Amount = conditionGroupCondition.Amount;
-                Comparison = conditionGroupCondition.Comparison;
+                var c = copyFrom as HasItemTagAmount;
+                Actor = c.Actor;
+                Tag = c.Tag;
+                AmountVariable = c.AmountVariable;
+                Amount = c.Amount;
+                Comparison = c.Comparison;
             }
         }
     }
