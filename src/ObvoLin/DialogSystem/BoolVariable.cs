@@ -55,8 +55,7 @@ namespace ObvoLin.DialogSystem
         {
             if (valueName == "InitBoolValue")
             {
-                bool val = (bool)v;
-                m_boolValue = val;
+                m_boolValue = (bool)v;
             }
         }
     }

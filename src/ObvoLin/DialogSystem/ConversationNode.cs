@@ -386,8 +386,7 @@ namespace ObvoLin.DialogSystem
 
         public float CalculateNodeTotalTime()
         {
-            float totalTime = GetSequencesTotalTime();
-            return totalTime;
+            return GetSequencesTotalTime();
         }
 
         /// <summary>
@@ -464,8 +463,7 @@ namespace ObvoLin.DialogSystem
 
         public float GetSequenceStartTime(int id)
         {
-            NodeSequence n = GetSequenceByID(id);
-            return GetSequenceStartTime(n);
+            return GetSequenceStartTime(GetSequenceByID(id));
         }
 
         /// <summary>

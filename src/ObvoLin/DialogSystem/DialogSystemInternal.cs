@@ -877,7 +877,7 @@ namespace ObvoLin.DialogSystem
                 var controller = CreateConversation(database.GetConversationByID(data[x].I));
                 // Only backward travel is flagged to the controller; the other load types all
                 // start the same way.
-                var d = controller.Start(data[x], scrubForward, loadType == LoadType.TravelBackward);
+                controller.Start(data[x], scrubForward, loadType == LoadType.TravelBackward);
             }
         }
 

@@ -47,8 +47,7 @@ namespace ObvoLin.DialogSystem
         {
             if (!Actor || !Actor.inventory)
                 return;
-            Inventory.ExchangeCurrencyData data = ItemData;
-            Actor.inventory.ExchangeCurrency(data);
+            Actor.inventory.ExchangeCurrency(ItemData);
         }
 
         protected override void OnNodeSkipped(ISequenceNode owner, ISequenceController controller)
