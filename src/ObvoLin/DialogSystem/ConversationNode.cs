@@ -139,7 +139,7 @@ namespace ObvoLin.DialogSystem
         {
             for (int i = 0; i < numSequences; i++)
             {
-                Sequences[i].NodeScrubbedPast((ISequenceNode)this, controller, in currentTime);
+                Sequences[i].NodeScrubbedPast(this, controller, in currentTime);
             }
         }
 
