@@ -47,8 +47,7 @@ namespace ObvoLin.DialogSystem
         {
             if (!Actor || !Actor.inventory)
                 return;
-            Inventory.ExchangeCurrencyData data = ItemData;
-            Actor.inventory.ExchangeCurrency(data);
+            Actor.inventory.ExchangeCurrency(ItemData);
         }
 
         protected override void OnNodeSkipped(ISequenceNode owner, ISequenceController controller)
@@ -64,10 +63,10 @@ namespace ObvoLin.DialogSystem
 
             if (copyFrom is ExchangeCurrency)
             {
-                var csc = copyFrom as ExchangeCurrency;
-                Actor = csc.Actor;
+                var other = copyFrom as ExchangeCurrency;
+                Actor = other.Actor;
                 // The exchange data is copied so the two nodes do not share one instance.
-                ItemData = csc.ItemData.Copy();
+                ItemData = other.ItemData.Copy();
             }
         }
     }
