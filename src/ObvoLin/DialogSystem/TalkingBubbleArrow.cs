@@ -65,7 +65,7 @@ namespace ObvoLin.DialogSystem
             if (_verts.Count != numVerts || _indices.Count != numTris) ResizeLists(numVerts);
             Vector2 mid, end;
             //Get control points for the bezier curve
-            GetPoints(out end, out mid);
+            GetPoints(out mid, out end);
             Vector2 prevPoint = Vector2.zero;
             for(int i=0; i<_sections; i++)
             {
@@ -76,7 +76,7 @@ namespace ObvoLin.DialogSystem
                 float nextProg = (i + 1f) / (_sections - 1f);
                 //Index in the vertex buffer
                 int index = i * 2;
-                Vector2 p = (Vector2)Geometry.BezierQuad(Vector2.zero, mid, end, nextProg);
+                Vector2 p = (Vector2)Geometry.BezierQuad(Vector2.zero, end, mid, nextProg);
                 Vector2 p2 = p - prevPoint;
                 // Perpendicular to the segment, used to widen the strip by the given width on each
                 // side.
@@ -134,14 +134,14 @@ namespace ObvoLin.DialogSystem
 
             Vector2 mid, end;
             //Get control points for the bezier curve
-            GetPoints(out end, out mid);
+            GetPoints(out mid, out end);
             Gizmos.color = Color.blue;
             Vector2 prevPoint = Vector2.zero;
             for(int i=0; i<_sections; i++)
             {
                 //Current point of the bezier curve
                 float prog = i / (_sections - 1f);
-                Vector2 p = (Vector2)Geometry.BezierQuad(Vector2.zero, mid, end, prog);
+                Vector2 p = (Vector2)Geometry.BezierQuad(Vector2.zero, end, mid, prog);
 
                 Gizmos.DrawLine(rectTransform.TransformPoint(prevPoint), rectTransform.TransformPoint(p));
                 prevPoint = p;
@@ -149,8 +149,8 @@ namespace ObvoLin.DialogSystem
         }
 
         /// <summary>
-        /// The out parameters are declared as (mid, end), but callers pass (end, mid), so the names
-        /// at the call sites are swapped relative to this method.
+        /// mid is the curve's control point and end its end point; Geometry.BezierQuad takes the
+        /// end point before the control point.
         /// </summary>
         private void GetPoints(out Vector2 mid, out Vector2 end)
         {
