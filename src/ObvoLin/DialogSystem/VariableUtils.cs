@@ -12,9 +12,9 @@ namespace ObvoLin.DialogSystem
         /// <summary>
         /// Unknown modes leave a unchanged. There is no overflow check.
         /// </summary>
-        public static int SetNumber(int a, int b, SetNumberMode comparison)
+        public static int SetNumber(int a, int b, SetNumberMode mode)
         {
-            switch (comparison)
+            switch (mode)
             {
                 case SetNumberMode.Set: return b;
                 case SetNumberMode.Add: return a + b;
