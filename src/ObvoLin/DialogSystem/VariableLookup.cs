@@ -64,34 +64,34 @@ namespace ObvoLin.DialogSystem
             return null;
         }
 
-        public BoolVariable GetBoolVariableByName(string id)
+        public BoolVariable GetBoolVariableByName(string variableName)
         {
-            Variable var = GetVariableByName(id);
+            Variable var = GetVariableByName(variableName);
             if (var && var is BoolVariable) { return var as BoolVariable; }
             else
                 return null;
 
         }
 
-        public IntVariable GetIntVariableByName(string id)
+        public IntVariable GetIntVariableByName(string variableName)
         {
-            Variable var = GetVariableByName(id);
+            Variable var = GetVariableByName(variableName);
             if (var && var is IntVariable) { return var as IntVariable; }
             else
                 return null;
         }
 
-        public TextVariable GetTextVariableByName(string id)
+        public TextVariable GetTextVariableByName(string variableName)
         {
-            Variable var = GetVariableByName(id);
+            Variable var = GetVariableByName(variableName);
             if (var && var is TextVariable) { return var as TextVariable; }
             else
                 return null;
         }
 
-        public FlagsVariable GetFlagsVariableByName(string id)
+        public FlagsVariable GetFlagsVariableByName(string variableName)
         {
-            Variable var = GetVariableByName(id);
+            Variable var = GetVariableByName(variableName);
             if (var && var is FlagsVariable) { return var as FlagsVariable; }
             else
                 return null;
@@ -101,25 +101,25 @@ namespace ObvoLin.DialogSystem
         /// Returns the first variable whose asset name matches, so a duplicate name hides the later
         /// entries.
         /// </summary>
-        public Variable GetVariableByName(string id)
+        public Variable GetVariableByName(string variableName)
         {
             for (int i = 0; i < _variables.Count; i++)
             {
-                if (_variables[i].name == id) return _variables[i];
+                if (_variables[i].name == variableName) return _variables[i];
             }
 
             return null;
         }
 
-        public string GetVariableToString(string id)
+        public string GetVariableToString(string variableName)
         {
             for (int i = 0; i < _variables.Count; i++)
             {
-                if (_variables[i].name == id) return _variables[i].FormatString();
+                if (_variables[i].name == variableName) return _variables[i].FormatString();
             }
 
             // Missing names produce visible text rather than an error.
-            return "missing variable: " + id;
+            return "missing variable: " + variableName;
         }
 
         public void ResetVariables(bool all)
