@@ -266,7 +266,7 @@ namespace ObvoLin.DialogSystem {
         public bool IsSkipPresetValid(int id) {
             // Unlike IsChoiceSettingPresetValid, this has no null check, so m_skipConfigs must
             // already exist.
-            return m_skipConfigs.Find(item => item.congfigID == id) != null;
+            return m_skipConfigs.Find(item => item.configID == id) != null;
         }
 
         /// <summary>
@@ -275,7 +275,7 @@ namespace ObvoLin.DialogSystem {
         /// <param name="id">An ID associated with an entry.</param>
         /// <returns>Skip configuration.</returns>
         public SkipConfigurations GetSkipPreset(int id) {
-            return m_skipConfigs.Find(item => item.congfigID == id);
+            return m_skipConfigs.Find(item => item.configID == id);
         }
 
         /// <summary>
@@ -566,7 +566,7 @@ namespace ObvoLin.DialogSystem {
         /// <returns>Id is reserved.</returns>
         private bool IsSkipIDReserved(int id) {
             for(int i = 0; i < m_skipConfigs.Count; i++) {
-                if(m_skipConfigs[i].congfigID == id)
+                if(m_skipConfigs[i].configID == id)
                     return true;
             }
             return false;

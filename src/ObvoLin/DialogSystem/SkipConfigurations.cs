@@ -6,7 +6,7 @@ namespace ObvoLin.DialogSystem
     [Serializable]
     public class SkipConfigurations
     {
-        public int congfigID => _configID;
+        public int configID => _configID;
         [UnityEngine.SerializeField] private string _configName;
         public string configName => _configName;
 
