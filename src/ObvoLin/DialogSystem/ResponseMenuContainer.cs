@@ -98,11 +98,11 @@ namespace ObvoLin.DialogSystem
 
             float cSize    = _maskContainer.sizeDelta.y;
             float cAnchor  = Mathf.Abs(_selectionGroup.currentSelected.rectTransform.anchoredPosition.y);
-            float cItemSie = _selectionGroup.currentSelected.rectTransform.sizeDelta.y;
+            float cItemSize = _selectionGroup.currentSelected.rectTransform.sizeDelta.y;
             
             // Position of the selected item's centre relative to the visible top of the mask,
             // never below 0.
-            float cActualPos = Mathf.Max(0, cAnchor + cItemSie / 2 - _responseContainer.anchoredPosition.y);
+            float cActualPos = Mathf.Max(0, cAnchor + cItemSize / 2 - _responseContainer.anchoredPosition.y);
 
             // Scrolls only when the selection leaves the middle band, 30% to 70% of the mask
             // height. With a 300 high mask the band runs from 90 to 210.
@@ -110,7 +110,7 @@ namespace ObvoLin.DialogSystem
             {
                 // Target places the selected item's bottom half an item above the mask bottom.
                 // Example: anchor 400, item 50, mask 300 gives 400 + 75 - 300 = 175.
-                _scrollTarget = Mathf.Max(0, cAnchor + cItemSie * 1.5f - _maskContainer.sizeDelta.y);
+                _scrollTarget = Mathf.Max(0, cAnchor + cItemSize * 1.5f - _maskContainer.sizeDelta.y);
             }
             
             var pos = _responseContainer.anchoredPosition;
