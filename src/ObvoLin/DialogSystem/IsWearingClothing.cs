@@ -31,10 +31,10 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is IsWearingClothing)
             {
-                var conditionGroupCondition = copyFrom as IsWearingClothing;
-                Actor = conditionGroupCondition.Actor;
-                Item = conditionGroupCondition.Item;
-                IsWearing = conditionGroupCondition.IsWearing;
+                var other = copyFrom as IsWearingClothing;
+                Actor = other.Actor;
+                Item = other.Item;
+                IsWearing = other.IsWearing;
             }
         }
     }
