@@ -13,7 +13,7 @@ namespace ObvoLin.DialogSystem
         private Color _compColor = Color.white;
         private Color _incompColor = Color.white;
         private float _containerSize;
-        private Material m;
+        private Material _material;
         private int _sizeID, _comID, _incompID;
 
         public Image image { get { return m_img; }}
@@ -55,20 +55,20 @@ namespace ObvoLin.DialogSystem
         
         public Material GetModifiedMaterial(Material baseMaterial)
         {
-            if(m == null)
+            if(_material == null)
             {
                 // The copy is made once, from the first base material seen; later base material
                 // changes are not picked up.
-                m = new Material(baseMaterial);
+                _material = new Material(baseMaterial);
 
                 _sizeID = Shader.PropertyToID("_Size");
                 _comID = Shader.PropertyToID("_ComprehensionColor");
                 _incompID = Shader.PropertyToID("_IncomprehensionColor");
             }
-            m.SetFloat(_sizeID, _containerSize);
-            m.SetColor(_comID, _compColor);
-            m.SetColor(_incompID, _incompColor);
-            return m;
+            _material.SetFloat(_sizeID, _containerSize);
+            _material.SetColor(_comID, _compColor);
+            _material.SetColor(_incompID, _incompColor);
+            return _material;
         }
     }
 }
