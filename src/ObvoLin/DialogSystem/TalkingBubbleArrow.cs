@@ -76,7 +76,7 @@ namespace ObvoLin.DialogSystem
                 float nextProg = (i + 1f) / (_sections - 1f);
                 //Index in the vertex buffer
                 int index = i * 2;
-                Vector2 p = (Vector2)Geometry.BezierQuad(Vector2.zero, end, mid, nextProg);
+                Vector2 p = Geometry.BezierQuad(Vector2.zero, end, mid, nextProg);
                 Vector2 p2 = p - prevPoint;
                 // Perpendicular to the segment, used to widen the strip by the given width on each
                 // side.
@@ -141,7 +141,7 @@ namespace ObvoLin.DialogSystem
             {
                 //Current point of the bezier curve
                 float prog = i / (_sections - 1f);
-                Vector2 p = (Vector2)Geometry.BezierQuad(Vector2.zero, end, mid, prog);
+                Vector2 p = Geometry.BezierQuad(Vector2.zero, end, mid, prog);
 
                 Gizmos.DrawLine(rectTransform.TransformPoint(prevPoint), rectTransform.TransformPoint(p));
                 prevPoint = p;
