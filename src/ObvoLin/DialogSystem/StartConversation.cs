@@ -13,7 +13,7 @@ namespace ObvoLin.DialogSystem
         public string Branch;
         public Conversation.StartType Mode;
 
-        public override string displayTitle => string.Format($"Start Conversation: ", Array.Empty<object>());
+        public override string displayTitle => "Start Conversation: ";
 
         public override string displayInfo =>  $"{((Convo) ? Convo.name : "unset")} - {EntryID}";
         public override float length => 0;

@@ -9,7 +9,7 @@ namespace ObvoLin.DialogSystem
     {
         public Conversation Convo;
         public bool Instant;
-        public override string displayTitle => string.Format($"Stop Conversation: ", Array.Empty<object>());
+        public override string displayTitle => "Stop Conversation: ";
 
         public override string displayInfo =>  $"{((Convo) ? Convo.name : "unset")} - Instant: {Instant}";
         public override float length => 0;
