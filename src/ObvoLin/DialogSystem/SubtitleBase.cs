@@ -288,8 +288,6 @@ namespace ObvoLin.DialogSystem
             }
 
             float ALPHA_TIME              = 0.5f;
-            float ALPHA_TIMECHARATTERS    = ALPHA_TIME;
-            float CURRENTFADE             = ALPHA_TIMECHARATTERS * _activeTextIntances.Count;
             // Leaves half a second of the duration unused, with at least 0.1 s, before working out
             // the typing speed.
             float currentMaxFadeTime      = Mathf.Max(currentSubtitle.totalDuration - ALPHA_TIME, 0.1f);

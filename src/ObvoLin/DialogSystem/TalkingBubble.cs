@@ -327,10 +327,6 @@ namespace ObvoLin.DialogSystem
         private bool IntersectsBlocker(SubtitleView view, Vector2 pos, Vector2 size, float dir, out Vector2 newPos, bool clampToScreen)
         {
             Vector2 halfSize = size / 2f;
-            Vector2 topLeft = pos + new Vector2(-halfSize.x, halfSize.y);
-            Vector2 topRight = pos + new Vector2(halfSize.x , halfSize.y);
-            Vector2 botLeft = pos + new Vector2(-halfSize.x , -halfSize.y);
-            Vector2 botRight = pos +  new Vector2(halfSize.x , -halfSize.y);
 
             newPos = pos;
             if(view.TryGettingPositionInDirection(pos, halfSize, Vector2.up, UIBase.ClampDirection.Up, out newPos, clampToScreen))
