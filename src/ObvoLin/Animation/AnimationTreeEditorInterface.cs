@@ -20,23 +20,23 @@ namespace ObvoLin.Animation
             m_listeners.Remove(e);
         }
 
-        public static void DisplayingNode(AnimationTree schedule, int nodeID, bool displaying)
+        public static void DisplayingNode(AnimationTree tree, int nodeID, bool displaying)
         {
             for (int i = 0; i < m_listeners.Count; i++)
             {
                 // Null entries are skipped rather than removed, so a listener destroyed without
                 // unregistering stays in the list.
                 if(m_listeners[i] != null)
-                m_listeners[i].PlayingState(schedule, nodeID, displaying);
+                m_listeners[i].PlayingState(tree, nodeID, displaying);
             }
         }
 
-        public static void ResetSchedule(AnimationTree schedule)
+        public static void ResetTree(AnimationTree tree)
         {
             for (int i = 0; i < m_listeners.Count; i++)
             {
                 if (m_listeners[i] != null)
-                    m_listeners[i].ResetTree(schedule);
+                    m_listeners[i].ResetTree(tree);
             }
         }
     }
