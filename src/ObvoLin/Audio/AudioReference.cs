@@ -209,7 +209,7 @@ namespace ObvoLin.Audio
 		public void SetParameter(string param, int i)
 		{
 			if (audioInstance.isValid())
-				audioInstance.setParameterByName(param, (float)i);
+				audioInstance.setParameterByName(param, i);
 		}
 
 		/// <summary>
