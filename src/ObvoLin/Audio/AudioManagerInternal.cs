@@ -544,10 +544,10 @@ namespace ObvoLin.Audio
 			public int Speaker;
 			public uint NotifyIndex;
 
-			public DialogUserData(IntPtr key, int speaker, uint onNotify)
+			public DialogUserData(IntPtr key, int speaker, uint notifyIndex)
 			{
 				Key = key;
-				NotifyIndex = onNotify;
+				NotifyIndex = notifyIndex;
 				Speaker = speaker;
 			}
 		}
@@ -681,8 +681,8 @@ namespace ObvoLin.Audio
 
 		public static void PlayMusicLua(string track)
 		{
-			var TestTrack = music.GetFromIndex(track);
-			if(TestTrack && musicManager != null) musicManager.PlayMusic(TestTrack);
+			var musicReference = music.GetFromIndex(track);
+			if(musicReference && musicManager != null) musicManager.PlayMusic(musicReference);
 		}
 
 		/// <summary>
