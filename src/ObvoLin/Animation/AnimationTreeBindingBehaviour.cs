@@ -352,10 +352,10 @@ namespace ObvoLin.Animation
                     // For an instant change, startTime equals the duration, so the clip begins on
                     // its last frame, for example at 1.2 s in a 1.2 s clip.
                     int anim = state.GetLastAnimation();
-                    var anim2 = _animationMapping.GetAnimation(anim);
-                    if (anim2 != null)
+                    var clip = _animationMapping.GetAnimation(anim);
+                    if (clip != null)
                     {
-                        SetAnimation(anim2, trackID, false, 0f, state.loop, anim2.Duration);
+                        SetAnimation(clip, trackID, false, 0f, state.loop, clip.Duration);
                         TrackAnimation(state.NodeID, anim);
                     }
                 }
@@ -475,8 +475,8 @@ namespace ObvoLin.Animation
                 else
                 {
                     int anim = state.GetLastAnimation();
-                    var anim2 = _animationMapping.GetAnimation(anim);
-                    SetAnimation(anim2, trackID, false, 0f, state.loop, 0f);
+                    var clip = _animationMapping.GetAnimation(anim);
+                    SetAnimation(clip, trackID, false, 0f, state.loop, 0f);
                     TrackAnimation(state.NodeID, anim);
                 }
             }
