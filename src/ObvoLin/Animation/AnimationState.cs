@@ -149,11 +149,11 @@ namespace ObvoLin.Animation
         /// <param name="bound">Is this animation in bound state playback(in bound all tracks are mixed as single track in animation)</param>
         public bool UpdateState(float d, out float ad, bool bound)
         {
-            float tmp = _currentLocalTime;
+            float previousTime = _currentLocalTime;
 
             _currentLocalTime = Mathf.Min(_currentLocalTime + d, _currentDuration);
 
-            ad = d - (_currentLocalTime - tmp);
+            ad = d - (_currentLocalTime - previousTime);
 
             if (_finishType == FinishType.Animation & bound)
             {
