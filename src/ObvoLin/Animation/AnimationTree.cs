@@ -536,8 +536,7 @@ namespace ObvoLin.Animation {
             ne = null;
             for(int i = 0; i < e.Transitions.Count; i ++) {
                 if(e.Transitions[i].Priority >= p && e.Transitions[i].canEnter()) {
-                    AnimationState  n = e.Transitions[i].GetTarget();
-                    ne = n;
+                    ne = e.Transitions[i].GetTarget();
                     p = e.Transitions[i].Priority;
                 }
             }
