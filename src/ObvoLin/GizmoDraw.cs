@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace ObvoLin
 {
-    public static class IxteTro
+    public static class GizmoDraw
     {
         /// <param name="min">Min position of the rectangle bounds.</param>
         /// <param name="max">Max position of the rectangle bounds.</param>
