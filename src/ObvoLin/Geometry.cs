@@ -369,7 +369,7 @@ namespace ObvoLin
             if (FindIntersection(topLeftCorner, topRightCorner, fromPos, endPos, out var inter))
             {
                 foundIntersection = true;
-                var distanceSqr = ((Vector2)inter - fromPos).sqrMagnitude;
+                var distanceSqr = (inter - fromPos).sqrMagnitude;
                 if (distanceSqr < closestDistanceSqr)
                 {
                     intersection = inter;
@@ -379,7 +379,7 @@ namespace ObvoLin
             if (FindIntersection(topRightCorner, bottomRightCorner, fromPos, endPos, out inter))
             {
                 foundIntersection = true;
-                var distanceSqr = ((Vector2)inter - fromPos).sqrMagnitude;
+                var distanceSqr = (inter - fromPos).sqrMagnitude;
                 if (distanceSqr < closestDistanceSqr)
                 {
                     intersection = inter;
@@ -389,7 +389,7 @@ namespace ObvoLin
             if (FindIntersection(bottomLeftCorner, bottomRightCorner, fromPos, endPos, out inter))
             {
                 foundIntersection = true;
-                var distanceSqr = ((Vector2)inter - fromPos).sqrMagnitude;
+                var distanceSqr = (inter - fromPos).sqrMagnitude;
                 if (distanceSqr < closestDistanceSqr)
                 {
                     intersection = inter;
@@ -399,7 +399,7 @@ namespace ObvoLin
             if (FindIntersection(bottomLeftCorner, topLeftCorner, fromPos, endPos, out inter))
             {
                 foundIntersection = true;
-                var distanceSqr = ((Vector2)inter - fromPos).sqrMagnitude;
+                var distanceSqr = (inter - fromPos).sqrMagnitude;
                 if (distanceSqr < closestDistanceSqr)
                 {
                     intersection = inter;

@@ -157,7 +157,7 @@ namespace ObvoLin.TimeManagement
         //for shaders
         private static void UpdateShaderGameTime()
         {
-            float time = (float)_currentTimeReal;
+            float time = _currentTimeReal;
             // Packs scaled copies of the time into one vector: at 40 real seconds this gives (2,
             // 40, 80, 120).
             Vector4 time4 = new Vector4(time / 20, time, time * 2, time * 3);
@@ -168,7 +168,7 @@ namespace ObvoLin.TimeManagement
         }
         public static void SetShaderGameTime(in GameTime t)
         {
-            float time = (float)GameTimeToRealtime(in t);
+            float time = GameTimeToRealtime(in t);
             Vector4 time4 = new Vector4(time / 20, time, time * 2, time * 3);
 
             Shader.SetGlobalVector(_gameTimeShaderProperty, time4);
@@ -216,7 +216,7 @@ namespace ObvoLin.TimeManagement
         public static float RealtimeToGameTimeF(float t) => t * TimeMultiplier;
         //Convert from game time to realtime
         public static float GameTimeToRealtime(in GameTime t) => t.seconds / TimeMultiplier;
-        public static float GameTimeToRealtimeF(in GameTime t) => (float)GameTimeToRealtime(in t);
+        public static float GameTimeToRealtimeF(in GameTime t) => GameTimeToRealtime(in t);
         //Convert from seconds to realtime
         public static float SecondsToRealtime(int seconds) => seconds / TimeMultiplier;
     }
