@@ -131,16 +131,12 @@ namespace ObvoLin.Localization
         {
             if (string.IsNullOrEmpty(Translation)) return default(T);
             
-            T localTMP_FontAsset = GetTranslatedObject<T>(Translation);
-
-            return localTMP_FontAsset;
+            return GetTranslatedObject<T>(Translation);
         }
 
         static T GetTranslatedObject<T>(string Translation) where T : UnityEngine.Object
         {
-            T localizedObject = FindTranslatedObject<T>(Translation);
-
-            return localizedObject;
+            return FindTranslatedObject<T>(Translation);
         }
 
         /// <summary>

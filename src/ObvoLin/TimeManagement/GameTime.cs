@@ -88,8 +88,7 @@ namespace ObvoLin.TimeManagement
 
     public static float ToGameSeconds(int h, int m, int s)
     {
-      float time = (h * 60f * 60f) + (m * 60f) + s;
-      return time;
+      return (h * 60f * 60f) + (m * 60f) + s;
     }
 
     public void CeilingToMinutes()
