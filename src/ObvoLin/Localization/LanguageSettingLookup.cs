@@ -11,7 +11,7 @@ namespace ObvoLin.Localization
         private LanguageSetting[] _languages;
 
         public LanguageSetting defaultLanguage => _defaultLanguage;
-        public LanguageSetting[] langugages => _languages;
+        public LanguageSetting[] languages => _languages;
 
         /// <summary>
         /// A null, empty or unknown name falls back to the default language; an unknown name also

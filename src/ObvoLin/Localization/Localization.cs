@@ -116,14 +116,14 @@ namespace ObvoLin.Localization
 
         public static LocalizedFontData GetFontObject(ref string mainTranslation)
         {
-            LocalizedFontData localTMP_FontAsset = null;
+            LocalizedFontData fontData = null;
 
             if (!string.IsNullOrEmpty(mainTranslation))
             {
-                localTMP_FontAsset = GetObject<LocalizedFontData>(mainTranslation);
+                fontData = GetObject<LocalizedFontData>(mainTranslation);
             }
 
-            return localTMP_FontAsset;
+            return fontData;
         }
 
 

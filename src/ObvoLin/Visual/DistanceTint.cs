@@ -24,7 +24,7 @@ namespace ObvoLin.Visual
         static Color _fogColor;
         static Vector2 _fogRange;
         static GameObject boundGameObject;
-        static int backgrounGradientTintID = Shader.PropertyToID("_BakgroundGradientTint");
+        static int backgroundGradientTintID = Shader.PropertyToID("_BakgroundGradientTint");
         static int distanceGradientTintID = Shader.PropertyToID("_DistanceTintTexture");
 
         static bool _initialized = false;
@@ -84,7 +84,7 @@ namespace ObvoLin.Visual
             _backgroundTintTexture.filterMode = FilterMode.Trilinear;
             _backgroundTintTexture.wrapMode = TextureWrapMode.Clamp;
 
-            Shader.SetGlobalTexture(backgrounGradientTintID, _backgroundTintTexture);
+            Shader.SetGlobalTexture(backgroundGradientTintID, _backgroundTintTexture);
 
             _distanceTintTexture = new Texture2D(1, DT_HEIGHT, UnityEngine.Experimental.Rendering.DefaultFormat.LDR, UnityEngine.Experimental.Rendering.TextureCreationFlags.None);
             _distanceTintTexture.filterMode = FilterMode.Trilinear;

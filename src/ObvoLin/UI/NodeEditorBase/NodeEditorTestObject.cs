@@ -20,14 +20,14 @@ namespace ObvoLin.UI.NodeEditorBase
 
         private int GetNextAvailableNodeID()
         {
-            int num = 0;
+            int nextAvailableNodeID = 0;
             // This returns the lowest unused non-negative ID and fills gaps. For example, IDs 0, 1
             // and 3 give 2. Each step rescans the list.
-            while (IsNodeIDReserved(num))
+            while (IsNodeIDReserved(nextAvailableNodeID))
             {
-                num++;
+                nextAvailableNodeID++;
             }
-            return num;
+            return nextAvailableNodeID;
         }
 
         /// <summary>
