@@ -115,10 +115,10 @@ namespace MelvaTor
       }
       else
       {
-        enabled = _enabled.ResetOnRewind ? ((ISaveReference)this).GetBoolValue(0, _enabled.InitValue) : ((ISaveReference)this).GetGlobalBoolValue(0, _enabled.InitValue);
-        facingRight = _facingDir.ResetOnRewind ? ((ISaveReference)this).GetBoolValue(1, _facingDir.InitValue == FacingDirection.Right) : ((ISaveReference)this).GetGlobalBoolValue(1, _facingDir.InitValue == FacingDirection.Right);
-        visible = _isVisible.ResetOnRewind ? ((ISaveReference)this).GetBoolValue(2, _isVisible.InitValue) : ((ISaveReference)this).GetGlobalBoolValue(2, _isVisible.InitValue);
-        int gameActorState = _actorState.ResetOnRewind ? ((ISaveReference)this).GetIntValue(0, (int)_actorState.InitValue) : ((ISaveReference)this).GetGlobalIntValue(0, (int)_actorState.InitValue);
+        enabled = _enabled.ResetOnRewind ? this.GetBoolValue(0, _enabled.InitValue) : this.GetGlobalBoolValue(0, _enabled.InitValue);
+        facingRight = _facingDir.ResetOnRewind ? this.GetBoolValue(1, _facingDir.InitValue == FacingDirection.Right) : this.GetGlobalBoolValue(1, _facingDir.InitValue == FacingDirection.Right);
+        visible = _isVisible.ResetOnRewind ? this.GetBoolValue(2, _isVisible.InitValue) : this.GetGlobalBoolValue(2, _isVisible.InitValue);
+        int gameActorState = _actorState.ResetOnRewind ? this.GetIntValue(0, (int)_actorState.InitValue) : this.GetGlobalIntValue(0, (int)_actorState.InitValue);
         _actorState.value = (GameActorState)gameActorState;
       }
       SetFacingDirection(facingRight ? FacingDirection.Right : FacingDirection.Left, true, false, true);
@@ -219,8 +219,8 @@ namespace MelvaTor
       }
       if (save && !_hasSaveObject)
       {
-        if (_facingDir.ResetOnRewind) ((ISaveReference)this).SetBoolValue(1, facingRight);
-        else ((ISaveReference)this).SetGlobalBoolValue(1, facingRight);
+        if (_facingDir.ResetOnRewind) this.SetBoolValue(1, facingRight);
+        else this.SetGlobalBoolValue(1, facingRight);
       }
     }
 
@@ -233,8 +233,8 @@ namespace MelvaTor
       else _actorState.value = d;
       if (save && !_hasSaveObject)
       {
-        if (_actorState.ResetOnRewind) ((ISaveReference)this).SetIntValue(0, (int)d);
-        else ((ISaveReference)this).SetGlobalIntValue(0, (int)d);
+        if (_actorState.ResetOnRewind) this.SetIntValue(0, (int)d);
+        else this.SetGlobalIntValue(0, (int)d);
       }
 
       if (_states.Length > 0)
@@ -266,8 +266,8 @@ namespace MelvaTor
       ActorActiveChanged();
       if (save && !_hasSaveObject)
       {
-        if (_enabled.ResetOnRewind) ((ISaveReference)this).SetBoolValue(0, a);
-        else ((ISaveReference)this).SetGlobalBoolValue(0, a);
+        if (_enabled.ResetOnRewind) this.SetBoolValue(0, a);
+        else this.SetGlobalBoolValue(0, a);
       }
     }
     public void SetActorVisibleInspector(bool a)
@@ -286,8 +286,8 @@ namespace MelvaTor
       if (animator) animator.SetVisible(a);
       if (save && !_hasSaveObject)
       {
-        if (_isVisible.ResetOnRewind) ((ISaveReference)this).SetBoolValue(2, a);
-        else ((ISaveReference)this).SetGlobalBoolValue(2, a);
+        if (_isVisible.ResetOnRewind) this.SetBoolValue(2, a);
+        else this.SetGlobalBoolValue(2, a);
       }
     }
 

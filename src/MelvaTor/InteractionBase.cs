@@ -191,7 +191,7 @@ namespace MelvaTor
                 // Values that reset on rewind are stored per object; the others go to global
                 // storage.
                 if (_enabled.ResetOnRewind)
-                    ((ISaveReference)this).SetBoolValue(0, e);
+                    this.SetBoolValue(0, e);
                 else
                     this.SetGlobalBoolValue(0, e);
             }
@@ -233,7 +233,7 @@ namespace MelvaTor
             {
                 // Reads from the same store that SetEnabled writes for this flag, with the initial
                 // value as the fallback.
-                e = _enabled.ResetOnRewind ? ((ISaveReference)this).GetBoolValue(0, _enabled.InitValue) : this.GetGlobalBoolValue(0, _enabled.InitValue); 
+                e = _enabled.ResetOnRewind ? this.GetBoolValue(0, _enabled.InitValue) : this.GetGlobalBoolValue(0, _enabled.InitValue); 
             }
 
             // save is false so that loading does not write the value straight back.
