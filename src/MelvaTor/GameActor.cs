@@ -118,8 +118,7 @@ namespace MelvaTor
         enabled = _enabled.ResetOnRewind ? this.GetBoolValue(0, _enabled.InitValue) : this.GetGlobalBoolValue(0, _enabled.InitValue);
         facingRight = _facingDir.ResetOnRewind ? this.GetBoolValue(1, _facingDir.InitValue == FacingDirection.Right) : this.GetGlobalBoolValue(1, _facingDir.InitValue == FacingDirection.Right);
         visible = _isVisible.ResetOnRewind ? this.GetBoolValue(2, _isVisible.InitValue) : this.GetGlobalBoolValue(2, _isVisible.InitValue);
-        int gameActorState = _actorState.ResetOnRewind ? this.GetIntValue(0, (int)_actorState.InitValue) : this.GetGlobalIntValue(0, (int)_actorState.InitValue);
-        _actorState.value = (GameActorState)gameActorState;
+        _actorState.value = (GameActorState)(_actorState.ResetOnRewind ? this.GetIntValue(0, (int)_actorState.InitValue) : this.GetGlobalIntValue(0, (int)_actorState.InitValue));
       }
       SetFacingDirection(facingRight ? FacingDirection.Right : FacingDirection.Left, true, false, true);
       SetActorActive(enabled, false);

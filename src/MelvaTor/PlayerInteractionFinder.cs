@@ -92,12 +92,9 @@ namespace MelvaTor
                 d.DistanceToPlayer = _interactions[i].interactionEntry.position - _interactionCenter.position;
                 // z is zeroed so that depth differences do not count toward range or alpha.
                 d.DistanceToPlayer.z = 0;
-                IInteractionEntry entry = d.interactionEntry;
-                Vector3 centerPos = _interactionCenter.position;
-                Animation.FacingDirection dir = Animation.FacingDirection.None;
                 // Facing None is passed, so the facing check here only passes for the Towards rule
                 // when the player has no direction.
-                d.IsInRange = entry.PlayerCanInteract(centerPos, dir, d.DistanceToPlayer, _defaultInteractionDistance);
+                d.IsInRange = d.interactionEntry.PlayerCanInteract(_interactionCenter.position, Animation.FacingDirection.None, d.DistanceToPlayer, _defaultInteractionDistance);
                 d.IsInteractable = d.interactionEntry.isInteractable;
                 d.OverlapsPlayer = _runtimeBoundsLocal.Contains(_interactions[i].interactionEntry.interactionUIPosition.Transform.position - _interactionCenter.position);
                 // Angle between the object's direction and the aim direction, as an absolute value
