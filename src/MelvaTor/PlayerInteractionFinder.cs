@@ -197,11 +197,11 @@ namespace MelvaTor
             float a_angle = Vector2.SignedAngle(Vector2.right, a_dir);
             float b_angle = Vector2.SignedAngle(Vector2.right, b_dir);
 
-            bool a_aInner = Mathf.Abs(Mathf.DeltaAngle(_addRotation, a_angle)) <= _angleSmall;
-            bool a_bInner = Mathf.Abs(Mathf.DeltaAngle(_addRotation, b_angle)) <= _angleSmall;
+            bool a_inner = Mathf.Abs(Mathf.DeltaAngle(_addRotation, a_angle)) <= _angleSmall;
+            bool b_inner = Mathf.Abs(Mathf.DeltaAngle(_addRotation, b_angle)) <= _angleSmall;
 
-            bool a_aOuter = Mathf.Abs(Mathf.DeltaAngle(_addRotation, a_angle)) <= _angleWide;
-            bool a_bOuter = Mathf.Abs(Mathf.DeltaAngle(_addRotation, b_angle)) <= _angleWide;
+            bool a_outer = Mathf.Abs(Mathf.DeltaAngle(_addRotation, a_angle)) <= _angleWide;
+            bool b_outer = Mathf.Abs(Mathf.DeltaAngle(_addRotation, b_angle)) <= _angleWide;
 
             bool a_col = _runtimeBoundsLocal.Contains(a_dir);
             bool b_col = _runtimeBoundsLocal.Contains(b_dir);
@@ -210,9 +210,9 @@ namespace MelvaTor
 
             if (a_col)
                 drawColor = Color.magenta;
-            else if (a_aInner)
+            else if (a_inner)
                 drawColor = Color.green;
-            else if (a_aOuter)
+            else if (a_outer)
                 drawColor = Color.blue;
             return a_angle.CompareTo(b_angle);
         }
