@@ -32,25 +32,25 @@ namespace MelvaTor
         {
             var state = brain.CurrentCameraState;
             var count = state.NumCustomBlendables;
-            var p = 0.0f;
-            var d = 0.0f;
-            var s = 1f;
+            var near = 0.0f;
+            var far = 0.0f;
+            var remainingWeight = 1f;
             for (var i = 0; i < count; ++i)
             {
                 var blendable = state.GetCustomBlendable(i);
                 var extension = blendable.m_Custom as DepthOfFieldExtension;
                 if (extension == null)
                     continue;
-                p += extension.Near * blendable.m_Weight;
-                d += extension.Far * blendable.m_Weight;
-                s -= blendable.m_Weight;
+                near += extension.Near * blendable.m_Weight;
+                far += extension.Far * blendable.m_Weight;
+                remainingWeight -= blendable.m_Weight;
             }
-            // s is the weight left over after all extensions; with no extension present it stays 1
-            // and the defaults apply fully.
-            p += defaultNear * s;
-            d += defaultFar * s;
-            DepthOfFieldFeature.nearValue = p;
-            DepthOfFieldFeature.farValue = d;
+            // remainingWeight is the weight left over after all extensions; with no extension
+            // present it stays 1 and the defaults apply fully.
+            near += defaultNear * remainingWeight;
+            far += defaultFar * remainingWeight;
+            DepthOfFieldFeature.nearValue = near;
+            DepthOfFieldFeature.farValue = far;
         }
 
         [RuntimeInitializeOnLoadMethod]
