@@ -30,9 +30,9 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is InteractedCurrency)
             {
-                var active = copyFrom as InteractedCurrency;
-                this.Comparison = active.Comparison;
-                this.Currency = active.Currency;
+                var c = copyFrom as InteractedCurrency;
+                this.Comparison = c.Comparison;
+                this.Currency = c.Currency;
             }
         }
     }

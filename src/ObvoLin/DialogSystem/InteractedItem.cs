@@ -29,9 +29,9 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is InteractedItem)
             {
-                var active = copyFrom as InteractedItem;
-                this.Comparison = active.Comparison;
-                this.Item = active.Item;
+                var c = copyFrom as InteractedItem;
+                this.Comparison = c.Comparison;
+                this.Item = c.Item;
             }
         }
     }

@@ -62,11 +62,11 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is InteractedItemList)
             {
-                var active = copyFrom as InteractedItemList;
-                this.Comparison = active.Comparison;
+                var c = copyFrom as InteractedItemList;
+                this.Comparison = c.Comparison;
                 //copy values
-                this.Items = new InventoryItem[active.Items.Length];
-                active.Items.CopyTo(this.Items, 0);
+                this.Items = new InventoryItem[c.Items.Length];
+                c.Items.CopyTo(this.Items, 0);
 
             }
         }

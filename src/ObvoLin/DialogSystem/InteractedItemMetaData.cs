@@ -54,14 +54,14 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is InteractedItemMetaData)
             {
-                var active = copyFrom as InteractedItemMetaData;
-                this.ComparisonTarget = active.ComparisonTarget;
-                this.Comparison = active.Comparison;
-                this.Key = active.Key;
-                this.OtherKey = active.OtherKey;
-                this.Data = active.Data;
-                this.StartIndex = active.StartIndex;
-                this.Length = active.Length;
+                var c = copyFrom as InteractedItemMetaData;
+                this.ComparisonTarget = c.ComparisonTarget;
+                this.Comparison = c.Comparison;
+                this.Key = c.Key;
+                this.OtherKey = c.OtherKey;
+                this.Data = c.Data;
+                this.StartIndex = c.StartIndex;
+                this.Length = c.Length;
             }
         }
     }

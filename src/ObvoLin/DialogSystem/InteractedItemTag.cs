@@ -29,9 +29,9 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is InteractedItemTag)
             {
-                var active = copyFrom as InteractedItemTag;
-                this.Comparison = active.Comparison;
-                this.Tag = active.Tag;
+                var c = copyFrom as InteractedItemTag;
+                this.Comparison = c.Comparison;
+                this.Tag = c.Tag;
             }
         }
     }

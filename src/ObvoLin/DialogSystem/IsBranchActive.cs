@@ -35,10 +35,10 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is IsBranchActive)
             {
-                var active = copyFrom as IsBranchActive;
-                this.Convo = active.Convo;
-                this.BranchName = active.BranchName;
-                this.IsActive = active.IsActive;
+                var c = copyFrom as IsBranchActive;
+                this.Convo = c.Convo;
+                this.BranchName = c.BranchName;
+                this.IsActive = c.IsActive;
             }
         }
     }

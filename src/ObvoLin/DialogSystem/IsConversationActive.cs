@@ -27,9 +27,9 @@ namespace ObvoLin.DialogSystem
         {
             if (copyFrom is IsConversationActive)
             {
-                var active = copyFrom as IsConversationActive;
-                this.Conversation = active.Conversation;
-                this.IsActive = active.IsActive;
+                var c = copyFrom as IsConversationActive;
+                this.Conversation = c.Conversation;
+                this.IsActive = c.IsActive;
             }
         }
     }

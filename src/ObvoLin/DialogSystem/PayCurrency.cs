@@ -60,11 +60,11 @@ namespace ObvoLin.DialogSystem
 
             if (copyFrom is PayCurrency)
             {
-                var csc = copyFrom as PayCurrency;
-                Actor = csc.Actor;
+                var other = copyFrom as PayCurrency;
+                Actor = other.Actor;
                 // Data is assigned directly here, while the other inventory steps call Copy() on
                 // their data.
-                Data = csc.Data;
+                Data = other.Data;
             }
         }
     }

@@ -62,11 +62,11 @@ namespace ObvoLin.DialogSystem
 
             if (copyFrom is QueueConversation)
             {
-                var csc = copyFrom as QueueConversation;
-                Convo = csc.Convo;
-                EntryID = csc.EntryID;
-                Queue = csc.Queue;
-                ConversationPriority = csc.ConversationPriority;
+                var other = copyFrom as QueueConversation;
+                Convo = other.Convo;
+                EntryID = other.EntryID;
+                Queue = other.Queue;
+                ConversationPriority = other.ConversationPriority;
             }
         }
     }

@@ -50,9 +50,9 @@ namespace ObvoLin.DialogSystem
 
             if (copyFrom is SetDynamicTransition)
             {
-                var csc = copyFrom as SetDynamicTransition;
-                NodeID = csc.NodeID;
-                ThisID = csc.ThisID;
+                var other = copyFrom as SetDynamicTransition;
+                NodeID = other.NodeID;
+                ThisID = other.ThisID;
             }
         }
 

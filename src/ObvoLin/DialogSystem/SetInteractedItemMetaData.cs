@@ -66,11 +66,11 @@ namespace ObvoLin.DialogSystem
 
             if (copyFrom is SetInteractedItemMetaData)
             {
-                var csc = copyFrom as SetInteractedItemMetaData;
-                Key = csc.Key;
-                Value = csc.Value;
-                Mode = csc.Mode;
-                Replacement = csc.Replacement;
+                var other = copyFrom as SetInteractedItemMetaData;
+                Key = other.Key;
+                Value = other.Value;
+                Mode = other.Mode;
+                Replacement = other.Replacement;
             }
         }
     }

@@ -79,14 +79,14 @@ namespace ObvoLin.DialogSystem
 
             if (copyFrom is SkipToNode)
             {
-                var csc = copyFrom as SkipToNode;
-                Convo = csc.Convo;
-                NodeID = csc.NodeID;
-                MainBranch = csc.MainBranch;
-                SetDynamicTransition = csc.SetDynamicTransition;
-                BranchName = csc.BranchName;
-                SkipMode = csc.SkipMode;
-                TransitionTarget = csc.TransitionTarget;
+                var other = copyFrom as SkipToNode;
+                Convo = other.Convo;
+                NodeID = other.NodeID;
+                MainBranch = other.MainBranch;
+                SetDynamicTransition = other.SetDynamicTransition;
+                BranchName = other.BranchName;
+                SkipMode = other.SkipMode;
+                TransitionTarget = other.TransitionTarget;
             }
         }
 

@@ -63,11 +63,11 @@ namespace ObvoLin.DialogSystem
 
             if (copyFrom is StartConversation)
             {
-                var csc = copyFrom as StartConversation;
-                Convo = csc.Convo;
-                EntryID = csc.EntryID;
-                Priority = csc.Priority;
-                Branch = csc.Branch;
+                var other = copyFrom as StartConversation;
+                Convo = other.Convo;
+                EntryID = other.EntryID;
+                Priority = other.Priority;
+                Branch = other.Branch;
             }
         }
     }

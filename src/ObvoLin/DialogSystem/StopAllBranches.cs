@@ -73,9 +73,9 @@ namespace ObvoLin.DialogSystem
 
             if (copyFrom is StopAllBranches)
             {
-                var csc = copyFrom as StopAllBranches;
-                Convo = csc.Convo;
-                MainBranchNodeID = csc.MainBranchNodeID;
+                var other = copyFrom as StopAllBranches;
+                Convo = other.Convo;
+                MainBranchNodeID = other.MainBranchNodeID;
             }
         }
 

@@ -59,9 +59,9 @@ namespace ObvoLin.DialogSystem
 
             if (copyFrom is StopAllConversations)
             {
-                var csc = copyFrom as StopAllConversations;
-                ExeptionConvo = csc.ExeptionConvo;
-                Silently = csc.Silently;
+                var other = copyFrom as StopAllConversations;
+                ExeptionConvo = other.ExeptionConvo;
+                Silently = other.Silently;
             }
         }
     }

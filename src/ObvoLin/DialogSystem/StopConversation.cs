@@ -59,9 +59,9 @@ namespace ObvoLin.DialogSystem
 
             if (copyFrom is StopConversation)
             {
-                var csc = copyFrom as StopConversation;
-                Convo = csc.Convo;
-                Instant = csc.Instant;
+                var other = copyFrom as StopConversation;
+                Convo = other.Convo;
+                Instant = other.Instant;
             }
         }
     }
