@@ -471,7 +471,7 @@ namespace ObvoLin.FSM
 		public virtual IEnumerator EnterStateCoroutine(F prevState){yield return null;}
 		public virtual void StateImmediatlySet(F prevState){}
 		public virtual void ExitState(F nextState){}
-		public virtual IEnumerator ExitStateCoroutine(F prevState){yield return null;}
+		public virtual IEnumerator ExitStateCoroutine(F nextState){yield return null;}
 		public virtual void UpdateState(){}
 		public virtual void UpdateStateFixed(){}
 		public virtual void UpdateStateLate(){}
