@@ -19,22 +19,22 @@ namespace ObvoLin.Lipsync
             return list;
         }
 
-        public virtual bool RigHasGesture( int exp )
+        public virtual bool RigHasGesture( int gestureID )
         {
             return false;
         }
         
-        public virtual string GetGestureName( int exp )
+        public virtual string GetGestureName( int gestureID )
         {
             return "";
         }
 
-        public virtual float GetGestureMix( int exp )
+        public virtual float GetGestureMix( int gestureID )
         {
             return 0;
         }
 
-        public virtual Spine.Animation GetGesture( int exp )
+        public virtual Spine.Animation GetGesture( int gestureID )
         {
             return null;
         }
@@ -42,7 +42,7 @@ namespace ObvoLin.Lipsync
         /// <summary>
         /// gesture is null whenever this returns false, so check the result before use.
         /// </summary>
-        public virtual bool TryGetGesture( int exp, out Spine.Animation gesture )
+        public virtual bool TryGetGesture( int gestureID, out Spine.Animation gesture )
         {
             gesture = null;
             return false;

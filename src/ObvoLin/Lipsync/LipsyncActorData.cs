@@ -388,19 +388,19 @@ namespace ObvoLin.Lipsync
                 _currentActor.SetDefaultLips();
         }
 
-        private void SetExpression(int l, float mix, bool blockBlink)
+        private void SetExpression(int expression, float mix, bool blockBlink)
         {
             // 255 triggers a blink instead of an expression change. The expression ID and blink
             // blocking are left unchanged.
-            if(l == 255) {
+            if(expression == 255) {
                 if(_currentActor)
                     _currentActor.DoBlink();
             }
             else {
                 _blinkBlocked = blockBlink;
                 if(_currentActor)
-                    _currentActor.SetExpression( l, mix );
-                _currentExpressionID = l;
+                    _currentActor.SetExpression( expression, mix );
+                _currentExpressionID = expression;
             }
         }
 
@@ -424,12 +424,12 @@ namespace ObvoLin.Lipsync
             _currentActor.SetDefaultExpression();
         }
 
-        public void SetPupil(float l)
+        public void SetPupil(float size)
         {
             // The stored size is clamped to 0..1.
-            _pupilSize = Mathf.Clamp01(l);
+            _pupilSize = Mathf.Clamp01(size);
             if(_currentActor)
-                _currentActor.SetPupil( l );
+                _currentActor.SetPupil( size );
         }
 
         public Vector3 GetLookTarget()
@@ -578,25 +578,25 @@ namespace ObvoLin.Lipsync
         }
 
         /// <summary>
-        /// t selects the slot: 0 primary, 1 secondary, 2 dart. Actor IDs restore only primary and
+        /// slot is the look slot: 0 primary, 1 secondary, 2 dart. Actor IDs restore only primary and
         /// secondary. Directions restore secondary as a local dart, or the dart target.
         /// </summary>
-        private void LoadLookData(in LookSaveData d, ref LookData l, int t)
+        private void LoadLookData(in LookSaveData d, ref LookData l, int slot)
         {
             if(!d.V)
             {
-                if(t == 0)
+                if(slot == 0)
                     ResetLookPrimary();
-                else if(t == 1)
+                else if(slot == 1)
                     ResetLookSecondary();
                 else
                     l.ClearTarget();
             }
             else if(d.A >= 0)
             {
-                if(t == 0)
+                if(slot == 0)
                     LookPrimary(ActorLookup.GetActor(d.A));
-                else if(t == 1)
+                else if(slot == 1)
                     LookSecondary(ActorLookup.GetActor(d.A));
             }
             else if(d.O >= 0)
@@ -605,9 +605,9 @@ namespace ObvoLin.Lipsync
             }
             else
             {
-                if(t == 1)
+                if(slot == 1)
                     LookDartSecondary(d.D, true);
-                else if(t == 2)
+                else if(slot == 2)
                     l.SetTarget(d.D);
             }
         }

@@ -346,14 +346,14 @@ namespace ObvoLin.Lipsync
 			return ts;
 		}
 
-		public bool IsExpressionTimeOverlaping(out int index, int currentFrame, int frame, int length)
+		public bool IsExpressionTimeOverlaping(out int index, int skipIndex, int frame, int length)
 		{
 			int endFrame = frame + length;
 			for (int i = 0; i < expressionList.Count; i++)
 			{
-				// currentFrame is an index into the list, not a frame. It skips the entry being
+				// skipIndex is an index into the list, not a frame. It skips the entry being
 				// moved so that the entry is not matched against itself; -1 skips nothing.
-				if (currentFrame >= 0 && currentFrame == i) continue;
+				if (skipIndex >= 0 && skipIndex == i) continue;
 				int otherStart = expressionList[i].Frame;
 				int otherEnd = expressionList[i].Frame + expressionList[i].Length;
 				// Two spans count as overlapping if either one's start or end falls inside the
@@ -540,12 +540,12 @@ namespace ObvoLin.Lipsync
 			return ts;
 		}
 
-		public bool IsEyeDartTimeOverlaping(out int index, int currentFrame, int frame, int length)
+		public bool IsEyeDartTimeOverlaping(out int index, int skipIndex, int frame, int length)
 		{
 			int endFrame = frame + length;
 			for (int i = 0; i < eyeDartList.Count; i++)
 			{
-				if (currentFrame >= 0 && currentFrame == i) continue;
+				if (skipIndex >= 0 && skipIndex == i) continue;
 				int otherStart = eyeDartList[i].Frame;
 				int otherEnd = eyeDartList[i].Frame + eyeDartList[i].Length;
 				if (frame >= otherStart && frame <= otherEnd || endFrame >= otherStart && endFrame <= otherEnd || otherStart >= frame && otherStart <= endFrame || otherEnd >= frame && otherEnd <= endFrame)
@@ -688,7 +688,7 @@ namespace ObvoLin.Lipsync
 		#endregion
 		#region Gesture
 
-		public TimeStampGesture AddGesture(int frame, int exp, float mix)
+		public TimeStampGesture AddGesture(int frame, int gestureID, float mix)
 		{
 			TimeStampGesture ts;
 			int index;
@@ -699,7 +699,7 @@ namespace ObvoLin.Lipsync
 			else
 			{
 				ts = new TimeStampGesture();
-				ts.GestureID = exp;
+				ts.GestureID = gestureID;
 				ts.Frame = frame;
 				ts.MixDuration = mix;
 				gestureList.Add(ts);
@@ -709,12 +709,12 @@ namespace ObvoLin.Lipsync
 			return ts;
 		}
 
-		public bool IsGestureTimeOverlaping(out int index, int currentFrame, int frame, int length)
+		public bool IsGestureTimeOverlaping(out int index, int skipIndex, int frame, int length)
 		{
 			int endFrame = frame + length;
 			for (int i = 0; i < gestureList.Count; i++)
 			{
-				if (currentFrame >= 0 && currentFrame == i) continue;
+				if (skipIndex >= 0 && skipIndex == i) continue;
 				int otherStart = gestureList[i].Frame;
 				int otherEnd = gestureList[i].Frame + gestureList[i].Length;
 				if (frame >= otherStart && frame <= otherEnd || endFrame >= otherStart && endFrame <= otherEnd || otherStart >= frame && otherStart <= endFrame || otherEnd >= frame && otherEnd <= endFrame)
