@@ -433,8 +433,8 @@ namespace ObvoLin.Lighting
                 b.size = Vector3.zero;
                 // Starts from an empty box at the light so the cone apex is always inside.
                 b.Encapsulate(m_transform.position);
-                EncapsulateDrawCone(ref b, _spotAngle);
-                EncapsulateDrawCone(ref b, _innerAngle);
+                EncapsulateCone(ref b, _spotAngle);
+                EncapsulateCone(ref b, _innerAngle);
             }
             else if (LightType == eLightType.Rectangle)
             {
@@ -452,7 +452,7 @@ namespace ObvoLin.Lighting
         /// lies radius * scaleX from the apex. For example, 90° with radius 2 gives h1 ≈ 1.414 and
         /// r1 ≈ 1.414.
         /// </summary>
-        void EncapsulateDrawCone(ref Bounds b, float angle)
+        void EncapsulateCone(ref Bounds b, float angle)
         {
             // Angle calculations
             var rad = (angle) / 2.0f / 180 * Mathf.PI;

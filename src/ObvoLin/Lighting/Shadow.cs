@@ -270,13 +270,13 @@ namespace ObvoLin.Lighting
             }
             else
             {
-                float hardSolidRadius = Mathf.Max(_radius, 0.1f);
+                float fullRadius = Mathf.Max(_radius, 0.1f);
 
                 return new Vector4(
-                    hardSolidRadius,
-                    hardSolidRadius,
+                    fullRadius,
+                    fullRadius,
                     Intensity,
-                    hardSolidRadius
+                    fullRadius
                 );
             }
         }
@@ -299,13 +299,13 @@ namespace ObvoLin.Lighting
             }
             else
             {
-                float hardSolidRadius = _radius * _attenuation;
+                float fadeWidth = _radius * _attenuation;
 
                 return new Vector4(
-                    hardSolidRadius,
-                    hardSolidRadius,
+                    fadeWidth,
+                    fadeWidth,
                     Intensity,
-                    hardSolidRadius
+                    fadeWidth
                 );
             }
         }
