@@ -64,15 +64,15 @@ namespace ObvoLin.Achievements
 
         public AchievementsSaved GetAchievementSaveData()
         {
-            AchievementsSaved Achievements = new AchievementsSaved();
+            AchievementsSaved saveData = new AchievementsSaved();
             // Achievements not on the current platform are left out, so they are never written.
             foreach (AchievementData a in _achievements)
             {
                 if (!a.existForPlatform)
                     continue;
-                Achievements.Data.Add(new AchievementSaveData() { ID = a.ID, U = a.isUnlocked });
+                saveData.Data.Add(new AchievementSaveData() { ID = a.ID, U = a.isUnlocked });
             }
-            return Achievements;
+            return saveData;
         }
         #endregion
     }
