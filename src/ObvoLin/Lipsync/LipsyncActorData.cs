@@ -43,7 +43,7 @@ namespace ObvoLin.Lipsync
 
         [SerializeField] float _defaultEyeDartTimeout = 1;
 
-        [NonSerialized] byte _currentLipID = 6;
+        [NonSerialized] byte _currentLipID = (byte)LipsyncLookupTable.Lips.M;
         public byte currentLipID {get {return _currentLipID;}}
         [NonSerialized] int _currentExpressionID = 0;
         public int currentExpressionID {get {return _currentExpressionID;}}
@@ -569,34 +569,34 @@ namespace ObvoLin.Lipsync
 
         public void LoadPost(ref LipsyncSaveData d)
         {
-            LoadLookData(in d.LP, ref _primaryTarget, 0);
-            LoadLookData(in d.LS, ref _secondaryTarget, 1);
-            LoadLookData(in d.LD, ref _dartTarget, 2);
+            LoadLookData(in d.LP, ref _primaryTarget, LookType.Primary);
+            LoadLookData(in d.LS, ref _secondaryTarget, LookType.Secondary);
+            LoadLookData(in d.LD, ref _dartTarget, LookType.Dart);
 
             // Lips are set last so they use the mouth set chosen in Load.
             SetLips(d.L);
         }
 
         /// <summary>
-        /// slot is the look slot: 0 primary, 1 secondary, 2 dart. Actor IDs restore only primary and
+        /// slot is the look slot: primary, secondary or dart. Actor IDs restore only primary and
         /// secondary. Directions restore secondary as a local dart, or the dart target.
         /// </summary>
-        private void LoadLookData(in LookSaveData d, ref LookData l, int slot)
+        private void LoadLookData(in LookSaveData d, ref LookData l, LookType slot)
         {
             if(!d.V)
             {
-                if(slot == 0)
+                if(slot == LookType.Primary)
                     ResetLookPrimary();
-                else if(slot == 1)
+                else if(slot == LookType.Secondary)
                     ResetLookSecondary();
                 else
                     l.ClearTarget();
             }
             else if(d.A >= 0)
             {
-                if(slot == 0)
+                if(slot == LookType.Primary)
                     LookPrimary(ActorLookup.GetActor(d.A));
-                else if(slot == 1)
+                else if(slot == LookType.Secondary)
                     LookSecondary(ActorLookup.GetActor(d.A));
             }
             else if(d.O >= 0)
@@ -605,9 +605,9 @@ namespace ObvoLin.Lipsync
             }
             else
             {
-                if(slot == 1)
+                if(slot == LookType.Secondary)
                     LookDartSecondary(d.D, true);
-                else if(slot == 2)
+                else if(slot == LookType.Dart)
                     l.SetTarget(d.D);
             }
         }
