@@ -620,7 +620,7 @@ namespace ObvoLin.Lighting
                 float sides = 8;
                 for (int i = 0; i < sides; i++)
                 {
-                    var p = Mathf.PI * 2 * ((float)i / sides);
+                    var p = Mathf.PI * 2 * (i / sides);
 
                     Vector3 point = transform.forward * Mathf.Cos(p) * 0.5f + transform.up * Mathf.Sin(p) * 0.5f;
                     Gizmos.DrawLine(transform.position + point, transform.position + point + transform.right * 5);

@@ -236,8 +236,8 @@ namespace ObvoLin.Lipsync
                         // 30, Length 15 at 30 fps blends over 1.0 to 1.5 s, and t = 1.25 gives mag
                         // 0.5.
                         float pupilsize = _currentIndexExpression > 0 ? a.GetExpression(_currentIndexExpression-1).PupilSize : 0.5f;
-                        float st = (float)(_currentExpressionFrame.Frame) / (float)(a.FramesPerSecond);
-                        float en = st + (float)(_currentExpressionFrame.Length) / (float)(a.FramesPerSecond);
+                        float st = (float)(_currentExpressionFrame.Frame) / a.FramesPerSecond;
+                        float en = st + (float)(_currentExpressionFrame.Length) / a.FramesPerSecond;
                         // Past the blend end nothing is set, and the pupil keeps its last value.
                         if(t <= en)
                         {
@@ -255,8 +255,8 @@ namespace ObvoLin.Lipsync
                     // size.
                     if(_currentExpressionFrame != null && (!_currentExpressionFrame.SetInstant))
                     {
-                        float st = (float)(_currentExpressionFrame.Frame) / (float)(a.FramesPerSecond);
-                        float en = st + (float)(_currentExpressionFrame.Length) / (float)(a.FramesPerSecond);
+                        float st = (float)(_currentExpressionFrame.Frame) / a.FramesPerSecond;
+                        float en = st + (float)(_currentExpressionFrame.Length) / a.FramesPerSecond;
                         if(t <= en)
                         {
                             float mag = Mathf.Clamp01((t - st) / (en-st));
@@ -283,8 +283,8 @@ namespace ObvoLin.Lipsync
                         // When seeking, the blend starts from the previous key's direction, or
                         // zero for the first key.
                         Vector2 startdir = _currentIndexEyes > 0 ? a.GetEyeDart(_currentIndexEyes-1).Direction : Vector2.zero;
-                        float st = (float)(_currentEyeDartFrame.Frame) / (float)(a.FramesPerSecond);
-                        float en = st + (float)(_currentEyeDartFrame.Length) / (float)(a.FramesPerSecond);
+                        float st = (float)(_currentEyeDartFrame.Frame) / a.FramesPerSecond;
+                        float en = st + (float)(_currentEyeDartFrame.Length) / a.FramesPerSecond;
                         if(t <= en)
                         {
                             float mag = Mathf.Clamp01((t - st) / (en-st));
@@ -326,8 +326,8 @@ namespace ObvoLin.Lipsync
                     // snapped at their key.
                     if(_currentEyeDartFrame != null && !_currentEyeDartFrame.StopLook && _currentEyeDartFrame.Length > 0)
                     {
-                        float st = (float)(_currentEyeDartFrame.Frame) / (float)(a.FramesPerSecond);
-                        float en = st + (float)(_currentEyeDartFrame.Length) / (float)(a.FramesPerSecond);
+                        float st = (float)(_currentEyeDartFrame.Frame) / a.FramesPerSecond;
+                        float en = st + (float)(_currentEyeDartFrame.Length) / a.FramesPerSecond;
                         if(t <= en)
                         {
                             float mag = Mathf.Clamp01((t - st) / (en-st));

@@ -57,7 +57,7 @@ namespace ObvoLin.Lipsync
 		{
 			// Length runs to the end of the last lip frame. For example, a last Frame of 59 at 30
 			// fps gives (59 + 1) / 30 = 2 seconds. An empty list gives 0.
-			get { return lipList.Count > 0 ? (float)(lipList[lipList.Count - 1].Frame + 1) / (float)FramesPerSecond : 0; }
+			get { return lipList.Count > 0 ? (float)(lipList[lipList.Count - 1].Frame + 1) / FramesPerSecond : 0; }
 		}
 
 		[NonSerialized]
