@@ -45,8 +45,7 @@ namespace ObvoLin.Achievements
             {
                 if (!a.existForPlatform)
                     continue;
-                bool unlocked = false;
-                a.LoadAchievement(unlocked);
+                a.LoadAchievement(false);
             }
         }
         #endregion

@@ -455,10 +455,8 @@ namespace ObvoLin.Lighting
         void EncapsulateCone(ref Bounds b, float angle)
         {
             // Angle calculations
-            var rad = (angle) / 2.0f / 180 * Mathf.PI;
-            var thetaHalf = rad;
+            var thetaHalf = (angle) / 2.0f / 180 * Mathf.PI;
             var cos = Mathf.Cos(thetaHalf);
-            var tan = Mathf.Tan(thetaHalf);
 
             float coneLenAdj = radius;
             var h1 = (cos) * coneLenAdj;
@@ -485,8 +483,7 @@ namespace ObvoLin.Lighting
         public Vector2 CalculateSpotAngle()
         {
             // Angle calculations
-            var rad = _spotAngle / 2.0f / 180 * Mathf.PI;
-            var thetaHalf = rad;
+            var thetaHalf = _spotAngle / 2.0f / 180 * Mathf.PI;
 
             var cosHalf = Mathf.Cos(thetaHalf);
             var tanHalf = Mathf.Tan(thetaHalf);

@@ -15,8 +15,7 @@ namespace ObvoLin.Lipsync
 
         public virtual Dictionary<string,int> GetGestureKeyPairs()
         {
-            var list = new Dictionary<string,int>();
-            return list;
+            return new Dictionary<string,int>();
         }
 
         public virtual bool RigHasGesture( int gestureID )

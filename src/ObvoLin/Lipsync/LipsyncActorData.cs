@@ -352,8 +352,7 @@ namespace ObvoLin.Lipsync
         {
             if( a.ShouldUpdateLips(t, instant?-1:_currentIndexLips, out _currentIndexLips) )
             {
-                var l = a.GetLipsByte(_currentIndexLips);
-                SetLips(l);
+                SetLips(a.GetLipsByte(_currentIndexLips));
             }
         }
 

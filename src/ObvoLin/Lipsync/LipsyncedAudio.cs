@@ -134,9 +134,7 @@ namespace ObvoLin.Lipsync
 
 		public int RoundSecondsToFrame(float seconds, bool roundDown = false)
 		{
-			int f = roundDown ? Mathf.FloorToInt(seconds * FramesPerSecond) : Mathf.RoundToInt(seconds * FramesPerSecond);
-
-			return f;
+			return roundDown ? Mathf.FloorToInt(seconds * FramesPerSecond) : Mathf.RoundToInt(seconds * FramesPerSecond);
 		}
 
 		public void OnStartLipsync(int entry = -1)
@@ -299,8 +297,7 @@ namespace ObvoLin.Lipsync
 
 		void sortLipList()
 		{
-			LipOrdering comparer = new LipOrdering();
-			lipList.Sort(comparer);
+			lipList.Sort(new LipOrdering());
 		}
 
 		class LipOrdering : IComparer<TimeStampLips>
@@ -504,8 +501,7 @@ namespace ObvoLin.Lipsync
 
 		void sortExpressionList()
 		{
-			ExpressionOrdering comparer = new ExpressionOrdering();
-			expressionList.Sort(comparer);
+			expressionList.Sort(new ExpressionOrdering());
 		}
 
 		class ExpressionOrdering : IComparer<TimeStampExpression>
@@ -673,8 +669,7 @@ namespace ObvoLin.Lipsync
 
 		void sortEyeDartList()
 		{
-			EyeDartOrdering comparer = new EyeDartOrdering();
-			eyeDartList.Sort(comparer);
+			eyeDartList.Sort(new EyeDartOrdering());
 		}
 
 		class EyeDartOrdering : IComparer<TimeStampEyeDart>
@@ -844,8 +839,7 @@ namespace ObvoLin.Lipsync
 
 		void sortGestureList()
 		{
-			GestureOrdering comparer = new GestureOrdering();
-			gestureList.Sort(comparer);
+			gestureList.Sort(new GestureOrdering());
 		}
 
 		class GestureOrdering : IComparer<TimeStampGesture>
