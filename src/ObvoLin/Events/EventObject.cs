@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace ObvoLin.Events
 {
@@ -57,32 +56,5 @@ namespace ObvoLin.Events
             _listenersToRemove.Clear();
             _sendingEvent = false;
         }
-    }
-
-    public class EventObjectListener : MonoBehaviour, IEventObjectListener
-    {
-        [SerializeField]
-        private EventObject _event;
-        [SerializeField]
-        private UnityEvent _onEvent;
-
-        /// <summary>
-        /// Registered in Awake and removed in OnDestroy, so a disabled listener still responds.
-        /// </summary>
-        private void Awake()
-        {
-            _event.AddListener(this);
-        }
-        private void OnDestroy()
-        {
-            _event.RemoveListener(this);
-        }
-
-        #region Implementation of IEventObjectListener
-        void IEventObjectListener.EventTriggered()
-        {
-            _onEvent.Invoke();
-        }
-        #endregion
     }
 }
