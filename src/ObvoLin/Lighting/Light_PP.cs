@@ -433,8 +433,8 @@ namespace ObvoLin.Lighting
                 b.size = Vector3.zero;
                 // Starts from an empty box at the light so the cone apex is always inside.
                 b.Encapsulate(m_transform.position);
-                EncapsulateDrawCone(ref b, _spotAngle);
-                EncapsulateDrawCone(ref b, _innerAngle);
+                EncapsulateCone(ref b, _spotAngle);
+                EncapsulateCone(ref b, _innerAngle);
             }
             else if (LightType == eLightType.Rectangle)
             {
@@ -452,13 +452,11 @@ namespace ObvoLin.Lighting
         /// lies radius * scaleX from the apex. For example, 90° with radius 2 gives h1 ≈ 1.414 and
         /// r1 ≈ 1.414.
         /// </summary>
-        void EncapsulateDrawCone(ref Bounds b, float angle)
+        void EncapsulateCone(ref Bounds b, float angle)
         {
             // Angle calculations
-            var rad = (angle) / 2.0f / 180 * Mathf.PI;
-            var thetaHalf = rad;
+            var thetaHalf = (angle) / 2.0f / 180 * Mathf.PI;
             var cos = Mathf.Cos(thetaHalf);
-            var tan = Mathf.Tan(thetaHalf);
 
             float coneLenAdj = radius;
             var h1 = (cos) * coneLenAdj;
@@ -485,8 +483,7 @@ namespace ObvoLin.Lighting
         public Vector2 CalculateSpotAngle()
         {
             // Angle calculations
-            var rad = _spotAngle / 2.0f / 180 * Mathf.PI;
-            var thetaHalf = rad;
+            var thetaHalf = _spotAngle / 2.0f / 180 * Mathf.PI;
 
             var cosHalf = Mathf.Cos(thetaHalf);
             var tanHalf = Mathf.Tan(thetaHalf);
@@ -620,7 +617,7 @@ namespace ObvoLin.Lighting
                 float sides = 8;
                 for (int i = 0; i < sides; i++)
                 {
-                    var p = Mathf.PI * 2 * ((float)i / sides);
+                    var p = Mathf.PI * 2 * (i / sides);
 
                     Vector3 point = transform.forward * Mathf.Cos(p) * 0.5f + transform.up * Mathf.Sin(p) * 0.5f;
                     Gizmos.DrawLine(transform.position + point, transform.position + point + transform.right * 5);

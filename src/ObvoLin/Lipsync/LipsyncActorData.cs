@@ -43,7 +43,7 @@ namespace ObvoLin.Lipsync
 
         [SerializeField] float _defaultEyeDartTimeout = 1;
 
-        [NonSerialized] byte _currentLipID = 6;
+        [NonSerialized] byte _currentLipID = (byte)LipsyncLookupTable.Lips.M;
         public byte currentLipID {get {return _currentLipID;}}
         [NonSerialized] int _currentExpressionID = 0;
         public int currentExpressionID {get {return _currentExpressionID;}}
@@ -236,8 +236,8 @@ namespace ObvoLin.Lipsync
                         // 30, Length 15 at 30 fps blends over 1.0 to 1.5 s, and t = 1.25 gives mag
                         // 0.5.
                         float pupilsize = _currentIndexExpression > 0 ? a.GetExpression(_currentIndexExpression-1).PupilSize : 0.5f;
-                        float st = (float)(_currentExpressionFrame.Frame) / (float)(a.FramesPerSecond);
-                        float en = st + (float)(_currentExpressionFrame.Length) / (float)(a.FramesPerSecond);
+                        float st = (float)(_currentExpressionFrame.Frame) / a.FramesPerSecond;
+                        float en = st + (float)(_currentExpressionFrame.Length) / a.FramesPerSecond;
                         // Past the blend end nothing is set, and the pupil keeps its last value.
                         if(t <= en)
                         {
@@ -255,8 +255,8 @@ namespace ObvoLin.Lipsync
                     // size.
                     if(_currentExpressionFrame != null && (!_currentExpressionFrame.SetInstant))
                     {
-                        float st = (float)(_currentExpressionFrame.Frame) / (float)(a.FramesPerSecond);
-                        float en = st + (float)(_currentExpressionFrame.Length) / (float)(a.FramesPerSecond);
+                        float st = (float)(_currentExpressionFrame.Frame) / a.FramesPerSecond;
+                        float en = st + (float)(_currentExpressionFrame.Length) / a.FramesPerSecond;
                         if(t <= en)
                         {
                             float mag = Mathf.Clamp01((t - st) / (en-st));
@@ -283,8 +283,8 @@ namespace ObvoLin.Lipsync
                         // When seeking, the blend starts from the previous key's direction, or
                         // zero for the first key.
                         Vector2 startdir = _currentIndexEyes > 0 ? a.GetEyeDart(_currentIndexEyes-1).Direction : Vector2.zero;
-                        float st = (float)(_currentEyeDartFrame.Frame) / (float)(a.FramesPerSecond);
-                        float en = st + (float)(_currentEyeDartFrame.Length) / (float)(a.FramesPerSecond);
+                        float st = (float)(_currentEyeDartFrame.Frame) / a.FramesPerSecond;
+                        float en = st + (float)(_currentEyeDartFrame.Length) / a.FramesPerSecond;
                         if(t <= en)
                         {
                             float mag = Mathf.Clamp01((t - st) / (en-st));
@@ -326,8 +326,8 @@ namespace ObvoLin.Lipsync
                     // snapped at their key.
                     if(_currentEyeDartFrame != null && !_currentEyeDartFrame.StopLook && _currentEyeDartFrame.Length > 0)
                     {
-                        float st = (float)(_currentEyeDartFrame.Frame) / (float)(a.FramesPerSecond);
-                        float en = st + (float)(_currentEyeDartFrame.Length) / (float)(a.FramesPerSecond);
+                        float st = (float)(_currentEyeDartFrame.Frame) / a.FramesPerSecond;
+                        float en = st + (float)(_currentEyeDartFrame.Length) / a.FramesPerSecond;
                         if(t <= en)
                         {
                             float mag = Mathf.Clamp01((t - st) / (en-st));
@@ -352,8 +352,7 @@ namespace ObvoLin.Lipsync
         {
             if( a.ShouldUpdateLips(t, instant?-1:_currentIndexLips, out _currentIndexLips) )
             {
-                var l = a.GetLipsByte(_currentIndexLips);
-                SetLips(l);
+                SetLips(a.GetLipsByte(_currentIndexLips));
             }
         }
 
@@ -388,19 +387,19 @@ namespace ObvoLin.Lipsync
                 _currentActor.SetDefaultLips();
         }
 
-        private void SetExpression(int l, float mix, bool blockBlink)
+        private void SetExpression(int expression, float mix, bool blockBlink)
         {
             // 255 triggers a blink instead of an expression change. The expression ID and blink
             // blocking are left unchanged.
-            if(l == 255) {
+            if(expression == 255) {
                 if(_currentActor)
                     _currentActor.DoBlink();
             }
             else {
                 _blinkBlocked = blockBlink;
                 if(_currentActor)
-                    _currentActor.SetExpression( l, mix );
-                _currentExpressionID = l;
+                    _currentActor.SetExpression( expression, mix );
+                _currentExpressionID = expression;
             }
         }
 
@@ -424,12 +423,12 @@ namespace ObvoLin.Lipsync
             _currentActor.SetDefaultExpression();
         }
 
-        public void SetPupil(float l)
+        public void SetPupil(float size)
         {
             // The stored size is clamped to 0..1.
-            _pupilSize = Mathf.Clamp01(l);
+            _pupilSize = Mathf.Clamp01(size);
             if(_currentActor)
-                _currentActor.SetPupil( l );
+                _currentActor.SetPupil( size );
         }
 
         public Vector3 GetLookTarget()
@@ -569,34 +568,34 @@ namespace ObvoLin.Lipsync
 
         public void LoadPost(ref LipsyncSaveData d)
         {
-            LoadLookData(in d.LP, ref _primaryTarget, 0);
-            LoadLookData(in d.LS, ref _secondaryTarget, 1);
-            LoadLookData(in d.LD, ref _dartTarget, 2);
+            LoadLookData(in d.LP, ref _primaryTarget, LookType.Primary);
+            LoadLookData(in d.LS, ref _secondaryTarget, LookType.Secondary);
+            LoadLookData(in d.LD, ref _dartTarget, LookType.Dart);
 
             // Lips are set last so they use the mouth set chosen in Load.
             SetLips(d.L);
         }
 
         /// <summary>
-        /// t selects the slot: 0 primary, 1 secondary, 2 dart. Actor IDs restore only primary and
+        /// slot is the look slot: primary, secondary or dart. Actor IDs restore only primary and
         /// secondary. Directions restore secondary as a local dart, or the dart target.
         /// </summary>
-        private void LoadLookData(in LookSaveData d, ref LookData l, int t)
+        private void LoadLookData(in LookSaveData d, ref LookData l, LookType slot)
         {
             if(!d.V)
             {
-                if(t == 0)
+                if(slot == LookType.Primary)
                     ResetLookPrimary();
-                else if(t == 1)
+                else if(slot == LookType.Secondary)
                     ResetLookSecondary();
                 else
                     l.ClearTarget();
             }
             else if(d.A >= 0)
             {
-                if(t == 0)
+                if(slot == LookType.Primary)
                     LookPrimary(ActorLookup.GetActor(d.A));
-                else if(t == 1)
+                else if(slot == LookType.Secondary)
                     LookSecondary(ActorLookup.GetActor(d.A));
             }
             else if(d.O >= 0)
@@ -605,9 +604,9 @@ namespace ObvoLin.Lipsync
             }
             else
             {
-                if(t == 1)
+                if(slot == LookType.Secondary)
                     LookDartSecondary(d.D, true);
-                else if(t == 2)
+                else if(slot == LookType.Dart)
                     l.SetTarget(d.D);
             }
         }

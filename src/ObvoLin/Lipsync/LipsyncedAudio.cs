@@ -57,7 +57,7 @@ namespace ObvoLin.Lipsync
 		{
 			// Length runs to the end of the last lip frame. For example, a last Frame of 59 at 30
 			// fps gives (59 + 1) / 30 = 2 seconds. An empty list gives 0.
-			get { return lipList.Count > 0 ? (float)(lipList[lipList.Count - 1].Frame + 1) / (float)FramesPerSecond : 0; }
+			get { return lipList.Count > 0 ? (float)(lipList[lipList.Count - 1].Frame + 1) / FramesPerSecond : 0; }
 		}
 
 		[NonSerialized]
@@ -134,9 +134,7 @@ namespace ObvoLin.Lipsync
 
 		public int RoundSecondsToFrame(float seconds, bool roundDown = false)
 		{
-			int f = roundDown ? Mathf.FloorToInt(seconds * FramesPerSecond) : Mathf.RoundToInt(seconds * FramesPerSecond);
-
-			return f;
+			return roundDown ? Mathf.FloorToInt(seconds * FramesPerSecond) : Mathf.RoundToInt(seconds * FramesPerSecond);
 		}
 
 		public void OnStartLipsync(int entry = -1)
@@ -299,8 +297,7 @@ namespace ObvoLin.Lipsync
 
 		void sortLipList()
 		{
-			LipOrdering comparer = new LipOrdering();
-			lipList.Sort(comparer);
+			lipList.Sort(new LipOrdering());
 		}
 
 		class LipOrdering : IComparer<TimeStampLips>
@@ -346,14 +343,14 @@ namespace ObvoLin.Lipsync
 			return ts;
 		}
 
-		public bool IsExpressionTimeOverlaping(out int index, int currentFrame, int frame, int length)
+		public bool IsExpressionTimeOverlaping(out int index, int skipIndex, int frame, int length)
 		{
 			int endFrame = frame + length;
 			for (int i = 0; i < expressionList.Count; i++)
 			{
-				// currentFrame is an index into the list, not a frame. It skips the entry being
+				// skipIndex is an index into the list, not a frame. It skips the entry being
 				// moved so that the entry is not matched against itself; -1 skips nothing.
-				if (currentFrame >= 0 && currentFrame == i) continue;
+				if (skipIndex >= 0 && skipIndex == i) continue;
 				int otherStart = expressionList[i].Frame;
 				int otherEnd = expressionList[i].Frame + expressionList[i].Length;
 				// Two spans count as overlapping if either one's start or end falls inside the
@@ -504,8 +501,7 @@ namespace ObvoLin.Lipsync
 
 		void sortExpressionList()
 		{
-			ExpressionOrdering comparer = new ExpressionOrdering();
-			expressionList.Sort(comparer);
+			expressionList.Sort(new ExpressionOrdering());
 		}
 
 		class ExpressionOrdering : IComparer<TimeStampExpression>
@@ -540,12 +536,12 @@ namespace ObvoLin.Lipsync
 			return ts;
 		}
 
-		public bool IsEyeDartTimeOverlaping(out int index, int currentFrame, int frame, int length)
+		public bool IsEyeDartTimeOverlaping(out int index, int skipIndex, int frame, int length)
 		{
 			int endFrame = frame + length;
 			for (int i = 0; i < eyeDartList.Count; i++)
 			{
-				if (currentFrame >= 0 && currentFrame == i) continue;
+				if (skipIndex >= 0 && skipIndex == i) continue;
 				int otherStart = eyeDartList[i].Frame;
 				int otherEnd = eyeDartList[i].Frame + eyeDartList[i].Length;
 				if (frame >= otherStart && frame <= otherEnd || endFrame >= otherStart && endFrame <= otherEnd || otherStart >= frame && otherStart <= endFrame || otherEnd >= frame && otherEnd <= endFrame)
@@ -673,8 +669,7 @@ namespace ObvoLin.Lipsync
 
 		void sortEyeDartList()
 		{
-			EyeDartOrdering comparer = new EyeDartOrdering();
-			eyeDartList.Sort(comparer);
+			eyeDartList.Sort(new EyeDartOrdering());
 		}
 
 		class EyeDartOrdering : IComparer<TimeStampEyeDart>
@@ -688,7 +683,7 @@ namespace ObvoLin.Lipsync
 		#endregion
 		#region Gesture
 
-		public TimeStampGesture AddGesture(int frame, int exp, float mix)
+		public TimeStampGesture AddGesture(int frame, int gestureID, float mix)
 		{
 			TimeStampGesture ts;
 			int index;
@@ -699,7 +694,7 @@ namespace ObvoLin.Lipsync
 			else
 			{
 				ts = new TimeStampGesture();
-				ts.GestureID = exp;
+				ts.GestureID = gestureID;
 				ts.Frame = frame;
 				ts.MixDuration = mix;
 				gestureList.Add(ts);
@@ -709,12 +704,12 @@ namespace ObvoLin.Lipsync
 			return ts;
 		}
 
-		public bool IsGestureTimeOverlaping(out int index, int currentFrame, int frame, int length)
+		public bool IsGestureTimeOverlaping(out int index, int skipIndex, int frame, int length)
 		{
 			int endFrame = frame + length;
 			for (int i = 0; i < gestureList.Count; i++)
 			{
-				if (currentFrame >= 0 && currentFrame == i) continue;
+				if (skipIndex >= 0 && skipIndex == i) continue;
 				int otherStart = gestureList[i].Frame;
 				int otherEnd = gestureList[i].Frame + gestureList[i].Length;
 				if (frame >= otherStart && frame <= otherEnd || endFrame >= otherStart && endFrame <= otherEnd || otherStart >= frame && otherStart <= endFrame || otherEnd >= frame && otherEnd <= endFrame)
@@ -844,8 +839,7 @@ namespace ObvoLin.Lipsync
 
 		void sortGestureList()
 		{
-			GestureOrdering comparer = new GestureOrdering();
-			gestureList.Sort(comparer);
+			gestureList.Sort(new GestureOrdering());
 		}
 
 		class GestureOrdering : IComparer<TimeStampGesture>
