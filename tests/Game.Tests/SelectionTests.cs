@@ -99,6 +99,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SpriteGroupSlidesTheHighlightToTheNavigatedSprite()
+        {
+            var go = new GameObject("sprite group");
+            go.SetActive(false);
+            var group = go.AddComponent<UISelectionGroupSprite>();
+            group.AlwaysUpdate = true;
+            group.UpdateHighlight = true;
+            group.SelectionHighlight = new GameObject("highlight").transform;
+            group.SelectionChanged = new UnityEvent<MySelectableSprite, MySelectableSprite>();
+            go.SetActive(true);
+            var sprites = new MySelectableSprite[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var item = new GameObject("sprite");
+                item.SetActive(false);
+                item.transform.position = new Vector3(0, 2 - 4 * i, 0);
+                sprites[i] = item.AddComponent<MySelectableSprite>();
+                Host.SetField(sprites[i], "m_selectionGroup", group);
+                item.SetActive(true);
+            }
+            group.SetCurrentSelected(sprites[0], true);
+
+            ReInput.players.GetPlayer(0).SetAxis(3, -1f);
+            Host.Step(0.05f);
+            Assert.Same(sprites[1], group.currentSelected);
+            Assert.Equal(Vector3.zero, group.SelectionHighlight.position);
+            Host.Step(0.05f);
+            Assert.Equal(new Vector3(0, -2, 0), group.SelectionHighlight.position);
+        }
+
+        [Fact]
         public void SelectAndHoverTweenTheTargetGraphicToTheStateColour()
         {
             var group = MakeGroup();

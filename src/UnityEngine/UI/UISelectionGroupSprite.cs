@@ -315,7 +315,7 @@ namespace UnityEngine.UI
 			if (t < 1)
 			{
 				SelectionHighlight.position =
-					_highlightFromPos + (m_currentSelectable.rectTransform.position - _highlightFromPos) * t;
+					_highlightFromPos + (m_currentSelectable.transform.position - _highlightFromPos) * t;
 			}
 			else
 			{
